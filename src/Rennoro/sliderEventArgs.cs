@@ -1,0 +1,7 @@
+namespace Rennoro
+{
+    /// <summary>
+    /// The sliderEventArgs payload carries the slider input.
+    /// </summary>
+    public delegate void sliderEventHandler(object sender, sliderEventArgs e);
+}

@@ -1,0 +1,7 @@
+namespace Rennoro
+{
+    /// <summary>
+    /// Touch events arrive as virtualKeybEventArgs.
+    /// </summary>
+    public delegate void touchEventHandler(object sender, virtualKeybEventArgs e);
+}
