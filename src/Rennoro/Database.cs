@@ -539,6 +539,24 @@ namespace Rennoro
 			}
 		}
 		/// <summary>
+		/// Scrive il file Db esterno, nel formato letto da readFile
+		/// </summary>
+		private void writeFast2Ext()
+		{
+			System.Text.StringBuilder str = new System.Text.StringBuilder();
+			SongInfos si = new SongInfos();
+			for(int i=ExtractInterface.GetNumSongs()-ExtractInterface.GetExtSongs(); i<ExtractInterface.GetNumSongs(); i++){
+				ExtractInterface.GetInfosItem(ref si,i);
+				str.Append(String.Join("|", new string[]{si.titolo, si.bpm.ToString(), si.drive, si.filename, si.format.ToString(), si.genere,
+					si.interprete, si.keySign, "", si.length.ToString(), si.marker.ToString(), si.path, si.autore})).Append('§');
+			}
+			try{
+				using(StreamWriter objWriter = new StreamWriter(dbExtDiskFile))
+					objWriter.Write(str.ToString());
+			}catch{}
+		}
+
+		/// <summary>
 		/// Legge il file Db esterno
 		/// </summary>
 		public void readFile()
@@ -2368,7 +2386,7 @@ namespace Rennoro
 							cmdInsert.CommandText = "UPDATE genres SET count=count+1 WHERE name='"+si.genere.Replace("'","''")+"'";
 							ret = cmdInsert.ExecuteNonQuery();
 							if(ret == 0) {
-								cmdInsert.CommandText = "INSERT INTO genre( name, count, format) VALUES( @name, 1, "+si.format+")";
+								cmdInsert.CommandText = "INSERT INTO genres( name, count, format) VALUES( @name, 1, "+si.format+")";
 
 								SqlCeParameter param = cmdInsert.CreateParameter();
 								param.ParameterName = "@name";
