@@ -22,7 +22,7 @@ namespace GUI
             int curY = y + (h - 130) / 2;
 			totImgFrame = 8;
 			if( createWithColor(bkColor, w, h, z, display) )
-				base.init(x,y,w,h);
+				base.init(x,y,w,h,0,0,true);
             indicator = new GUIPanel(controller);
             // Eight-frame spinner, matching the wrap after frame 7 in animationLoop.
             indicator.init("waiting_?.png", curX, curY, z, 130, 130, totImgFrame, true, display);

@@ -231,11 +231,11 @@ namespace GUI
             text123 = new TextParam();
             // Text box is inset by KEY_INSET_SZ on each side and vertically centred on the font
             // height.
-            text123.x = textKey_x + GraphicLib.getTextPosByAlign(enumAlign.ALIGN_CENTER , textKey_w,0);
+            text123.x = textKey_x + GraphicLib.getTextPosByAlign(GraphicLib.TEXT_ALIGN_CENTER , textKey_w,0);
             text123.y = textKey_y + (textKey_h - font.height) / 2;
             text123.wMax = textKey_w ;
             text123.txt = text;
-            text123.align = enumAlign.ALIGN_CENTER;
+            text123.align = GraphicLib.TEXT_ALIGN_CENTER;
             text123.txtCol = keyTextColor;
             text123.bkgCol = backColor;
             text123.font= font;
@@ -296,11 +296,11 @@ namespace GUI
 
             TextParam text_param_ = new TextParam();
             text_param_ = new TextParam();
-            text_param_.x = textKey_x + GraphicLib.getTextPosByAlign(enumAlign.ALIGN_CENTER, textKey_w, 0);
+            text_param_.x = textKey_x + GraphicLib.getTextPosByAlign(GraphicLib.TEXT_ALIGN_CENTER, textKey_w, 0);
             text_param_.y = textKey_y + (textKey_h - font.height) / 2;
             text_param_.wMax = textKey_w ;
             text_param_.txt = text;
-            text_param_.align = enumAlign.ALIGN_CENTER;
+            text_param_.align = GraphicLib.TEXT_ALIGN_CENTER;
 
             if (frame == 0)
             {

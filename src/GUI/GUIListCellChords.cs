@@ -2,6 +2,8 @@ namespace GUI
 {
     abstract class GUIListCellChords : GUIListCell
     {
+        public const int CELL_TYPE_TEXT = 0, CELL_TYPE_PIANO = 1, CELL_TYPE_GUITAR = 2;
+
         /// <summary>
         /// Draws the item in its highlighted colours.
         /// </summary>

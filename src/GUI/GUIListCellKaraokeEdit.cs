@@ -115,7 +115,7 @@ namespace GUI
                  txt1.y = y + 5;
                  txt1.wMax = w;
                  txt1.txt = part;
-                 txt1.align = GraphicLib.SetAlignH.LEFT;
+                 txt1.align = GraphicLib.TEXT_ALIGN_LEFT;
 
                  //fija color texto según la selección
                  if (selected == true)
@@ -143,7 +143,7 @@ namespace GUI
                  txt2.y = y + (h / 2) + 5;
                  txt2.wMax = w;
                  txt2.txt = part2;
-                 txt2.align = GraphicLib.SetAlignH.LEFT;
+                 txt2.align = GraphicLib.TEXT_ALIGN_LEFT;
 
                  //fija color texto según la selección
                  if (selected == true)
@@ -184,7 +184,7 @@ namespace GUI
 
                  txt.wMax = w;
                  txt.txt = text;
-                 txt.align = GraphicLib.SetAlignH.LEFT;
+                 txt.align = GraphicLib.TEXT_ALIGN_LEFT;
 
                  //fija color texto según la selección
                  if (selected == true)
@@ -230,7 +230,7 @@ namespace GUI
                       ct.y = y+5;
                   ct.wMax = 113;
                   ct.txt = time;
-                  ct.align = GraphicLib.SetAlignH.RIGHT;
+                  ct.align = GraphicLib.TEXT_ALIGN_RIGHT;
 
                   if(selected == true)
                   {
@@ -299,7 +299,7 @@ namespace GUI
                 txt1.y = y + 5;
                 txt1.wMax = w;
                 txt1.txt = part;
-                txt1.align = GraphicLib.SetAlignH.LEFT;
+                txt1.align = GraphicLib.TEXT_ALIGN_LEFT;
 
                 //fija color texto según la selección
                     txt1.txtCol = textColor;
@@ -314,7 +314,7 @@ namespace GUI
                 txt2.y = y + (h / 2);
                 txt2.wMax = w;
                 txt2.txt = part2;
-                txt2.align = GraphicLib.SetAlignH.LEFT;
+                txt2.align = GraphicLib.TEXT_ALIGN_LEFT;
 
                 //fija color texto según la selección
                     txt2.txtCol = textColor;
@@ -338,7 +338,7 @@ namespace GUI
                 txt.y = y + 5;
                 txt.wMax = w;
                 txt.txt = text;
-                txt.align = GraphicLib.SetAlignH.LEFT;
+                txt.align = GraphicLib.TEXT_ALIGN_LEFT;
 
                 //fija color texto según la selección
                    txt.txtCol = textColor;
@@ -397,7 +397,7 @@ namespace GUI
                 hlTxt.y = hlY;
                 hlTxt.wMax = w;
                 hlTxt.txt = word;
-                hlTxt.align = GraphicLib.SetAlignH.LEFT;
+                hlTxt.align = GraphicLib.TEXT_ALIGN_LEFT;
 
                 //color resaltado cantada x el usuario
                 hlTxt.txtCol = textColorHighlight;
@@ -419,7 +419,7 @@ namespace GUI
                 // hlPoint must not exceed the text length. Unlike the two-line branch, the segment
                 // is not trimmed.
                 hlTxt.txt =  text.Substring(0,hlPoint);
-                hlTxt.align = GraphicLib.SetAlignH.LEFT;
+                hlTxt.align = GraphicLib.TEXT_ALIGN_LEFT;
 
                 //color resaltado cantada x el usuario
                 hlTxt.txtCol =textColorHighlight;
@@ -444,7 +444,7 @@ namespace GUI
                   ct.y = y + 5;
                   ct.wMax = 113;
                   ct.txt = time;
-                  ct.align = GraphicLib.SetAlignH.RIGHT;
+                  ct.align = GraphicLib.TEXT_ALIGN_RIGHT;
 
                     ct.txtCol = textColorHighlight;
                     ct.bkgCol = backColor;

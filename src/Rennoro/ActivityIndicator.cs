@@ -1,4 +1,3 @@
-using PanelTouch;
 using GUI;
 
 namespace Rennoro {

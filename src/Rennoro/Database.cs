@@ -1037,8 +1037,9 @@ namespace Rennoro
 		public int FindSongInPathFastSongDb(string path, ref System.Collections.ArrayList Founds, bool all)
 		{
 			// The native search fills the buffer with 4-byte song offsets. Its size is set from
-			// the list capacity, and the loop stops 10 bytes before its end.
-			byte[] bytes = new byte[Founds.Capacity*4+10];
+			// the list capacity (at least the 1000 offsets the native search may write), and the
+			// loop stops 10 bytes before its end.
+			byte[] bytes = new byte[Math.Max(Founds.Capacity, 1000)*4+10];
 			SongInfos sInfo = new SongInfos();
 			int found = ExtractInterface.FindPathInFastSongDb(path.ToUpper(),bytes);
 			int k=0;

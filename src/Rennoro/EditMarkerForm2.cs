@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections;
 using System.Drawing;
 using System.Data.SqlClient;
-using System.Data.SqlServerCe;
 using System.Threading;
 using GUI;
 
@@ -52,13 +51,13 @@ namespace Rennoro
 
 			marT = new GUIBase(gui);
 			marT.setPos(0,y0+35);
-			marT.setSize(564,MainForm.H_LCD-(y0+35));
+			marT.setSize(564,Form.H_LCD-(y0+35));
 			marT.setVisible(false);
 			Program.help.add(marT,"stringhemarker");
 
 			marS = new GUIBase(gui);
 			marS.setPos(564,y0+35);
-			marS.setSize(115,MainForm.H_LCD-(y0+35));
+			marS.setSize(115,Form.H_LCD-(y0+35));
 			marS.setVisible(false);
 			Program.help.add(marS,"syncmarker");
 
@@ -68,17 +67,17 @@ namespace Rennoro
 			textLabel.init("MARKERS", x0+20, y0+4, 1, 200, 24, 0);
 			textLabel.setTextColor(0xffffff); 
 			textLabel.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 26));
-			textLabel.setHorizAlign(GL_Font.HLEFT);
+			textLabel.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
 			textLabel.setVisible(false);
 			textLabel.draw();
 
 			//label commands
 			textLabelPos = new GUILabel(gui);
 			textLabelPos.setBackColor(GraphicLib.RGB(27,24,54));
-			textLabelPos.init("POSITION",x0+MainForm.H_TV,y0+4,1,120,24,0);
+			textLabelPos.init("POSITION",x0+Form.H_TV,y0+4,1,120,24,0);
 			textLabelPos.setTextColor(0xffffff); 
 			textLabelPos.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 26));
-			textLabelPos.setHorizAlign(GL_Font.HLEFT);
+			textLabelPos.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
 			textLabelPos.setVisible(false);
 			textLabelPos.draw();
 
@@ -88,7 +87,7 @@ namespace Rennoro
 			textLabel2.init("Marker list",WIDTH/4+5,y0+46,1,100,24,0);
 			textLabel2.setTextColor(0xffffff); 
 			textLabel2.setTextFont(new GL_Font("TitilliumMaps26L-250wt", 22));
-			textLabel2.setHorizAlign(GL_Font.HLEFT);
+			textLabel2.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
 			textLabel2.setVisible(false);
 			textLabel2.draw();
 
@@ -98,7 +97,7 @@ namespace Rennoro
 			textLabel3.init("X",WIDTH/4*3-55,y0+46,1,50,24,0);
 			textLabel3.setTextColor(0xffffff); 
 			textLabel3.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 22));
-			textLabel3.setHorizAlign(GL_Font.HRIGHT);
+			textLabel3.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
 			textLabel3.enableMouseDownEvent();
 			textLabel3.OnMouseDown += new GUIBase.MouseDownEventHandler(close_OnMouseDown);
 			textLabel3.setVisible(false);
@@ -117,7 +116,7 @@ namespace Rennoro
 				GraphicLib.RGB(217,218,219),//face color
 				0,y0+35,
 				0,
-				WIDTH, MainForm.H_LCD-(y0+35),
+				WIDTH, Form.H_LCD-(y0+35),
 				display
 				);
 			markerSync.setCellLength(40);
@@ -130,7 +129,7 @@ namespace Rennoro
 				GraphicLib.RGB(27,24,55),
 				WIDTH/4,y0+45,
 				z,
-				WIDTH/2,MainForm.H_LCD-(y0+50),
+				WIDTH/2,Form.H_LCD-(y0+50),
 				display
 				);
 			winPanel.setVisible(false);
@@ -143,7 +142,7 @@ namespace Rennoro
 				GraphicLib.RGB(255,255,255),//face color
 				WIDTH/4,y0+70,
 				0,
-				WIDTH/2,MainForm.H_LCD-(y0+75),
+				WIDTH/2,Form.H_LCD-(y0+75),
 				display
 				);
 			markerList.setCellLength(40);
@@ -153,7 +152,7 @@ namespace Rennoro
 			textLabel4 = new GUILabel(gui);
 			textLabel4.setBackColor(0x1B1837);
 			textLabel4.init("Press \"REC\" to sync", 140, 82, 1, 200, 15, 0);
-			textLabel4.setHorizAlign(GUILabel.HLEFT);
+			textLabel4.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
 			textLabel4.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 18));
 			textLabel4.setVisible(false);
 			textLabel4.setTextColor(0xffffff);
@@ -174,7 +173,7 @@ namespace Rennoro
 				display
 				);
             addBtn.setBackColor(0x1B1837);
-            addBtn.setHorizAlign(WHalign.CENTER);
+            addBtn.setHorizAlign(GraphicLib.TEXT_ALIGN_CENTER);
             addBtn.setTextOffsetY(17);
             addBtn.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 15));
             addBtn.setRowHeight(12);

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using GUI;
-using MidiEditor;
-using PanelTouch;
+using static Rennoro.MidiEditor;
+using static Rennoro.PanelTouch;
 namespace Rennoro
 {
 	internal class EditMidiForm2 : Form

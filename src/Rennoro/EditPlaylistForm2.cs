@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Drawing;
 using GUI;
-using System.Data.SqlServerCe;
 
 namespace Rennoro {
   class EditPlaylistForm2 : Form {

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Collections;
-using Rennoro.GUI;
+using GUI;
 using System.Text;
 
 namespace Rennoro
@@ -127,7 +127,7 @@ namespace Rennoro
             textLabelLyr.init("LYRICS", x0 + 13, y0 + 4, 1, 200, 24, 0);
             textLabelLyr.setTextColor(0xffffff);
             textLabelLyr.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 26));
-            textLabelLyr.setHorizAlign(GUILabel.HORIZ_TEXTALIGN_AUTO);
+            textLabelLyr.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             textLabelLyr.setVisible(false);
             textLabelLyr.draw();
 
@@ -136,7 +136,7 @@ namespace Rennoro
             textLabelPos.init("POSITION", x0 + 570, y0 + 4, 1, 105, 24, 0);
             textLabelPos.setTextColor(0xffffff);
             textLabelPos.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 26));
-            textLabelPos.setHorizAlign(GUILabel.HORIZ_TEXTALIGN_RIGHT);
+            textLabelPos.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             textLabelPos.setVisible(false);
             textLabelPos.draw();
 
@@ -149,7 +149,7 @@ namespace Rennoro
             karaoke.setTextColor(GraphicLib.RGB(27, 24, 54));
             karaoke.setBackColorSelect(GraphicLib.RGB(0, 154, 0));
             karaoke.setTextColorSelect(GraphicLib.RGB(255, 255, 255));
-            karaoke.setHorizAlign(GUIKaraokeEdit.HORIZ_TEXTALIGN_AUTO);
+            karaoke.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             karaoke.setVisible(false);
             karaoke.draw();
 
@@ -212,7 +212,7 @@ namespace Rennoro
             textLabel = new GUILabel(gui);
             textLabel.setBackColor(27 * 65536 + 24 * 256 + 55);
             textLabel.init("Press \"REC\" to sync lyrics", 100, 80 + 2, 1, 200, 15, 0);
-            textLabel.setHorizAlign(GUILabel.HORIZ_TEXTALIGN_AUTO);
+            textLabel.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             textLabel.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 18));
             textLabel.setTextColor(0xffffff);
             textLabel.setVisible(false);
@@ -221,7 +221,7 @@ namespace Rennoro
             textLabelShift = new GUILabel(gui);
             textLabelShift.setBackColor(27 * 65536 + 24 * 256 + 55);
             textLabelShift.init("0.00 s", 420, 72, 1, 60, 25, 0);
-            textLabelShift.setHorizAlign(GUILabel.HORIZ_TEXTALIGN_AUTO);
+            textLabelShift.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             textLabelShift.setTextFont(new GL_Font("TitilliumMaps26L-250wt", 24));
             textLabelShift.setTextColor(0xffffff);
             textLabelShift.setVisible(false);

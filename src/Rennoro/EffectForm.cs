@@ -861,7 +861,7 @@ namespace Rennoro
             soundLab.setBackColor(bgColorYellow);
             soundLab.setTextColor(txtColorBlue);
             soundLab.setTextFont(new GL_Font("TitilliumMaps26L-750wt", fsize));
-            soundLab.setHorizAlign(GUIControl.HORIZ_ALIGN.centered);
+            soundLab.setHorizAlign(GraphicLib.TEXT_ALIGN_CENTER);
             soundLab.setVisible(false);
             soundLab.draw();
 
@@ -870,7 +870,7 @@ namespace Rennoro
             bridgeLab.setBackColor(bgColorGreen);
             bridgeLab.setTextColor(txtColorBlue);
             bridgeLab.setTextFont(new GL_Font("TitilliumMaps26L-750wt", fsize));
-            bridgeLab.setHorizAlign(GUIControl.HORIZ_ALIGN.centered);
+            bridgeLab.setHorizAlign(GraphicLib.TEXT_ALIGN_CENTER);
             bridgeLab.setVisible(false);
             bridgeLab.draw();
 
@@ -879,7 +879,7 @@ namespace Rennoro
             voiceLab.setBackColor(bgColorYellow);
             voiceLab.setTextColor(txtColorBlue);
             voiceLab.setTextFont(new GL_Font("TitilliumMaps26L-750wt", fsize));
-            voiceLab.setHorizAlign(GUIControl.HORIZ_ALIGN.centered);
+            voiceLab.setHorizAlign(GraphicLib.TEXT_ALIGN_CENTER);
             voiceLab.setVisible(false);
             voiceLab.draw();
 
@@ -972,7 +972,7 @@ namespace Rennoro
             button.setTextColorForState(txtColorBlue, GUIButton.States.DISABLED);
             button.setText(txt);
             button.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 19));
-            button.setHorizAlign(GUIControl.HORIZ_ALIGN.centered);
+            button.setHorizAlign(GraphicLib.TEXT_ALIGN_CENTER);
             button.setState(GUIButton.States.DEFAULT);
             button.setVisible(false);
             button.draw();
@@ -989,7 +989,7 @@ namespace Rennoro
             button.setTextColorForState(txtColorBlue, GUIButton.States.DISABLED);
             button.setText(txt);
             button.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 19));
-            button.setHorizAlign(GUIControl.HORIZ_ALIGN.centered);
+            button.setHorizAlign(GraphicLib.TEXT_ALIGN_CENTER);
             button.setState(GUIButton.States.DEFAULT);
             button.setVisible(false);
             button.draw();
@@ -1006,7 +1006,7 @@ namespace Rennoro
             button.setTextColorForState(txtColorBlue, GUIButton.States.DISABLED);
             button.setText(txt);
             button.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 19));
-            button.setHorizAlign(GUIControl.HORIZ_ALIGN.centered);
+            button.setHorizAlign(GraphicLib.TEXT_ALIGN_CENTER);
             button.setTextOffsetY(25); // Two lines, so we shift
             button.setState(GUIButton.States.DEFAULT);
             button.setVisible(false);

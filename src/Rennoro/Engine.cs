@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Threading;
+using Microsoft.Samples.DirectX.AudioRecord;
 
 namespace Rennoro
 {
@@ -33,6 +34,9 @@ namespace Rennoro
         Wizard wizard;
         HostPlayAudio efxPlayer;
         AudioRecording recorder;
+
+        // Tick of a lyric line not yet synced in the text editor
+        public readonly uint INF_FILTER = uint.MaxValue;
 
         //liste degli eventi midi
         public ArrayList TextLines;
@@ -981,7 +985,7 @@ namespace Rennoro
         {
             if (val == 1)
             {
-                Commands cmd = isMp3 ? Commands.CMD_KEY_MP3_UP : Commands.CMD_KEY_UP;
+                Commands cmd = isMp3 ? Commands.CMD_KEY_INC_MP3 : Commands.CMD_KEY_INC_MIDI;
                 if (transp + val <= 12)
                 {
                     transp = transp + val;
@@ -990,7 +994,7 @@ namespace Rennoro
             }
             else if (val == -1)
             {
-                Commands cmd =  isMp3 ? Commands.CMD_KEY_MP3_DOWN : Commands.CMD_KEY_DOWN;
+                Commands cmd =  isMp3 ? Commands.CMD_KEY_DEC_MP3 : Commands.CMD_KEY_DEC_MIDI;
                 if (transp + val >= -12)
                 {
                     transp = transp + val;
@@ -999,7 +1003,7 @@ namespace Rennoro
             }
             else if (val == 0)
             {
-                Commands cmd = isMp3 ? Commands.CMD_KEY_MP3_RESET : Commands.CMD_KEY_RESET;
+                Commands cmd = isMp3 ? Commands.CMD_KEY_RES_MP3 : Commands.CMD_KEY_RES_MIDI;
                 transp = 0;
                 soundBoard.SendCmd(cmd);
             }
@@ -1016,7 +1020,7 @@ namespace Rennoro
         {
             if (val == 1)
             {
-                Commands cmd = isMp3 ? Commands.CMD_BPM_MP3_UP : Commands.CMD_BPM_UP;
+                Commands cmd = isMp3 ? Commands.CMD_BPM_INC_MP3 : Commands.CMD_BPM_INC_MIDI;
                 if (Dbpm + val <= 30)
                 {
                     Dbpm = Dbpm + val;
@@ -1026,7 +1030,7 @@ namespace Rennoro
             }
             else if (val == -1)
             {
-                Commands cmd = isMp3 ? Commands.CMD_BPM_MP3_DOWN : Commands.CMD_BPM_DOWN;
+                Commands cmd = isMp3 ? Commands.CMD_BPM_DEC_MP3 : Commands.CMD_BPM_DEC_MIDI;
                 if (Dbpm + val >= -30)
                 {
                     Dbpm = Dbpm + val;
@@ -1036,7 +1040,7 @@ namespace Rennoro
             }
             else if (val == 0)
             {
-                Commands cmd = isMp3 ? Commands.CMD_BPM_MP3_RESET : Commands.CMD_BPM_RESET;
+                Commands cmd = isMp3 ? Commands.CMD_BPM_RES_MP3 : Commands.CMD_BPM_RES_MIDI;
                 Dbpm = 0;
                 soundBoard.SendCmd(cmd);
                 if (isMp3)
@@ -2044,7 +2048,7 @@ namespace Rennoro
                     }
 
                     MP3_ERROR ero = soundBoard.OpenNextMp3(path, false);
-                    if (ero == MP3_ERROR.OK)
+                    if (ero == MP3_ERROR.NONE)
                     {
                         if (!soundBoard.IsAvailable())
                         {
@@ -2328,7 +2332,7 @@ namespace Rennoro
                 hasMp3Cdg = !CdgReader.existCdgFile(path);
                 mmuteMp3 = false;
                 MP3_ERROR ero = soundBoard.OpenCurrentMp3(path, hasMp3Cdg);
-                if (ero == MP3_ERROR.OK)
+                if (ero == MP3_ERROR.NONE)
                 {
                     int chan = soundBoard.Mp3Channel;
                     if (chan > 0)
@@ -2619,7 +2623,7 @@ namespace Rennoro
                 hasMp3Cdg = !CdgReader.existCdgFile(path);
                 mmuteMp3 = false;
                 MP3_ERROR ero = soundBoard.OpenCurrentMp3(path, hasMp3Cdg);
-                if (ero == MP3_ERROR.OK)
+                if (ero == MP3_ERROR.NONE)
                 {
                     int chan = soundBoard.Mp3Channel;
                     if (chan > 0)

@@ -598,7 +598,7 @@ namespace Rennoro
 			sInfo.keySign = Byte2String(sinfo, (int)POS_IN_TRANSF_BUFFER.KeySign);
 			sInfo.length = BitConverter.ToInt32(sinfo, (int)POS_IN_TRANSF_BUFFER.Length);
 			sInfo.marker = (sinfo[(int)POS_IN_TRANSF_BUFFER.Marker]!=0);
-			sInfo.format = (int)BitConverter.ToInt16(sinfo, (int)POS_IN_TRANSF_BUFFER.Format);
+			sInfo.format = BitConverter.ToInt16(sinfo, (int)POS_IN_TRANSF_BUFFER.Format);
 			// Format values above 1 are mapped to 0.
 			if(sInfo.format > 1) sInfo.format = 0;
 			return 1;

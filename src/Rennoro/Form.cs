@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using GUI;
-using Engines;
-using AMSClientServerPL;
 
 namespace Rennoro
 {

@@ -73,7 +73,7 @@ namespace Rennoro
             b.setTextColorForState(buttonDisabled, GUIButton.States.DISABLED);
             b.setBackColor(backColor);
             b.setText(text);
-            b.setHorizAlign((byte) GUIBase.HorizAlign.CENTER);
+            b.setHorizAlign(GraphicLib.TEXT_ALIGN_CENTER);
             b.setTextFont(tf);
             b.draw();
             return b;
@@ -116,7 +116,7 @@ namespace Rennoro
             buttonWizard.setTextColorForState(basefont, GUIButton.States.SELECTED);
             buttonWizard.setTextColorForState(basefont, GUIButton.States.DISABLED);
             buttonWizard.setTextOffsetX(marginDx);
-            buttonWizard.setHorizAlign((byte)GUIBase.HorizAlign.RIGHT);
+            buttonWizard.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             buttonWizard.setTextFont(tf);
             buttonWizard.setText("WIZARD");
 
@@ -139,7 +139,7 @@ namespace Rennoro
             buttonShort.setTextColorForState(basefont, GUIButton.States.SELECTED);
             buttonShort.setTextColorForState(basefont, GUIButton.States.DISABLED);
             buttonShort.setTextOffsetX(marginDx);
-            buttonShort.setHorizAlign((byte)GUIBase.HorizAlign.RIGHT);
+            buttonShort.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             buttonShort.setTextFont(tf);
             buttonShort.setText("SHORT");
             buttonShort.setState(GUIButton.States.DEFAULT);
@@ -160,7 +160,7 @@ namespace Rennoro
             buttonXfade.setTextColorForState(basefont, GUIButton.States.SELECTED);
             buttonXfade.setTextColorForState(basefont, GUIButton.States.DISABLED);
             buttonXfade.setTextOffsetX(marginDx);
-            buttonXfade.setHorizAlign((byte)GUIBase.HorizAlign.RIGHT);
+            buttonXfade.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             buttonXfade.setTextFont(tf);
             buttonXfade.setText("X-FADE");
             buttonXfade.setState(GUIButton.States.DEFAULT);
@@ -180,7 +180,7 @@ namespace Rennoro
             buttonImmed.setTextColorForState(basefont, GUIButton.States.SELECTED);
             buttonImmed.setTextColorForState(basefont, GUIButton.States.DISABLED);
             buttonImmed.setTextOffsetX(marginDx);
-            buttonImmed.setHorizAlign((byte)GUIBase.HorizAlign.RIGHT);
+            buttonImmed.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             buttonImmed.setTextFont(tf);
             buttonImmed.setText("IMMEDIATE");
             buttonImmed.setState(GUIButton.States.DEFAULT);
@@ -344,7 +344,7 @@ namespace Rennoro
 
         void drawXfadeBtn()
         {
-            if (engine.getCueMode() == CueingMode.CROSSFADE)
+            if (engine.getCueMode() == CueingMode.CROSS_FADE)
             {
                 ButtonSetState(PanelTouch.virtualKey.KCROSSF, GUIButton.States.SELECTED);
             }

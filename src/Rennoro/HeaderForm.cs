@@ -1,9 +1,7 @@
 using System;
 using System.Threading;
 
-using Rennoro.GUI;
-
-using GL_Font = Rennoro.GUI.GL_Font;
+using GL_Font = GUI.GL_Font;
 
 namespace Rennoro
 {
@@ -1098,7 +1096,7 @@ namespace Rennoro
 
 			this.guiMoveSlider = new GUI.GUIHorizontalSlider (gui);
 			this.guiMoveSlider.setBorders (0, 0, 0);
-			this.guiMoveSlider.init ("topbar_progress_bg.png", posX, posY, z, lenW, lenH, 0, true);
+			this.guiMoveSlider.init ("topbar_progress_bg.png", posX, posY, z, lenW, lenH, 0, true, 0);
 			this.guiMoveSlider.initForeground ("topbar_progress_over.png", lenW, lenH, z, true);
 			this.guiMoveSlider.initKnob ("topbar_progress_cursor_?.png", 20, 20, 2, true);
 			this.guiMoveSlider.draw();
@@ -1131,7 +1129,7 @@ namespace Rennoro
 			
 			
 			this.buttMarkers = new GUI.GUIButton(gui);
-			this.buttMarkers.init(markerPanel,x0+412,y0+7,z);
+			this.buttMarkers.init(markerPanel,x0+412,y0+7,z,0);
 			this.buttMarkers.setBackColor(bkColor);
 			this.buttMarkers.setText("");
 			this.buttMarkers.setState(GUI.GUIButton.States.DEFAULT);

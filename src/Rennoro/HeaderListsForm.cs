@@ -3,7 +3,7 @@ namespace Rennoro
 	using System;
 	using System.Threading;
 	using GUI;
-	using PanelTouch;
+	using static Rennoro.PanelTouch;
 
 
 	internal class HeaderListsForm : GUIView

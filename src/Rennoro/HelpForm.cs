@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PanelTouch;
+using static Rennoro.PanelTouch;
 using GUI;
-using Help;
+using static Rennoro.Help;
 using System.Threading;
 using System.Runtime.CompilerServices;
 
@@ -384,7 +384,7 @@ namespace Rennoro
             labTitle.setBackColor(ARANCIO);
             labTitle.init("", 100, 80, z, 600, 46, display);
             labTitle.setTextColor(0x000000);            
-            labTitle.setHorizAlign((int)GUI.Alignment.HorizontalAlignment.Left);
+            labTitle.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             labTitle.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 27));
             labTitle.setVisible(false);
             labTitle.draw();

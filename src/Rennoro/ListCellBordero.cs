@@ -1,7 +1,6 @@
 using Microsoft.Win32;
 
 using System.Data.Common;
-using System.Data.SqlServerCe;
 using GUI;
 
 namespace Rennoro

@@ -76,11 +76,11 @@ namespace Rennoro
 
             TextParam chordPars;
             chordPars.font = new GL_Font("TitilliumMaps26L-750wt", chordTextHight);
-            chordPars.x = pos + GraphicLib.getTextPosByAlign(GUILabel.h_align.ALIGN_CENTER, w, 0);
+            chordPars.x = pos + GraphicLib.getTextPosByAlign(GraphicLib.TEXT_ALIGN_CENTER, w, 0);
             chordPars.y = curFramePosY;
             chordPars.wMax = bkgPanelText.getCurW();
             chordPars.txt = Setup.internChordMode == 0 ? currItem.itaText : currItem.normalizedText;
-            chordPars.align = GUILabel.h_align.ALIGN_CENTER;
+            chordPars.align = GraphicLib.TEXT_ALIGN_CENTER;
             chordPars.txtCol = highlight ? foreColorHl : foreColor;
             chordPars.bkgCol = highlight ? backColorTextHl : backColorText;
 

@@ -35,24 +35,24 @@ namespace Rennoro
             TextParam markerNamePars;
             markerNamePars.font = new GL_Font("TitilliumMaps26L-750wt", 20);
             markerNamePars.txtCol = foreColor;
-            markerNamePars.x = GraphicLib.getTextPosByAlign(GUILabel.h_align.ALIGN_LEFT, w, 2);
+            markerNamePars.x = GraphicLib.getTextPosByAlign(GraphicLib.TEXT_ALIGN_LEFT, w, 2);
             markerNamePars.y = y + (h - markerNamePars.font.height) / 2;
             // The name may take up to 70% of the width. The bar number starts 130 pixels further
             // right and may take up to 25%.
             markerNamePars.wMax = (int)((double)w * 0.7);
             markerNamePars.txt = marker.Name;
-            markerNamePars.align = GUILabel.h_align.ALIGN_LEFT;
+            markerNamePars.align = GraphicLib.TEXT_ALIGN_LEFT;
             markerNamePars.bkgCol = backColor;
 
             TextParam markerNumPars;
             markerNumPars.font = new GL_Font("TitilliumMaps26L-750wt", 20);
             markerNumPars.txtCol = foreColor;
-            markerNumPars.x = 130 + GraphicLib.getTextPosByAlign(GUILabel.h_align.ALIGN_LEFT, w, 2);
+            markerNumPars.x = 130 + GraphicLib.getTextPosByAlign(GraphicLib.TEXT_ALIGN_LEFT, w, 2);
             markerNumPars.y = y + (h - markerNumPars.font.height) / 2;
             markerNumPars.wMax = (int)((double)w * 0.25);
             // The bar index is shown 1-based, so bar 0 appears as 1.
             markerNumPars.txt = (marker.Bar + 1).ToString();
-            markerNumPars.align = GUILabel.h_align.ALIGN_LEFT;
+            markerNumPars.align = GraphicLib.TEXT_ALIGN_LEFT;
             markerNumPars.bkgCol = backColor;
 
             RectParam bgPars;

@@ -74,7 +74,7 @@ namespace Rennoro
             TextParam labArtist; labArtist = new TextParam();
 
             // TRACK TAG
-            if (infos.type == SongCues.SongType.Track) {
+            if (infos.type == EntryType.File) {
 
                 int indexW = 74;
                 // For example, with w = 600 the artist width is 600 − 74 − 5 − 32 − 18 = 471,

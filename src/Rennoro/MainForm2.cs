@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Rennoro.GUI;
+using GUI;
 
 namespace Rennoro
 {

@@ -179,13 +179,13 @@ namespace Rennoro {
                     btnNo.setVisible(false); btnNo.disableMouseDownEvent();
                     // keyHits is filled but not passed on here. Keyboard handling goes through
                     // Program.panel.checkKeyHit in the loop below.
-                    validID.Add(btnOk.getID()); keyHits.Add(Panel.keyCode.KENTER);
+                    validID.Add((int)btnOk.getID()); keyHits.Add(Panel.keyCode.KENTER);
                     break;
                 case Mode.YESNO:
                     btnOk.setVisible(false); btnOk.disableMouseDownEvent();
                     btnYes.setVisible(true); btnYes.enableMouseDownEvent();
                     btnNo.setVisible(true);  btnNo.enableMouseDownEvent();
-                    validID.Add(btnYes.getID()); validID.Add(btnNo.getID());
+                    validID.Add((int)btnYes.getID()); validID.Add((int)btnNo.getID());
                     keyHits.Add(Panel.keyCode.KESC); keyHits.Add(Panel.keyCode.KENTER);
                     break;
             }
@@ -208,7 +208,7 @@ namespace Rennoro {
 
                 // Only IDs in validID are clickable while modal, so the tick box and its label
                 // must be listed too.
-                validID.Add(askAgainBtn.getID()); validID.Add(askAgainLab.getID());
+                validID.Add((int)askAgainBtn.getID()); validID.Add((int)askAgainLab.getID());
             }
             else {
                 askAgainBtn.setVisible(false); askAgainBtn.disableMouseDownEvent(); askAgainLab.setVisible(false); askAgainLab.disableMouseDownEvent();
@@ -308,7 +308,7 @@ namespace Rennoro {
             // boxes.
             if (bgBtnPanel == null) {
                 bgBtnPanel = new GUIPanel(gui);
-                bgBtnPanel.init("msgbox_btn_?.png", 1000, 400, 2, wButt, hButt, 2, true);
+                bgBtnPanel.init("msgbox_btn_?.png", 1000, 400, 2, wButt, hButt, 2, true, 0);
                 bgBtnPanel.setVisible(false);
                 bgBtnPanel.draw();
             }
@@ -358,7 +358,7 @@ namespace Rennoro {
             int labW = 150; int labH = 24;
             if (bkgChkPanel == null) {
                 bkgChkPanel = new GUIPanel(gui);
-                bkgChkPanel.init("msgbox_chk_?.png", 1000, labW, 2, w_chk, h_chk, 2, true);
+                bkgChkPanel.init("msgbox_chk_?.png", 1000, labW, 2, w_chk, h_chk, 2, true, 0);
                 bkgChkPanel.setVisible(false);
                 bkgChkPanel.draw();
             }
@@ -378,7 +378,7 @@ namespace Rennoro {
             askAgainLab = new GUILabel(gui);
             askAgainLab.init("Don't ask again", posLabX, posLabY, 2, labW, labH, 0);
             askAgainLab.setBackColor(bgColor);
-            askAgainLab.setHorizAlign((int)GUI.Font.Alignment.LEFT);
+            askAgainLab.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             askAgainLab.setTextFont(new GL_Font("TitilliumMaps26L-250wt", labH));
             askAgainLab.setTextColor(txtColor);
             askAgainLab.setVisible(false);

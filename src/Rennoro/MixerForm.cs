@@ -658,7 +658,7 @@ namespace Rennoro
 		private void drawButtonStatus(GUIButton buttonMute, GUIButton buttonSolo, int typeBusSlider)
 		{
 			MidiEditor.PlayStatus playStatus = engine.SliderStatus(typeBusSlider);
-			if (playStatus == MidiEditor.PlayStatus.NORMAL)
+			if (playStatus == MidiEditor.PlayStatus.PLAY)
 			{
 				buttonMute.setState(GUIButton.States.DEFAULT);
 				buttonSolo.setState(GUIButton.States.DEFAULT);

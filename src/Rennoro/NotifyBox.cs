@@ -62,7 +62,7 @@ namespace Rennoro
             this.gLabTitle = new GUILabel(this.gui);
             this.gLabTitle.setBackColor(this.bgColorTitle);
             this.gLabTitle.init("", xtTitle, ytTitle, 2, wTitle, hTitle, 0);
-            this.gLabTitle.setHorizAlign(GUILabel.h_align.ALIGN_CENTER);
+            this.gLabTitle.setHorizAlign(GraphicLib.TEXT_ALIGN_CENTER);
             this.gLabTitle.setTextFont(new GL_Font("TitilliumMaps26L-750wt", hTitle));
             this.gLabTitle.setTextColor(this.txtColorTitle);
             
@@ -70,7 +70,7 @@ namespace Rennoro
             this.msgLabel.init("", this.x0 + this.xbBorder, this.y0 + 55, 2, this.w - 2 * this.xbBorder, 80, 0);
             this.msgLabel.setRowHeight(26);
             this.msgLabel.setBackColor(this.bgColor);
-            this.msgLabel.setHorizAlign(GUILabel.h_align.ALIGN_CENTER);
+            this.msgLabel.setHorizAlign(GraphicLib.TEXT_ALIGN_CENTER);
             this.msgLabel.setTextFont(new GL_Font("TitilliumMaps26L-250wt", 24));
             this.msgLabel.setTextColor(this.txtColor);
             this.msgLabel.setVisible(false);

@@ -734,7 +734,7 @@ namespace Rennoro
 
                     GUI.GraphicLib.EVENT_INFO evt;
 
-                    evt.type = GUI.GraphicLib.EVENT_CLICK;
+                    evt.type = GUI.GraphicLib.EV_MOUSE_DW;
                     evt.sprtId = sprite;
                     evt.p1 = posX;
                     evt.p2 = posY;
@@ -748,7 +748,7 @@ namespace Rennoro
 
                     GUI.GraphicLib.EVENT_INFO evt;
 
-                    evt.type = GUI.GraphicLib.EVENT_DCLICK;
+                    evt.type = GUI.GraphicLib.EV_MOUSE_DCLICK;
                     evt.sprtId = sprite;
                     evt.p1 = posX;
                     evt.p2 = posY;
@@ -762,7 +762,7 @@ namespace Rennoro
 
                     GUI.GraphicLib.EVENT_INFO evt;
 
-                    evt.type = GUI.GraphicLib.EVENT_KEYDOWN;
+                    evt.type = GUI.GraphicLib.EV_KEY_DW;
                     evt.sprtId = 0;
                     evt.p1 = posX;
                     evt.p2 = posY;

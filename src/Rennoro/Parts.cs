@@ -1,6 +1,6 @@
 namespace Rennoro
 {
-    using MidiEditor;
+    using static Rennoro.MidiEditor;
     /// <summary>
     /// A struct, so assigning or passing a Parts copies every field; edits to a copy leave the
     /// original unchanged.

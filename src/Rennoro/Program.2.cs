@@ -5,15 +5,9 @@
 #region Using Directives
 
 
-using FTOLogger;
-
 using GUI;
 
 using Microsoft.Samples.DirectX.AudioRecord;
-
-using Set;
-
-using Sound;
 
 using System;
 
@@ -574,7 +568,7 @@ namespace Rennoro
             soundBoard.LcdLamp(true);
 
             // Read so the board returns its release value; the local itself is never used.
-            bool release = soundBoard.Release;
+            string release = soundBoard.Release;
 
             #region Splash
 
@@ -636,7 +630,7 @@ namespace Rennoro
 
             uint  backGndCol = SetupVideo.colorListBack[Setup.lcdBkgCol];
             backgroundLCD = new GUI.GUIPanel(gui);
-            backgroundLCD.init(backGndCol, 0, 0, 0, 800, 480);
+            backgroundLCD.init(backGndCol, 0, 0, 0, 800, 480, (byte)GUIOutDevType.LCD);
             backgroundLCD.draw();
 
             RennoroDebugNoQueue.WriteLine("Background {0} ", (System.Environment.TickCount - t0));
@@ -1989,7 +1983,7 @@ namespace Rennoro
 
         /// <summary>
         /// e.Sel carries the engine StopMode. A user stop, or a stop during a bridge, resets
-        /// everything to idle. End of song rewinds to the start. AutoPlaylistNextMP3 moves on to
+        /// everything to idle. End of song rewinds to the start. A normal end moves on to
         /// the decoded next song or falls back to idle.
         /// </summary>
         static void engine_InStop(object sender, intEventArgs e)
@@ -2053,7 +2047,7 @@ namespace Rennoro
 
                 }
                 else
-                    if (mode == Engine.StopMode.AutoPlaylistNextMP3)
+                    if (mode == Engine.StopMode.Normal)
                     {
                         headerForm.ClrInfos();
                         cdgReader.hideCdgViews();

@@ -129,7 +129,7 @@ namespace Rennoro
             this.cancelBtn.init(btnPanel, xButt, yButt, 2, 0);
             this.cancelBtn.setBackColor(this.bgColor);
             this.cancelBtn.setText("Cancel");
-            this.cancelBtn.setHorizAlign(GUILabel.h_align.ALIGN_CENTER);
+            this.cancelBtn.setHorizAlign(GraphicLib.TEXT_ALIGN_CENTER);
             this.cancelBtn.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 16));
             this.cancelBtn.setTextColorForState(txtColorDefault, GUIButton.States.DEFAULT);
             this.cancelBtn.setTextColorForState(txtColorSelected, GUIButton.States.SELECTED);

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using GUI;
 using System.Threading;
+using Microsoft.Samples.DirectX.AudioRecord;
 
 namespace Rennoro
 {

@@ -38,7 +38,7 @@ namespace Rennoro {
             btnOk.setVisible(false); btnOk.disableMouseDownEvent();
             btnYes.setVisible(true); btnYes.enableMouseDownEvent();
             btnNo.setVisible(true);  btnNo.enableMouseDownEvent();
-            validID.Add(btnYes.getID()); validID.Add(btnNo.getID());
+            validID.Add((int)btnYes.getID()); validID.Add((int)btnNo.getID());
             keyHits.Add(Panel.keyCode.KESC); keyHits.Add(Panel.keyCode.KENTER);
             drawButt();
 
@@ -49,7 +49,7 @@ namespace Rennoro {
             gui.setModalGUIObj(validID);
 
             // radio
-            validID.Add(b1.getID()); validID.Add(b2.getID());
+            validID.Add((int)b1.getID()); validID.Add((int)b2.getID());
             b1.setVisible(true); b1.enableMouseDownEvent();
             b1.OnMouseDown += new GUIBase.MouseDownEventHandler(tipo_OnMouseDown); b1.draw();
             l1.setText(opt1); l1.setVisible(true); l1.draw();
@@ -137,7 +137,7 @@ namespace Rennoro {
             l1 = new GUILabel(gui);
             l1.init("SAVE IN STANDARD FORMAT", posLabX, posLabY, 2, labW, labH, 0);
             l1.setBackColor(bgColor);
-            l1.setHorizAlign((int)GUI.Font.Alignment.LEFT);
+            l1.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             l1.setTextFont(new GL_Font("TitilliumMaps26L-250wt", labH));
             l1.setTextColor(txtColor);
             l1.setVisible(false);
@@ -154,7 +154,7 @@ namespace Rennoro {
             l2 = new GUILabel(gui);
             l2.init("SAVE IN MIDERIO FORMAT", posLabX, posLabY, 2, labW, labH, 0);
             l2.setBackColor(bgColor);
-            l2.setHorizAlign((int)GUI.Font.Alignment.LEFT);
+            l2.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             l2.setTextFont(new GL_Font("TitilliumMaps26L-250wt", labH));
             l2.setTextColor(txtColor);
             l2.setVisible(false);

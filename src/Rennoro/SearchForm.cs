@@ -76,7 +76,7 @@ namespace Rennoro
             titleLabelLargo.setTextFont(defaultTitleFont);
             titleLabelLargo.setTextColor(0xFFFFFF);
             
-			titleLabelLargo.setHorizAlign(GUIText.HORIZ_ALIGN_LEFT);
+			titleLabelLargo.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             titleLabelLargo.setVisible(false);
             titleLabelLargo.draw();
 
@@ -93,7 +93,7 @@ namespace Rennoro
             inputBox.setCursorColor(GraphicLib.RGB(57, 135, 204));
             inputBox.init("", box_x, box_y, z, box_w, box_h, display);
             inputBox.setTextColor(GraphicLib.RGB(0, 58, 167));
-            inputBox.setHorizAlign(GUIText.HORIZ_ALIGN_LEFT);
+            inputBox.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             inputBox.setVisible(false);
             inputBox.draw();
         }

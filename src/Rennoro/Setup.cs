@@ -281,7 +281,7 @@ namespace Rennoro
         private const byte MAX_LISTS_FONT = 4;
         private const byte MAX_PCOLOR = 4;
 
-        private static string p_tvBkgImage = (Rennoro.Path.SDMemory + @"\Images\sky.jpg");
+        private static string p_tvBkgImage = (@"\sdmemory\Images\sky.jpg");
 
         private static string p_version = "1.2";
         private static byte p_enableBordero = 0;
@@ -1926,7 +1926,7 @@ namespace Rennoro
             p_tvKarCol = 0;
             p_tvBkgCol = 7;
 
-            p_tvBkgImage = (Rennoro.Path.SDMemory + @"\Images\sky.jpg");
+            p_tvBkgImage = (@"\sdmemory\Images\sky.jpg");
 
             p_tvChords = 0;
             p_tvKarMode = 0;
@@ -2000,6 +2000,9 @@ namespace Rennoro
 
 
 
+
+        // SongInfos.format values
+        public enum MediaType { MID, MP3 }
 
         public enum PedalAction
         {

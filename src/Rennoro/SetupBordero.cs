@@ -1,6 +1,5 @@
 using System;
 using GUI;
-using RennoroLib;
 using System.Collections;
 
 namespace Rennoro

@@ -1,4 +1,4 @@
-using PanelTouch;
+using static Rennoro.PanelTouch;
 using GUI;
 using System.Drawing.Drawing2D;
 

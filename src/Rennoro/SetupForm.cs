@@ -1,8 +1,7 @@
 using System.Drawing;
 using System.IO;
 using System.Threading;
-using MediaManager;
-using PanelTouch;
+using static Rennoro.PanelTouch;
 using Microsoft.Win32;
 
 namespace Rennoro

@@ -624,7 +624,7 @@ namespace Rennoro
                 tField.OnMouseDown += new GUIBase.MouseDownEventHandler(label_OnMouseDown);
 
                 tField.setTextFont(new GL_Font(fontName, 20));
-                tField.setHorizAlign((int)GUIText.HorizontalAlignment.LEFT_ALIGN);
+                tField.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
 
                 tField.setVisible(false);
                 tField.draw();

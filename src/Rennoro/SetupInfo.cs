@@ -294,7 +294,7 @@ namespace Rennoro
             labHd_valB.init("30.5 GB", getFieldXFromCol(1) + (w_panel / 3 - 22) / 2, getFieldYFromRow(1), zLevel, (w_panel / 3 - 22) / 2, h_field, display);
             labHd_valB.setTextColor(foreColor_field);
             labHd_valB.setTextFont(new GL_Font(fontName, 19));
-            labHd_valB.setHorizAlign(alignType.ALIGN_HORIZ_RIGHT);
+            labHd_valB.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             labHd_valB.setVisible(false);
             labHd_valB.draw();
             Program.help.add(labHd_valB, "general");
@@ -304,7 +304,7 @@ namespace Rennoro
             labHd_val2B.init("33.5 GB", getFieldXFromCol(1) + (w_panel / 3 - 22) / 2, getFieldYFromRow(2), zLevel, (w_panel / 3 - 22) / 2, h_field, display);
             labHd_val2B.setTextColor(foreColor_field);
             labHd_val2B.setTextFont(new GL_Font(fontName, 19));
-            labHd_val2B.setHorizAlign(alignType.ALIGN_HORIZ_RIGHT);
+            labHd_val2B.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             labHd_val2B.setVisible(false);
             labHd_val2B.draw();
             Program.help.add(labHd_val2B, "general");
@@ -314,7 +314,7 @@ namespace Rennoro
             labHd_val3B.init("64 GB", getFieldXFromCol(1) + (w_panel / 3 - 22) / 2, getFieldYFromRow(3), zLevel, (w_panel / 3 - 22) / 2, h_field, display);
             labHd_val3B.setTextColor(foreColor_field);
             labHd_val3B.setTextFont(new GL_Font(fontName, 19));
-            labHd_val3B.setHorizAlign(alignType.ALIGN_HORIZ_RIGHT);
+            labHd_val3B.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             labHd_val3B.setVisible(false);
             labHd_val3B.draw();
             Program.help.add(labHd_val3B, "general");
@@ -324,7 +324,7 @@ namespace Rennoro
             labHd_val4B.init("64 GB", getFieldXFromCol(1) + (w_panel / 3 - 22) / 2, getFieldYFromRow(4), zLevel, (w_panel / 3 - 22) / 2, h_field, display);
             labHd_val4B.setTextColor(foreColor_field);
             labHd_val4B.setTextFont(new GL_Font(fontName, 19));
-            labHd_val4B.setHorizAlign(alignType.ALIGN_HORIZ_RIGHT);
+            labHd_val4B.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             labHd_val4B.setVisible(false);
             labHd_val4B.draw();
             Program.help.add(labHd_val4B, "general");
@@ -380,7 +380,7 @@ namespace Rennoro
             labFiles_valN.init("12.098", getFieldXFromCol(2) + (w_panel / 3 - 22) / 2, getFieldYFromRow(1), zLevel, (w_panel / 3 - 22) / 2, h_field, display);
             labFiles_valN.setTextColor(foreColor_field);
             labFiles_valN.setTextFont(new GL_Font(fontName, 17));
-            labFiles_valN.setHorizAlign(alignType.ALIGN_HORIZ_RIGHT);
+            labFiles_valN.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             labFiles_valN.setVisible(false);
             labFiles_valN.draw();
             Program.help.add(labFiles_valN, "general");
@@ -390,7 +390,7 @@ namespace Rennoro
             labFiles_val2N.init("3.345", getFieldXFromCol(2) + (w_panel / 3 - 22) / 2, getFieldYFromRow(2), zLevel, (w_panel / 3 - 22) / 2, h_field, display);
             labFiles_val2N.setTextColor(foreColor_field);
             labFiles_val2N.setTextFont(new GL_Font(fontName, 17));
-            labFiles_val2N.setHorizAlign(alignType.ALIGN_HORIZ_RIGHT);
+            labFiles_val2N.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             labFiles_val2N.setVisible(false);
             labFiles_val2N.draw();
             Program.help.add(labFiles_val2N, "general");
@@ -400,7 +400,7 @@ namespace Rennoro
             labFiles_val3N.init("1.098", getFieldXFromCol(2) + (w_panel / 3 - 22) / 2, getFieldYFromRow(3), zLevel, (w_panel / 3 - 22) / 2, h_field, display);
             labFiles_val3N.setTextColor(foreColor_field);
             labFiles_val3N.setTextFont(new GL_Font(fontName, 17));
-            labFiles_val3N.setHorizAlign(alignType.ALIGN_HORIZ_RIGHT);
+            labFiles_val3N.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             labFiles_val3N.setVisible(false);
             labFiles_val3N.draw();
             Program.help.add(labFiles_val3N, "general");
@@ -410,7 +410,7 @@ namespace Rennoro
             labFiles_val4N.init("1.098", getFieldXFromCol(2) + (w_panel / 3 - 22) / 2, getFieldYFromRow(4), zLevel, (w_panel / 3 - 22) / 2, h_field, display);
             labFiles_val4N.setTextColor(foreColor_field);
             labFiles_val4N.setTextFont(new GL_Font(fontName, 17));
-            labFiles_val4N.setHorizAlign(alignType.ALIGN_HORIZ_RIGHT);
+            labFiles_val4N.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             labFiles_val4N.setVisible(false);
             labFiles_val4N.draw();
             Program.help.add(labFiles_val4N, "general");

@@ -135,7 +135,7 @@ namespace Rennoro
             btnRebuildHD.init(bkgBtn, getFieldXFromCol(0), getFieldYFromRow(1) - 15,
                               zLevel, display);
             btnRebuildHD.setBackColor(backColor_panel);
-            btnRebuildHD.setHorizAlign(GUIButton.hAlign.CENTER);
+            btnRebuildHD.setHorizAlign(GraphicLib.TEXT_ALIGN_CENTER);
 
             btnRebuildHD.setTextFont(new GUI.GL_Font("TitilliumMaps26L-750wt", 20));
             btnRebuildHD.setText("HARD DISK");
@@ -152,7 +152,7 @@ namespace Rennoro
             btnRebuildUSB.init(bkgBtn, getFieldXFromCol(0), getFieldYFromRow(2) - 15,
                               zLevel, display);
             btnRebuildUSB.setBackColor(backColor_panel);
-            btnRebuildUSB.setHorizAlign(GUIButton.hAlign.CENTER);
+            btnRebuildUSB.setHorizAlign(GraphicLib.TEXT_ALIGN_CENTER);
 
             btnRebuildUSB.setTextFont(new GUI.GL_Font("TitilliumMaps26L-750wt", 20));
             btnRebuildUSB.setText("USB MEMORY");
@@ -169,7 +169,7 @@ namespace Rennoro
             btnDeleteUSB.init(bkgBtn, getFieldXFromCol(1) , getFieldYFromRow(1) - 15,
                               zLevel, display);
             btnDeleteUSB.setBackColor(backColor_panel);
-            btnDeleteUSB.setHorizAlign(GUIButton.hAlign.CENTER);
+            btnDeleteUSB.setHorizAlign(GraphicLib.TEXT_ALIGN_CENTER);
 
             btnDeleteUSB.setTextFont(new GUI.GL_Font("TitilliumMaps26L-750wt", 20));
             btnDeleteUSB.setText("USB MEMORY");
@@ -186,7 +186,7 @@ namespace Rennoro
             btnExpUSB.init(bkgBtn, getFieldXFromCol(2), getFieldYFromRow(1) - 15,
                               zLevel, display);
             btnExpUSB.setBackColor(backColor_panel);
-            btnExpUSB.setHorizAlign(GUIButton.hAlign.CENTER);
+            btnExpUSB.setHorizAlign(GraphicLib.TEXT_ALIGN_CENTER);
 
             btnExpUSB.setTextFont(new GUI.GL_Font("TitilliumMaps26L-750wt", 20));
             btnExpUSB.setText("EXP. TO USB");

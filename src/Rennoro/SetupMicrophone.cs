@@ -1343,7 +1343,7 @@ namespace Rennoro
                     label.OnMouseDown += new GUIBase.MouseDownEventHandler(label_OnMouseDown);
                     label.setTextFont(new GL_Font(fontName, 19));
                     label.setVisible(false);
-                    label.setHorizAlign((byte)HORIZ_ALIGNS.RIGHT);
+                    label.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
                     label.draw();
                 }
                 else if (col == 2)
@@ -1387,7 +1387,7 @@ namespace Rennoro
                     label.OnMouseDown += new GUIBase.MouseDownEventHandler(label_OnMouseDown);
                     label.setTextFont(new GL_Font(fontName, 19));
                     label.setVisible(false);
-                    label.setHorizAlign((byte)HORIZ_ALIGNS.RIGHT);
+                    label.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
                     label.draw();
                 }
                 
@@ -1577,7 +1577,7 @@ namespace Rennoro
                 labPres_name_val.init("NAME", getFieldXFromCol(1) - 55, getFieldYFromRow(0) - 25 + 4, this.zLevel, (310), this.h_field - 7, this.display);
                 labPres_name_val.setTextColor(this.foreColor_field);
                 labPres_name_val.setTextFont(new GL_Font(fontName, 19));
-                labPres_name_val.setHorizAlign((byte)HORIZ_ALIGNS.LEFT);
+                labPres_name_val.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
                 labPres_name_val.setVisible(false);
                 labPres_name_val.enableMouseDownEvent();
                 labPres_name_val.OnMouseDown += new GUIBase.MouseDownEventHandler(tastiera_OnMouseDown);
@@ -1632,7 +1632,7 @@ namespace Rennoro
                 GUIButton btn = new GUIButton(gui);
                 btn.init(this.bkgBtn, x, y, this.zLevel, this.display);
                 btn.setBackColor(this.backColor_panel);
-                btn.setHorizAlign((byte)HORIZ_ALIGNS.RIGHT);
+                btn.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
                 btn.setTextFont(new GL_Font("Titillium WebSemiBold", 21));
                 btn.setText(text);
                 btn.setRowHeight(15);

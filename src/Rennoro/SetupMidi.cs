@@ -1,6 +1,5 @@
 using System;
 using GUI;
-using PanelTouch;
 
 namespace Rennoro
 {
@@ -83,7 +82,7 @@ namespace Rennoro
 			lab.init(txt, getFieldXFromCol(col), getFieldYFromRow(row), zLevel, w_lab, h_field, display);
 			lab.setTextColor(foreColor_field);
 			lab.enableMouseDownEvent();
-			lab.OnMouseDown += new MouseDownEventHandler(this.label_OnMouseDown);
+			lab.OnMouseDown += new GUIBase.MouseDownEventHandler(this.label_OnMouseDown);
 			lab.setTextFont(new GL_Font(fontName, 20));
 			lab.setVisible(false);
 			lab.draw();
@@ -157,7 +156,7 @@ namespace Rennoro
 			labMelody_val.init("", getFieldXFromCol(0) + w_lab + w_space, getFieldYFromRow(0), zLevel, 30, h_field, display);
 			labMelody_val.setTextColor(foreColor_field);
 			labMelody_val.enableMouseDownEvent();
-			labMelody_val.OnMouseDown += new MouseDownEventHandler(this.label_OnMouseDown);
+			labMelody_val.OnMouseDown += new GUIBase.MouseDownEventHandler(this.label_OnMouseDown);
 			labMelody_val.setTextFont(new GL_Font(fontName, 20));
 			labMelody_val.setHorizAlign(6);
 			labMelody_val.setVisible(false);
@@ -168,7 +167,7 @@ namespace Rennoro
 			labChord_val.init("", getFieldXFromCol(0) + w_lab + w_space, getFieldYFromRow(1), zLevel, 110, h_field, display);
 			labChord_val.setTextColor(foreColor_field);
 			labChord_val.enableMouseDownEvent();
-			labChord_val.OnMouseDown += new MouseDownEventHandler(this.label_OnMouseDown);
+			labChord_val.OnMouseDown += new GUIBase.MouseDownEventHandler(this.label_OnMouseDown);
 			labChord_val.setTextFont(new GL_Font(fontName, 20));
 			labChord_val.setHorizAlign(6);
 			labChord_val.setVisible(false);
@@ -179,7 +178,7 @@ namespace Rennoro
 			labMidi_val.init("", getFieldXFromCol(0) + w_lab + w_space, getFieldYFromRow(2), zLevel, 110, h_field, display);
 			labMidi_val.setTextColor(foreColor_field);
 			labMidi_val.enableMouseDownEvent();
-			labMidi_val.OnMouseDown += new MouseDownEventHandler(this.label_OnMouseDown);
+			labMidi_val.OnMouseDown += new GUIBase.MouseDownEventHandler(this.label_OnMouseDown);
 			labMidi_val.setTextFont(new GL_Font(fontName, 20));
 			labMidi_val.setHorizAlign(6);
 			labMidi_val.setVisible(false);
@@ -190,7 +189,7 @@ namespace Rennoro
 			labClickCnt_val.init("", getFieldXFromCol(0) + w_lab + 40, getFieldYFromRow(3), zLevel, 30, h_field, display);
 			labClickCnt_val.setTextColor(foreColor_field);
 			labClickCnt_val.enableMouseDownEvent();
-			labClickCnt_val.OnMouseDown += new MouseDownEventHandler(this.label_OnMouseDown);
+			labClickCnt_val.OnMouseDown += new GUIBase.MouseDownEventHandler(this.label_OnMouseDown);
 			labClickCnt_val.setTextFont(new GL_Font(fontName, 20));
 			labClickCnt_val.setHorizAlign(0);
 			labClickCnt_val.setVisible(false);
@@ -205,7 +204,7 @@ namespace Rennoro
 			labGlobal_val.init("", getFieldXFromCol(1) + w_lab + w_space, getFieldYFromRow(0), zLevel, 30, h_field, display);
 			labGlobal_val.setTextColor(foreColor_field);
 			labGlobal_val.enableMouseDownEvent();
-			labGlobal_val.OnMouseDown += new MouseDownEventHandler(this.label_OnMouseDown);
+			labGlobal_val.OnMouseDown += new GUIBase.MouseDownEventHandler(this.label_OnMouseDown);
 			labGlobal_val.setTextFont(new GL_Font(fontName, 20));
 			labGlobal_val.setHorizAlign(6);
 			labGlobal_val.setVisible(false);
@@ -218,7 +217,7 @@ namespace Rennoro
 			labClockMidiOut_val.init("", getFieldXFromCol(1) + w_lab + 40, getFieldYFromRow(3), zLevel, 30, h_field, display);
 			labClockMidiOut_val.setTextColor(foreColor_field);
 			labClockMidiOut_val.enableMouseDownEvent();
-			labClockMidiOut_val.OnMouseDown += new MouseDownEventHandler(this.label_OnMouseDown);
+			labClockMidiOut_val.OnMouseDown += new GUIBase.MouseDownEventHandler(this.label_OnMouseDown);
 			labClockMidiOut_val.setTextFont(new GL_Font(fontName, 20));
 			labClockMidiOut_val.setHorizAlign(0);
 			labClockMidiOut_val.setVisible(false);
@@ -230,7 +229,7 @@ namespace Rennoro
 			labChord_click.setBackColor(0xff000000);
 			labChord_click.init("", getFieldXFromCol(0) + w_lab + w_space + 115, getFieldYFromRow(1), zLevel, 25, 20, display);
 			labChord_click.setTextColor(foreColor_field);
-			labChord_click.OnMouseDown += new MouseDownEventHandler(this.label_OnMouseDown);
+			labChord_click.OnMouseDown += new GUIBase.MouseDownEventHandler(this.label_OnMouseDown);
 			labChord_click.enableMouseDownEvent();
 			labChord_click.setVisible(false);
 			labChord_click.draw();
@@ -238,7 +237,7 @@ namespace Rennoro
 			labMidi_click.setBackColor(0xff000000);
 			labMidi_click.init("", getFieldXFromCol(0) + w_lab + w_space + 115, getFieldYFromRow(2), zLevel, 25, 20, display);
 			labMidi_click.setTextColor(foreColor_field);
-			labMidi_click.OnMouseDown += new MouseDownEventHandler(this.label_OnMouseDown);
+			labMidi_click.OnMouseDown += new GUIBase.MouseDownEventHandler(this.label_OnMouseDown);
 			labMidi_click.enableMouseDownEvent();
 			labMidi_click.setVisible(false);
 			labMidi_click.draw();
@@ -294,10 +293,10 @@ namespace Rennoro
 		public void setCheckImage(GUIPanel check) {
 			this.buttonCheck = check;
 			this.butClickCnt = createCheckButton(getFieldXFromCol(0) + w_lab + 10, getFieldYFromRow(3) - 5, buttonCheck, "");
-			this.butClickCnt.OnMouseDown += new MouseDownEventHandler(this.BtnCheck_OnMouseDown);
+			this.butClickCnt.OnMouseDown += new GUIBase.MouseDownEventHandler(this.BtnCheck_OnMouseDown);
 			Program.help.add(butClickCnt, "clickcount");
 			this.butClockMidiOut = createCheckButton(getFieldXFromCol(1) + w_lab + 10, getFieldYFromRow(3) - 5, buttonCheck, "");
-			this.butClockMidiOut.OnMouseDown += new MouseDownEventHandler(this.butClockMidiOut_OnMouseDown);
+			this.butClockMidiOut.OnMouseDown += new GUIBase.MouseDownEventHandler(this.butClockMidiOut_OnMouseDown);
 			Program.help.add(butClockMidiOut, "clockmidiout");
 		}
 
@@ -377,18 +376,18 @@ namespace Rennoro
 			this.listMidi.enableMouseDownEvent();
 			// Handlers are added on every show and removed in hideComponents. Keeping that pairing
 			// prevents a second subscription and a doubled selection.
-			this.listMidi.OnMouseDown += new MouseDownEventHandler(this.midiList_OnMouseDown);
+			this.listMidi.OnMouseDown += new GUIBase.MouseDownEventHandler(this.midiList_OnMouseDown);
 			this.listChord.setItemsCount(vetChord.Length);
 			this.listChord.setItemDelegate(new GUI.ListItemDelegate(this.chordListAtIndex));
 			this.listChord.enableMouseDownEvent();
-			this.listChord.OnMouseDown += new MouseDownEventHandler(this.chordList_OnMouseDown);
+			this.listChord.OnMouseDown += new GUIBase.MouseDownEventHandler(this.chordList_OnMouseDown);
 			Program.helpForm.setWindow("midisetup");
 		}
 		protected override void hideComponents ()
 		{
 			setVisible(false);
-			this.listMidi.OnMouseDown -= new MouseDownEventHandler(this.midiList_OnMouseDown);
-			this.listChord.OnMouseDown -= new MouseDownEventHandler(this.chordList_OnMouseDown);
+			this.listMidi.OnMouseDown -= new GUIBase.MouseDownEventHandler(this.midiList_OnMouseDown);
+			this.listChord.OnMouseDown -= new GUIBase.MouseDownEventHandler(this.chordList_OnMouseDown);
 		}
 		
 		private void midiList_OnMouseDown(object sender, int x, int y) {

@@ -1,6 +1,6 @@
 using System;
 using GUI;
-using PanelTouch;
+using static Rennoro.PanelTouch;
 using System.Runtime.CompilerServices;
 
 namespace Rennoro

@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.Net.NetworkInformation;
 using System.Threading;
 using System.Drawing.Imaging;
-using System.Data.SqlServerCe;
 
 namespace Rennoro
 {

@@ -3,7 +3,6 @@ using System.IO;
 using System.Threading;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
-using System.Data.SqlServerCe;
 
 namespace Rennoro {
     public class SoundBoard {
@@ -1340,7 +1339,7 @@ namespace Rennoro {
 		}
 
 		public void SendCueing(CueingMode cue) {
-			if(cue == CueingMode.CROSSFADE) {
+			if(cue == CueingMode.CROSS_FADE) {
 				SendCmd(Commands.CMD_SET_CROSSFADE);
 				DebugPrint.WriteLine("****************************************************>> CROSSFADE Mode");
 			}

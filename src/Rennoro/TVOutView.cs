@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.IO;
 using System.Drawing;
-using Rennoro.GUI;
+using GUI;
 
 namespace Rennoro
 {

@@ -80,19 +80,19 @@ namespace Rennoro
 
             //PRESET
             b1 = setButton(45, "Preset");
-            b1.OnMouseDown += new MouseDownEventHandler(b1_OnMouseDown);
+            b1.OnMouseDown += new GUIBase.MouseDownEventHandler(b1_OnMouseDown);
 
             //SIZE
             b2 = setButton(95, "Size");
-            b2.OnMouseDown += new MouseDownEventHandler(b2_OnMouseDown); 
+            b2.OnMouseDown += new GUIBase.MouseDownEventHandler(b2_OnMouseDown); 
 
             //SYNC
             b3 = setButton(145, "Sync");
-            b3.OnMouseDown += new MouseDownEventHandler(b3_OnMouseDown);
+            b3.OnMouseDown += new GUIBase.MouseDownEventHandler(b3_OnMouseDown);
 
             //SCROLL
             b4 = setButton(195, "Scroll");
-            b4.OnMouseDown += new MouseDownEventHandler(b4_OnMouseDown);
+            b4.OnMouseDown += new GUIBase.MouseDownEventHandler(b4_OnMouseDown);
 
             modified = false;
         }
