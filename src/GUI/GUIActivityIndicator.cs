@@ -40,6 +40,10 @@ namespace GUI
 			base.draw();
 			indicator.draw();
 		}
+		public void setTitle(string title)
+		{
+			wait.setText(title);
+		}
 		public override void setAlpha(byte alpha)
 		{
 			base.setAlpha(alpha);

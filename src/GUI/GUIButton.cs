@@ -19,6 +19,7 @@ namespace GUI
         States currentState;
         protected GUIPanel background;
         protected uint[] textColorForState;
+        protected uint[] backColorForState;
 
         protected int labOffX;
         protected int labOffY;
@@ -158,6 +159,18 @@ namespace GUI
             stateParamChanged = true;
         }
 
+        /// <summary>
+        /// Like setTextColorForState. States never given a colour keep the back colour the button
+        /// had when the first one was set.
+        /// </summary>
+        public void setBackColorForState(uint color, States state)
+        {
+            if (backColorForState == null)
+                backColorForState = new uint[] { backColor, backColor, backColor };
+            backColorForState[(int)state] = color;
+            stateParamChanged = true;
+        }
+
         public States getState()
         {
             return currentState;
@@ -170,6 +183,8 @@ namespace GUI
             stateParamChanged = false;
             currentState = state;
             setTextColor(textColorForState[(int)state]);
+            if (backColorForState != null)
+                setBackColor(backColorForState[(int)state]);
 
             // Disabling remembers whether mouse-down was on and turns it off. Leaving DISABLED
             // turns it back on only if it was remembered as on.

@@ -95,6 +95,9 @@ namespace GUI
                     case 1003:
                         sendKeyboardHitEvent(evInfo.p1, evInfo.p2);
                         break;
+                    case 1005:
+                        if (videoStatusEvent != null) videoStatusEvent((PLAY_STATUS)evInfo.p1);
+                        break;
                 }
             }
         }
@@ -102,6 +105,28 @@ namespace GUI
         public void onLangChanged(int l)
         {
             if (langChange != null) langChange(this, l);
+        }
+
+        /// <summary>
+        /// The graphics process plays the video; it answers the open with 0 when it opened the file.
+        /// Event 1005 carries the new PLAY_STATUS in p1.
+        /// </summary>
+        public delegate void VideoStatusEventHandler(PLAY_STATUS status);
+        public event VideoStatusEventHandler videoStatusEvent;
+
+        public int openVideo(string path, int lang)
+        {
+            return graphic.videoCommand(InvokeInfo.INVOKE_VIDEO_OPEN, path, lang);
+        }
+
+        public void play_pauseVideo()
+        {
+            graphic.videoCommand(InvokeInfo.INVOKE_VIDEO_PLAY_PAUSE, null, 0);
+        }
+
+        public void closeVideo()
+        {
+            graphic.videoCommand(InvokeInfo.INVOKE_VIDEO_CLOSE, null, 0);
         }
 
         #region Event Callback Notification

@@ -9,6 +9,8 @@ namespace GUI
 	class GUIHorizontalSlider : GUIProgressBar
 	{
 		protected Boolean lockSetCurrentValue;
+		protected Boolean readonlyMode;
+		protected Boolean middleMode;
 		protected GUIPanel knob;
 
 		//Evento Mouse
@@ -184,6 +186,36 @@ namespace GUI
 			{
 				knob.setPos(getKnobX(), getKnobY());
 			}
+			if (middleMode && foreground != null)
+			{
+				foreground.setPos(getForegroundX(), getForegroundY());
+			}
+		}
+
+		/// <summary>
+		/// Read-only: clicks take focus but no longer set the value.
+		/// </summary>
+		public void setReadonlyMode(Boolean readonlyMode)
+		{
+			this.readonlyMode = readonlyMode;
+		}
+
+		/// <summary>
+		/// Middle mode: the foreground runs from value 0 to the current value, on either side.
+		/// </summary>
+		public void setMiddleMode(Boolean middleMode)
+		{
+			this.middleMode = middleMode;
+		}
+		protected override int getForegroundX()
+		{
+			if (!middleMode) return base.getForegroundX();
+			return getCoordByValue(Math.Min(currValue, 0), 0);
+		}
+		protected override int getForegroundW()
+		{
+			if (!middleMode) return base.getForegroundW();
+			return Math.Abs(getOffsetFromMinValue(currValue, 0) - getOffsetFromMinValue(0, 0));
 		}
 
 		//Metodi di GUIController
@@ -239,7 +271,7 @@ namespace GUI
 		void background_OnMouseDown(object sender, int x, int y)
 		{
 			// The first click only takes focus; a later click sets the value.
-			if (this.hasFocus())
+			if (this.hasFocus() && !readonlyMode)
 			{
 				int valore = getValueFromCoord(sender, x, y);
 
@@ -247,7 +279,7 @@ namespace GUI
 				//Raise evento "l'utente ha settato il valore a tot"
 				doOnValueCommitChange();
 			}
-			else
+			else if (!this.hasFocus())
 			{
 				this.setFocus();
 			}

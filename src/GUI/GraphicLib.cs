@@ -369,6 +369,13 @@ namespace GUI
             // Any nonzero reply counts as success, including the -1 that is preset in retVal.
             return ret != 0;
         }
+        // comanda il video al processo grafico: file e lingua servono solo all'apertura
+        public int videoCommand(int functionId, string filename, int lang) {
+            MessageCreator mc = new MessageCreator();
+            mc.writeString(filename == null ? "" : filename);
+            mc.writeInt(lang);
+            return invokeFuctionByMMF(functionId, mc.getByteArray());
+        }
         // crea uno sprite come immagine estratta da una fonte di caratteri f
         public int createNewFontSprite(String filename, int totx, int toty, int frames, int zlevel, bool alphaChannel, byte display) {
             MessageCreator mc = new MessageCreator();
@@ -589,6 +596,23 @@ namespace GUI
             textRectMMF.pushRectRequest(id, rectParam);
         }
         
+        /* rect holds the two end points (x,y)-(w,h); the graphics process fills rects only,
+           so the line goes as a staircase of filled rects, pen pixels thick */
+        public void drawLine(uint id, RectParam rect, int pen) {
+            int dx = rect.w - rect.x, dy = rect.h - rect.y;
+            int n = Math.Max(1, Math.Min(16, Math.Min(Math.Abs(dx), Math.Abs(dy)) / Math.Max(1, pen)));
+            for (int i = 0; i < n; i++) {
+                int x0 = rect.x + dx * i / n, y0 = rect.y + dy * i / n;
+                int x1 = rect.x + dx * (i + 1) / n, y1 = rect.y + dy * (i + 1) / n;
+                RectParam r = rect;
+                r.x = Math.Min(x0, x1);
+                r.y = Math.Min(y0, y1);
+                r.w = Math.Max(Math.Abs(x1 - x0), pen);
+                r.h = Math.Max(Math.Abs(y1 - y0), pen);
+                refillRect(id, r);
+            }
+        }
+
         public void drawText(uint idDest, TextParam textParam) {
             // The colors are converted in place, as with refillRect.
             textParam.txtCol = colorARGBtoCOLORREF(textParam.txtCol);

@@ -25,6 +25,10 @@ namespace GUI {
         public const int INVOKE_SPRT_TEXT_EXTENT = 5;
         public const int INVOKE_SPRT_RELOAD_IMG = 6;
         public const int INVOKE_CREATE_SPRITE_FONT=7;
+        // video sul TV-out, riprodotto dal processo grafico
+        public const int INVOKE_VIDEO_OPEN = 8;
+        public const int INVOKE_VIDEO_PLAY_PAUSE = 9;
+        public const int INVOKE_VIDEO_CLOSE = 10;
 
         private const int INVOKE_INPUT_LEN = 100;
 

@@ -688,7 +688,7 @@ namespace Rennoro
             loginTitle.setBackColor(0x828282);
             loginTitle.init("ACCOUNT", x, y, z, w, h, display);
             loginTitle.setTextColor(backColor);
-            loginTitle.setHorizAlign(GUI.GL_Align.X_CENTER);
+            loginTitle.setHorizAlign(GUI.GraphicLib.TEXT_ALIGN_CENTER);
             loginTitle.setTextFont(new GUI.GL_Font(fontName, 24));
             loginTitle.setTextOffset(5, -2);
             loginTitle.setVisible(false);
@@ -714,7 +714,7 @@ namespace Rennoro
             serverLabel.setBackColor(backColor);
             serverLabel.init("SERVER", x, y, z, w, h, display);
             serverLabel.setTextColor(textColor);
-            serverLabel.setHorizAlign(GUI.GL_Align.X_CENTER);
+            serverLabel.setHorizAlign(GUI.GraphicLib.TEXT_ALIGN_CENTER);
             serverLabel.setTextFont(new GUI.GL_Font(fontName, h));
             serverLabel.setVisible(false);
             serverLabel.draw();
@@ -727,7 +727,7 @@ namespace Rennoro
             emailLabel.setBackColor(backColor);
             emailLabel.init("E-MAIL", x, y, z, w, h, display);
             emailLabel.setTextColor(textColor);
-            emailLabel.setHorizAlign(GUI.GL_Align.X_CENTER);
+            emailLabel.setHorizAlign(GUI.GraphicLib.TEXT_ALIGN_CENTER);
             emailLabel.setTextFont(new GUI.GL_Font(fontName, h));
             emailLabel.setVisible(false);
             emailLabel.draw();
@@ -740,7 +740,7 @@ namespace Rennoro
             pswLabel.setBackColor(backColor);
             pswLabel.init("PASSWORD", x, y, z, w, h, display);
             pswLabel.setTextColor(textColor);
-            pswLabel.setHorizAlign(GUI.GL_Align.X_CENTER);
+            pswLabel.setHorizAlign(GUI.GraphicLib.TEXT_ALIGN_CENTER);
             pswLabel.setTextFont(new GUI.GL_Font(fontName, h));
             pswLabel.setVisible(false);
             pswLabel.draw();
@@ -756,7 +756,7 @@ namespace Rennoro
             serverLabelVal.setBackColor(backColor2);
             serverLabelVal.init("tunehub.example", x, y, z, w, h, display);
             serverLabelVal.setTextColor(textColor);
-            serverLabelVal.setHorizAlign(GUI.GL_Align.X_CENTER);
+            serverLabelVal.setHorizAlign(GUI.GraphicLib.TEXT_ALIGN_CENTER);
             serverLabelVal.setTextFont(new GUI.GL_Font(fontName, h-2));
             serverLabelVal.setVisible(false);
             Program.help.add(serverLabelVal, "server_name");
@@ -770,7 +770,7 @@ namespace Rennoro
             emailLabelVal.setBackColor(backColor2);
             emailLabelVal.init(placeholder, x, y, z, w, h, display);
             emailLabelVal.setTextColor(textColor);
-            emailLabelVal.setHorizAlign(GUI.GL_Align.X_CENTER);
+            emailLabelVal.setHorizAlign(GUI.GraphicLib.TEXT_ALIGN_CENTER);
             emailLabelVal.setTextFont(new GUI.GL_Font(fontName, h-2));
             emailLabelVal.setVisible(false);
             Program.help.add(emailLabelVal, "emailLabel");
@@ -783,7 +783,7 @@ namespace Rennoro
             pswLabelVal.setBackColor(backColor2);
             pswLabelVal.init(placeholder, x, y, z, w, h, display);
             pswLabelVal.setTextColor(textColor);
-            pswLabelVal.setHorizAlign(GUI.GL_Align.X_CENTER);
+            pswLabelVal.setHorizAlign(GUI.GraphicLib.TEXT_ALIGN_CENTER);
             pswLabelVal.setTextFont(new GUI.GL_Font(fontName, h-2));
             pswLabelVal.setVisible(false);
             Program.help.add(pswLabelVal, "account_password");
@@ -801,7 +801,7 @@ namespace Rennoro
             loginBtn.setBackColor(activeColor);
             loginBtn.init("LOGIN", x, y, z, w, h, display);
             loginBtn.setTextFont(new GUI.GL_Font("TitilliumMaps26L-750wt", 23));
-            loginBtn.setHorizAlign(GUI.GL_Align.RIGHT);
+            loginBtn.setHorizAlign(GUI.GraphicLib.TEXT_ALIGN_RIGHT);
             loginBtn.setTextColorForState(0x222222, GUI.GUIButton.States.DEFAULT);
             loginBtn.setTextColorForState(0x005cc3, GUI.GUIButton.States.SELECTED);
             loginBtn.setTextColorForState(0xb2b2b2, GUI.GUIButton.States.DISABLED);
@@ -829,7 +829,7 @@ namespace Rennoro
             		   "   4. enter your e-mail and password above", x, y, z, w, h, display);
             hintLabel.setRowHeight(22);
             hintLabel.setTextColor(0x000000);
-            hintLabel.setHorizAlign(GUI.GL_Align.X_CENTER);
+            hintLabel.setHorizAlign(GUI.GraphicLib.TEXT_ALIGN_CENTER);
             hintLabel.setTextFont(new GUI.GL_Font(fontName, 22));
             hintLabel.setVisible(false);
             hintLabel.draw();
@@ -867,7 +867,7 @@ namespace Rennoro
             creditLabel.setBackColor(backColor);
             creditLabel.init("SONGNET CREDIT", x, y, z, w, h, display);
             creditLabel.setTextColor(activeColor);
-            creditLabel.setHorizAlign(GUI.GL_Align.X_CENTER);
+            creditLabel.setHorizAlign(GUI.GraphicLib.TEXT_ALIGN_CENTER);
             creditLabel.setTextFont(new GUI.GL_Font(fontName, 26));
             creditLabel.setVisible(false);
             creditLabel.draw();
@@ -879,7 +879,7 @@ namespace Rennoro
             creditLabelVal.setBackColor(backColor);
             creditLabelVal.init("", x, y, z, w, h, display);
             creditLabelVal.setTextColor(textColor);
-            creditLabelVal.setHorizAlign(GUI.GL_Align.X_CENTER);
+            creditLabelVal.setHorizAlign(GUI.GraphicLib.TEXT_ALIGN_CENTER);
             creditLabelVal.setTextFont(new GUI.GL_Font(fontName, 26));
             creditLabelVal.setVisible(false);
             Program.help.add(creditLabelVal, "songnet_credit");
@@ -934,7 +934,7 @@ namespace Rennoro
             subLabel.setBackColor(backColor);
             subLabel.init("SUBSCRIPTION ALLSONGS", x, y, z, w, h, display);
             subLabel.setTextColor(activeColor);
-            subLabel.setHorizAlign(GUI.GL_Align.X_CENTER);
+            subLabel.setHorizAlign(GUI.GraphicLib.TEXT_ALIGN_CENTER);
             subLabel.setTextFont(new GUI.GL_Font(fontName, 26));
             subLabel.setVisible(false);
             subLabel.draw();
@@ -946,7 +946,7 @@ namespace Rennoro
             subLabelVal.setBackColor(backColor);
             subLabelVal.init("", x, y, z, w, h, display);
             subLabelVal.setTextColor(textColor);
-            subLabelVal.setHorizAlign(GUI.GL_Align.X_CENTER);
+            subLabelVal.setHorizAlign(GUI.GraphicLib.TEXT_ALIGN_CENTER);
             subLabelVal.setTextFont(new GUI.GL_Font(fontName, 26));
             subLabelVal.setVisible(false);
             Program.help.add(subLabelVal, "subscription_expires");
@@ -988,7 +988,7 @@ namespace Rennoro
             wifiLabel.setBackColor(backColor);
             wifiLabel.init("WIFI: not connected", x, y, z, w, h, display);
             wifiLabel.setTextColor(textColor);
-            wifiLabel.setHorizAlign(GUI.GL_Align.X_CENTER);
+            wifiLabel.setHorizAlign(GUI.GraphicLib.TEXT_ALIGN_CENTER);
             wifiLabel.setTextFont(new GUI.GL_Font(fontName, 26));
             wifiLabel.setTextOffset(0, -2);
             wifiLabel.setVisible(false);

@@ -23,6 +23,11 @@ namespace Rennoro {
             guiAI.draw();
         }
 
+        public void setTitle(string s)
+        {
+            guiAI.setTitle(s);
+        }
+
         // FSM del GUIView
 
         protected override void showComponents()

@@ -1154,6 +1154,16 @@ namespace Rennoro {
 				searchForm.Hide();
 			}
 
+			/// <summary>
+			/// The song shop's songs whose field ("search", "interpreter" or "genre") matches text.
+			/// The shop's search page is not named in this version, so no search is sent and the
+			/// list is empty.
+			/// </summary>
+			public ArrayList searchOnSongservice(string text, string field)
+			{
+				return new ArrayList();
+			}
+
 			protected virtual void doSearchOp(bool ok)
 			{
 				if(ok)

@@ -360,7 +360,7 @@ namespace Rennoro {
         /// expanded. The background is drawn again after the sub-forms, so it stays behind them.
         /// </summary>
         public void library_setFullScreen (bool redrawList) {
-            if (!isExpanded)
+            if (!visible)
                 return;
             foreach (GUI.GUICursorList l in guiListContainer) {
                 l.setSize (W_LISTS, hListsFull);
@@ -389,7 +389,7 @@ namespace Rennoro {
         /// list refocus.
         /// </summary>
         public void library_setHalfScreen (bool redrawList) {
-            if (!isExpanded)
+            if (!visible)
                 return;
             foreach (GUI.GUICursorList l in guiListContainer) {
                 l.setSize (W_LISTS, hListsHalf);

@@ -161,6 +161,11 @@ namespace Rennoro
         /// Only visible views are redrawn; the others pick up the new value when they next ask for
         /// items.
         /// </summary>
+        public int getTranspose()
+        {
+            return traspose;
+        }
+
         public void setChordTraspose(int transpVal)
         {
             traspose = transpVal;

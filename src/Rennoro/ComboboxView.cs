@@ -11,8 +11,8 @@ namespace Rennoro
 	/// </summary>
 	class ComboboxView : GUI.GUIView
 	{
-		GUI.GUIPanel comboboxListBg;
-		GUI.GUICursorList comboboxList;
+		protected GUI.GUIPanel comboboxListBg;
+		protected GUI.GUICursorList comboboxList;
 		ComboboxSimpleListCell comboboxSimpleListCell;
 		protected ComboboxCommitDelegate commitDelegate;
 		
@@ -20,7 +20,9 @@ namespace Rennoro
 		/// Open caps any requested size at these values.
 		/// </summary>
 		int w_listMax = 300, h_listMax = 200;
-		int comboboxCellHeight = 20;
+		protected int comboboxCellHeight = 20;
+		protected int x0 = 0, y0 = 0, z = 2;
+		protected byte display = 0;
 
 		//-------------------------------------------------------------------------------------
 		public ComboboxView(GUI.GUIController gCtrl)
@@ -32,10 +34,10 @@ namespace Rennoro
 		//-------------------------------------------------------------------------------------
 		protected override void initializeComponents()
 		{
-			int x = 0;
-			int y = 0;
-			int zLevel = 2;
-			byte dsp = 0;
+			int x = x0;
+			int y = y0;
+			int zLevel = z;
+			byte dsp = display;
 			
 			// The default cell, used when setCellType gets null.
 			comboboxSimpleListCell = new ComboboxSimpleListCell(gui, true);
@@ -121,6 +123,11 @@ namespace Rennoro
 			comboboxList.setItemsCount(comboboxItemCount);
 		}
 
+		public void setItemsCount(int comboboxItemCount)
+		{
+			setItemCount(comboboxItemCount);
+		}
+
 		//-------------------------------------------------------------------------------------
 
 		public void setCommitDelegate(ComboboxCommitDelegate deleg)
@@ -170,7 +177,7 @@ namespace Rennoro
 		}
 		
 		//-------------------------------------------------------------------------------------
-		public void enter()
+		public virtual void enter()
 		{
 			// commitDelegate must be set before the list can be committed. The delegate runs while
 			// the list is still visible.

@@ -787,6 +787,40 @@ namespace Rennoro
 			connect(ref conn, dbRamFile);
 		}
 
+		private bool userLogged = false;
+
+		/// <summary>
+		/// The song shop's user, held in Program.user while the program runs. The subscription
+		/// id is a number; endSub is the subscription's end date as the shop sends it.
+		/// </summary>
+		public void loginUser(int id, string name, string surname, string email, string deviceId, string subscription, string endSub)
+		{
+			refreshUser(id, name, surname, email, deviceId, subscription, endSub);
+			userLogged = true;
+		}
+
+		public void refreshUser(int id, string name, string surname, string email, string deviceId, string subscription, string endSub)
+		{
+			int sub;
+			Program.user.id = id;
+			Program.user.name = name;
+			Program.user.surname = surname;
+			Program.user.email = email;
+			Program.user.subscription = int.TryParse(subscription, out sub) ? sub : 0;
+			Program.user.end_sub = endSub;
+		}
+
+		public void logoutUser()
+		{
+			userLogged = false;
+			Program.user = new UserInfos();
+		}
+
+		public bool isUserLogged()
+		{
+			return userLogged;
+		}
+
 		///copy ram DB to flash
 		public void copyDatabaseToDisk()
 		{
@@ -2024,7 +2058,7 @@ namespace Rennoro
 			cmdInsert.Dispose();
 			copyDatabaseToDisk();
 		}
-		private void AddSongInfo2Db(string file, ref SongInfos sInfo)
+		public void AddSongInfo2Db(string file, ref SongInfos sInfo)
 		{
 
 			mediaBrowser.GetSongInfo(file, ref sInfo);

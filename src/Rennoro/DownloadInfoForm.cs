@@ -434,7 +434,7 @@ namespace Rennoro
                                             database.AddSongInfo2Db(path, ref si);
                                             database.RegenAllSupportTables();
                                             ExtractInterface.InsertInfos(si, false);
-                                            database.copyDatabaseToDisk(true); // backup 
+                                            database.copyDatabaseToDisk(); // backup 
                                             Program.progressForm.Hide();
                                         }
                                         // The media browser cache is invalidated even when the
@@ -620,7 +620,7 @@ namespace Rennoro
                                             database.AddSongInfo2Db(path, ref si);
                                             database.RegenAllSupportTables();
                                             ExtractInterface.InsertInfos(si, false);
-                                            database.copyDatabaseToDisk(true); 
+                                            database.copyDatabaseToDisk(); 
                                             Program.progressForm.Hide();
                                         }
                                         Program.mediaBrowser.modified = true;
@@ -1295,7 +1295,7 @@ namespace Rennoro
                     lab.setTextColor(foreColor_field);
                     lab.setTextFont(new GL_Font(fontName2, 19));
                     lab.setVisible(false);
-                    lab.setHorizAlign((int)GUILabel.Alignment.A_LEFT);
+                    lab.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
                     lab.draw();
                 }
                 else if (col == 2)
@@ -1321,12 +1321,12 @@ namespace Rennoro
                     lab.setTextColor(foreColor_field);
                     if (row >= 4)
                     {
-                        lab.setHorizAlign((int)GUILabel.Alignment.A_LEFT);
+                        lab.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
                         lab.setTextFont(new GL_Font(fontName, 19));
                     }
                     else
                     {
-                        lab.setHorizAlign((int)GUILabel.Alignment.A_CENTER);
+                        lab.setHorizAlign(GraphicLib.TEXT_ALIGN_CENTER);
                         lab.setTextFont(new GL_Font(fontName, 24));
                     }
                     lab.setVisible(false);
@@ -1386,7 +1386,7 @@ namespace Rennoro
             labPrice.setTextColor(foreColor_field);
             labPrice.setTextFont(new GL_Font(fontName2, 35));
             labPrice.setTextOffset(0, -7);
-            labPrice.setHorizAlign((int)GUILabel.Alignment.A_RIGHT);
+            labPrice.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             labPrice.setVisible(false);
             labPrice.draw();
             Program.help.add(labPrice, "labPrice");
@@ -1399,7 +1399,7 @@ namespace Rennoro
             labBuyed.setTextFont(new GL_Font(fontName2, 30));
             labBuyed.setText("FREE");
             labBuyed.setTextOffset(0, -4);
-            labBuyed.setHorizAlign((int)GUILabel.Alignment.A_RIGHT);
+            labBuyed.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             labBuyed.setVisible(false);
             labBuyed.draw();
 
@@ -1475,7 +1475,7 @@ namespace Rennoro
             but_buy.init(p, getFieldXFromCol(3) - 90, getFieldYFromRow(2) + 13, zLevel, display);
             but_buy.setTextFont(new GL_Font(fontName2, 30));
             but_buy.setText("");
-            but_buy.setHorizAlign((int)GUILabel.Alignment.A_RIGHT);
+            but_buy.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             but_buy.setTextColorForState(0u, GUIButton.States.DEFAULT);
             but_buy.setTextColorForState(0u, GUIButton.States.SELECTED);
             but_buy.setTextColorForState(foreColor_panel, GUIButton.States.DISABLED);
@@ -1494,7 +1494,7 @@ namespace Rennoro
             // same x.
             but_download.init("DOWNLOAD", getFieldXFromCol(3) - 90, getFieldYFromRow(2) + 13, zLevel, 157, 33, display);
             but_download.setTextFont(new GL_Font(fontName2, 30));
-            but_download.setHorizAlign((int)GUILabel.Alignment.A_RIGHT);
+            but_download.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             but_download.setTextColorForState(0u, GUIButton.States.DEFAULT);
             but_download.setTextColorForState(0u, GUIButton.States.SELECTED);
             but_download.setTextColorForState(foreColor_panel, GUIButton.States.DISABLED);
@@ -1516,7 +1516,7 @@ namespace Rennoro
             but_sub = new GUIButton(gui);
             but_sub.init(pDownload, getFieldXFromCol(3) - 50, getFieldYFromRow(2) + 13, zLevel, display);
             but_sub.setText("");
-            but_sub.setHorizAlign((int)GUILabel.Alignment.A_RIGHT);
+            but_sub.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             but_sub.setTextColorForState(0u, GUIButton.States.DEFAULT);
             but_sub.setTextColorForState(0u, GUIButton.States.SELECTED);
             but_sub.setTextColorForState(foreColor_panel, GUIButton.States.DISABLED);
@@ -1535,7 +1535,7 @@ namespace Rennoro
             headerLabel.init("Info of song:", 96, 250, zLevel, 575, 31, display);
             headerLabel.setTextColor(textColor);
             headerLabel.setBackColor(backColor_panel);
-            headerLabel.setHorizAlign((int)GUILabel.Alignment.A_LEFT);
+            headerLabel.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             headerLabel.setTextFont(new GL_Font(fontName, 25));
             headerLabel.setVisible(false);
             headerLabel.draw();
@@ -1552,7 +1552,7 @@ namespace Rennoro
             leftTitleLabel.setTextColor(textColor);
             leftTitleLabel.setBackColor(backColor_panel);
             leftTitleLabel.setTextOffset(10, -2);
-            leftTitleLabel.setHorizAlign((int)GUILabel.Alignment.A_LEFT);
+            leftTitleLabel.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             leftTitleLabel.setTextFont(new GL_Font(fontName, 24));
             leftTitleLabel.setVisible(false);
             leftTitleLabel.draw();
@@ -1562,7 +1562,7 @@ namespace Rennoro
             leftArtistLabel.setTextColor(textColor);
             leftArtistLabel.setBackColor(backColor_panel);
             leftArtistLabel.setTextOffset(10, -2);
-            leftArtistLabel.setHorizAlign((int)GUILabel.Alignment.A_LEFT);
+            leftArtistLabel.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             leftArtistLabel.setTextFont(new GL_Font(fontName, 24));
             leftArtistLabel.setVisible(false);
             leftArtistLabel.draw();
@@ -1572,7 +1572,7 @@ namespace Rennoro
             leftGenreLabel.setTextColor(textColor);
             leftGenreLabel.setBackColor(backColor_panel);
             leftGenreLabel.setTextOffset(10, -2);
-            leftGenreLabel.setHorizAlign((int)GUILabel.Alignment.A_LEFT);
+            leftGenreLabel.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             leftGenreLabel.setTextFont(new GL_Font(fontName, 24));
             leftGenreLabel.setVisible(false);
             leftGenreLabel.draw();
@@ -1582,7 +1582,7 @@ namespace Rennoro
             leftSiteLabel.setTextColor(textColor);
             leftSiteLabel.setBackColor(backColor_panel);
             leftSiteLabel.setTextOffset(10, -2);
-            leftSiteLabel.setHorizAlign((int)GUILabel.Alignment.A_LEFT);
+            leftSiteLabel.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             leftSiteLabel.setTextFont(new GL_Font(fontName, 24));
             leftSiteLabel.setVisible(false);
             leftSiteLabel.draw();
@@ -1600,7 +1600,7 @@ namespace Rennoro
             closeBtn.setBackColorForState(16538624u, GUIButton.States.SELECTED);
             closeBtn.setBackColorForState(11119017u, GUIButton.States.DISABLED);
             closeBtn.setState(GUIButton.States.DEFAULT);
-            closeBtn.setHorizAlign((int)GUILabel.Alignment.A_RIGHT);
+            closeBtn.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             closeBtn.setTextOffset(1, -1);
             closeBtn.setVisible(false);
             closeBtn.draw();

@@ -426,7 +426,7 @@ namespace Rennoro
                     Program.engine.DoStop();
                     Program.hideWebForm();
                     Program.ActualPath = Program.mediaBrowser.DownloadSongPath;
-                    Program.showCopyForm(true);
+                    Program.showCopyForm();
                     return;
                 }
             }
@@ -434,7 +434,7 @@ namespace Rennoro
             {
                 Program.hideWebForm();
                 Program.ActualPath = Program.mediaBrowser.DownloadSongPath;
-                Program.showCopyForm(true);
+                Program.showCopyForm();
             }
         }
 
@@ -547,7 +547,7 @@ namespace Rennoro
 
 
                     // Entries of other item types are ignored.
-                    if ( item.type == SongInfos.ItemType.SONG )
+                    if ( item.type == EntryType.File )
 					{
 						// Makes room for the detail panel; closeInfo or the Close button adds the
 						// 225 back.

@@ -1256,7 +1256,7 @@ namespace Rennoro
                     
                     if (engine.isMp3)
 					{
-						edtTextForm.saveMp3Miderio(engine.actualPath);
+						edtTextForm.saveMp3Miderio();
 						
 						// For MP3 the song is re-pointed to its library path and playback restarts
 						// after the write.

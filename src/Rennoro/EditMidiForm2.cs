@@ -1146,8 +1146,8 @@ namespace Rennoro
 		{
 			if (this.engine.midiParameters != null)
 			{
-				this.effectReverbRow.effectName.setText(this.engine.midiParameters.GetEffectReverbName((int)this.engine.MidiEfxRevType));
-				this.effectChorusRow.effectName.setText(this.engine.midiParameters.GetEffectChorusName((int)this.engine.MidiEfxChoType));
+				this.effectReverbRow.effectName.setText(MidiEditor.GetEffectReverbName((int)this.engine.MidiEfxRevType));
+				this.effectChorusRow.effectName.setText(MidiEditor.GetEffectChorusName((int)this.engine.MidiEfxChoType));
 				this.effectReverbRow.effectName.draw();
 				this.effectChorusRow.effectName.draw();
 				this.effectReverbRow.effectVolLab.setText(string.Format("{0}", (int)this.engine.MidiEfxRevMasterVol));
@@ -1704,22 +1704,22 @@ namespace Rennoro
 		}
 		private object reverbListItemDelegate(int i)
 		{
-			return this.engine.midiParameters.EffectReverbName[i];
+			return MidiEditor.EffectReverbName[i];
 		}
 		private object chorusListItemDelegate(int i)
 		{
-			return this.engine.midiParameters.EffectChorusName[i];
+			return MidiEditor.EffectChorusName[i];
 		}
 		private object instrumentListItemDelegate(int i)
 		{
 			GroupedListCellItem groupedListCellItem = new GroupedListCellItem();
-			GS_INSTRUMENT_NAME gS_INSTRUMENT_NAME = this.engine.midiParameters.GsNames[i];
+			GS_INSTRUMENT_NAME gS_INSTRUMENT_NAME = MidiEditor.GsNames[i];
 			groupedListCellItem.header = null;
 			// The header is set only on the double-height cells, so the length delegate and this
 			// item delegate must stay in step.
 			if (this.instrumentListCellLengthDelegate(i) > this.comboboxCellHeight)
 			{
-				groupedListCellItem.header = this.engine.midiParameters.GetInstrumentFamilyName_16(gS_INSTRUMENT_NAME.PrgCh, (int)gS_INSTRUMENT_NAME.bank);
+				groupedListCellItem.header = MidiEditor.GetInstrumentFamilyName_16(gS_INSTRUMENT_NAME.PrgCh, (int)gS_INSTRUMENT_NAME.bank);
 			}
 			groupedListCellItem.content = gS_INSTRUMENT_NAME.Name;
 			return groupedListCellItem;
@@ -1727,7 +1727,7 @@ namespace Rennoro
 		private object drumkitListItemDelegate(int i)
 		{
 			GroupedListCellItem groupedListCellItem = new GroupedListCellItem();
-			GS_INSTRUMENT_NAME gS_INSTRUMENT_NAME = this.engine.midiParameters.GSshrtDrumKit[i];
+			GS_INSTRUMENT_NAME gS_INSTRUMENT_NAME = MidiEditor.GSshrtDrumKit[i];
 			groupedListCellItem.header = null;
 			groupedListCellItem.content = gS_INSTRUMENT_NAME.Name;
 			return groupedListCellItem;
@@ -1739,7 +1739,7 @@ namespace Rennoro
 		/// </summary>
 		private int instrumentListCellLengthDelegate(int i)
 		{
-			GS_INSTRUMENT_NAME gS_INSTRUMENT_NAME = this.engine.midiParameters.GsNames[i];
+			GS_INSTRUMENT_NAME gS_INSTRUMENT_NAME = MidiEditor.GsNames[i];
 			if (gS_INSTRUMENT_NAME.PrgCh % 8 == 0 && gS_INSTRUMENT_NAME.bank == 0)
 			{
 				return this.comboboxCellHeight * 2;
@@ -1748,15 +1748,15 @@ namespace Rennoro
 		}
 		private object velocityListItemDelegate(int i)
 		{
-			return this.engine.midiParameters.VelocityStr[i];
+			return MidiEditor.VelocityStr[i];
 		}
 		private object transposeListItemDelegate(int i)
 		{
-			return string.Format("{0:+0;-0;0}", this.engine.midiParameters.TransposeVal[i]);
+			return string.Format("{0:+0;-0;0}", MidiEditor.TransposeVal[i]);
 		}
 		private object insertListItemDelegate(int i)
 		{
-			return this.engine.midiParameters.InsertMidiName[i];
+			return MidiEditor.InsertMidiName[i];
 		}
 		/// <summary>
 		/// This applies the selected list index to the parameter of whichever list is open. For
@@ -1769,14 +1769,14 @@ namespace Rennoro
 			if (this.comboboxType == EditMidiForm2.ComboboxType.ReverbEffect)
 			{
 				this.engine.MidiEfxRevType = selectedVal;
-				this.effectReverbRow.effectName.setText(this.engine.midiParameters.GetEffectReverbName(selectedVal));
+				this.effectReverbRow.effectName.setText(MidiEditor.GetEffectReverbName(selectedVal));
 				this.effectReverbRow.effectName.draw();
 				return;
 			}
 			if (this.comboboxType == EditMidiForm2.ComboboxType.ChorusEffect)
 			{
 				this.engine.MidiEfxChoType = selectedVal;
-				this.effectChorusRow.effectName.setText(this.engine.midiParameters.GetEffectChorusName(selectedVal));
+				this.effectChorusRow.effectName.setText(MidiEditor.GetEffectChorusName(selectedVal));
 				this.effectChorusRow.effectName.draw();
 				return;
 			}
@@ -1787,11 +1787,11 @@ namespace Rennoro
 					GS_INSTRUMENT_NAME gS_INSTRUMENT_NAME;
 					if (this.engine.midiParameters.track[this.currentAdvacedEditTrack].IsDrumTrack)
 					{
-						gS_INSTRUMENT_NAME = this.engine.midiParameters.GSshrtDrumKit[selectedVal];
+						gS_INSTRUMENT_NAME = MidiEditor.GSshrtDrumKit[selectedVal];
 					}
 					else
 					{
-						gS_INSTRUMENT_NAME = this.engine.midiParameters.GsNames[selectedVal];
+						gS_INSTRUMENT_NAME = MidiEditor.GsNames[selectedVal];
 					}
 					// Bank and program go into the track model first and are then sent to the
 					// engine, so playback and a later save agree.
@@ -1821,11 +1821,11 @@ namespace Rennoro
 					// to that sound, and that insert is sent as well.
 					if (this.engine.midiParameters.track[this.currentAdvacedEditTrack].IsDrumTrack)
 					{
-						b = (byte)this.engine.midiParameters.GSshrtDrumKit[selectedVal].Insert;
+						b = (byte)MidiEditor.GSshrtDrumKit[selectedVal].Insert;
 					}
 					else
 					{
-						b = (byte)this.engine.midiParameters.GsNames[selectedVal].Insert;
+						b = (byte)MidiEditor.GsNames[selectedVal].Insert;
 					}
 					this.engine.midiParameters.track[this.currentAdvacedEditTrack].Insert = b;
 					this.engine.SendMidiParameter(this.currentAdvacedEditTrack, MidiTrackSettingsParameters.Inserts, (int)b);
@@ -1849,7 +1849,7 @@ namespace Rennoro
 			{
 				if (this.assertMidiTrack(this.currentAdvacedEditTrack))
 				{
-					int num = this.engine.midiParameters.TransposeVal[selectedVal];
+					int num = MidiEditor.TransposeVal[selectedVal];
 					this.engine.midiParameters.track[this.currentAdvacedEditTrack].Transpose = num;
 					this.engine.SendMidiParameter(this.currentAdvacedEditTrack, MidiTrackSettingsParameters.Transpose, num);
 					this.advTranspVal.setText(string.Format("{0:+0;-0;0}", num));
@@ -1875,7 +1875,7 @@ namespace Rennoro
 			this.comboboxList.setCellType(this.comboboxSimpleListCell);
 			this.comboboxList.setItemDelegate(new ListItemDelegate(this.reverbListItemDelegate));
 			this.comboboxList.setCellLengthDelegate(null);
-			this.comboboxList.setItemsCount(this.engine.midiParameters.EffectReverbName.Length);
+			this.comboboxList.setItemsCount(MidiEditor.EffectReverbName.Length);
 			this.openComboBoxList(EditMidiForm2.ComboboxType.ReverbEffect, szX, szY, cellLength, cellH, (int)this.engine.MidiEfxRevType, false);
 		}
 		private void effectChorusNameBtn_OnMouseDown(object sender, int x, int y)
@@ -1888,7 +1888,7 @@ namespace Rennoro
 			this.comboboxList.setCellType(this.comboboxSimpleListCell);
 			this.comboboxList.setItemDelegate(new ListItemDelegate(this.chorusListItemDelegate));
 			this.comboboxList.setCellLengthDelegate(null);
-			this.comboboxList.setItemsCount(this.engine.midiParameters.EffectChorusName.Length);
+			this.comboboxList.setItemsCount(MidiEditor.EffectChorusName.Length);
 			this.openComboBoxList(EditMidiForm2.ComboboxType.ChorusEffect, szX, szY, cellLength, cellH, (int)this.engine.MidiEfxChoType, false);
 		}
 		private void advInstrBtn_OnMouseDown(object sender, int x, int y)
@@ -1906,7 +1906,7 @@ namespace Rennoro
 					this.comboboxList.setCellType(this.comboboxGroupedListCell);
 					this.comboboxList.setItemDelegate(new ListItemDelegate(this.drumkitListItemDelegate));
 					this.comboboxList.setCellLengthDelegate(null);
-					this.comboboxList.setItemsCount(this.engine.midiParameters.GSshrtDrumKit.Length);
+					this.comboboxList.setItemsCount(MidiEditor.GSshrtDrumKit.Length);
 					currPos = this.engine.midiParameters.GetDrumkitIndex(this.currentAdvacedEditTrack);
 					this.comboboxHeader.setText("  DRUM KIT");
 				}
@@ -1915,7 +1915,7 @@ namespace Rennoro
 					this.comboboxList.setCellType(this.comboboxGroupedListCell);
 					this.comboboxList.setItemDelegate(new ListItemDelegate(this.instrumentListItemDelegate));
 					this.comboboxList.setCellLengthDelegate(new ListCellLengthDelegate(this.instrumentListCellLengthDelegate));
-					this.comboboxList.setItemsCount(this.engine.midiParameters.GsNames.Length);
+					this.comboboxList.setItemsCount(MidiEditor.GsNames.Length);
 					currPos = this.engine.midiParameters.GetInstrumentIndex(this.currentAdvacedEditTrack);
 					this.comboboxHeader.setText("  INSTRUMENTS");
 				}
@@ -1934,7 +1934,7 @@ namespace Rennoro
 			this.comboboxList.setCellType(this.comboboxSimpleListCell);
 			this.comboboxList.setItemDelegate(new ListItemDelegate(this.velocityListItemDelegate));
 			this.comboboxList.setCellLengthDelegate(null);
-			this.comboboxList.setItemsCount(this.engine.midiParameters.VelocityStr.Length);
+			this.comboboxList.setItemsCount(MidiEditor.VelocityStr.Length);
 			int currPos = 0;
 			if (this.assertMidiTrack(this.currentAdvacedEditTrack))
 			{
@@ -1954,7 +1954,7 @@ namespace Rennoro
 			this.comboboxList.setCellType(this.comboboxSimpleListCell);
 			this.comboboxList.setItemDelegate(new ListItemDelegate(this.transposeListItemDelegate));
 			this.comboboxList.setCellLengthDelegate(null);
-			this.comboboxList.setItemsCount(this.engine.midiParameters.TransposeVal.Length);
+			this.comboboxList.setItemsCount(MidiEditor.TransposeVal.Length);
 			// The initial row depends only on the sign of the current transpose: 0 for positive, 1
 			// for zero, 2 for negative.
 			int num3 = 1;
@@ -1978,7 +1978,7 @@ namespace Rennoro
 			this.comboboxList.setCellType(this.comboboxSimpleListCell);
 			this.comboboxList.setItemDelegate(new ListItemDelegate(this.insertListItemDelegate));
 			this.comboboxList.setCellLengthDelegate(null);
-			this.comboboxList.setItemsCount(this.engine.midiParameters.InsertMidiName.Length);
+			this.comboboxList.setItemsCount(MidiEditor.InsertMidiName.Length);
 			int currPos = 0;
 			if (this.assertMidiTrack(this.currentAdvacedEditTrack))
 			{
@@ -2484,13 +2484,13 @@ namespace Rennoro
 				int selectedItemIndex = this.comboboxList.getSelectedItemIndex();
 				if (!this.engine.midiParameters.track[this.currentAdvacedEditTrack].IsDrumTrack)
 				{
-					GS_INSTRUMENT_NAME gS_INSTRUMENT_NAME = this.engine.midiParameters.GsNames[selectedItemIndex];
+					GS_INSTRUMENT_NAME gS_INSTRUMENT_NAME = MidiEditor.GsNames[selectedItemIndex];
 					int num = gS_INSTRUMENT_NAME.PrgCh / 8 * 8 + 8;
 					// Program numbers stop at 127, so from the last family (120..127) the jump
 					// would reach 128 and is ignored.
 					if (num < 128)
 					{
-						int num2 = this.engine.midiParameters.InstrIndex(num, 0);
+						int num2 = MidiEditor.InstrIndex(num, 0);
 						this.comboboxList.scrollToItem(num2);
 						this.comboboxList.selectItemByIndex(num2);
 					}
@@ -2504,13 +2504,13 @@ namespace Rennoro
 				int selectedItemIndex = this.comboboxList.getSelectedItemIndex();
 				if (!this.engine.midiParameters.track[this.currentAdvacedEditTrack].IsDrumTrack)
 				{
-					GS_INSTRUMENT_NAME gS_INSTRUMENT_NAME = this.engine.midiParameters.GsNames[selectedItemIndex];
+					GS_INSTRUMENT_NAME gS_INSTRUMENT_NAME = MidiEditor.GsNames[selectedItemIndex];
 					// Page Up jumps to the start of the previous family. For example, PrgCh 13
 					// gives 0, and PrgCh 3 gives -8, which is rejected below.
 					int num = gS_INSTRUMENT_NAME.PrgCh / 8 * 8 - 8;
 					if (num >= 0)
 					{
-						int num2 = this.engine.midiParameters.InstrIndex(num, 0);
+						int num2 = MidiEditor.InstrIndex(num, 0);
 						this.comboboxList.scrollToItem(num2);
 						this.comboboxList.selectItemByIndex(num2);
 					}

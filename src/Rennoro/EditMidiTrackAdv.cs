@@ -1,6 +1,5 @@
 using System;
 using GUI;
-using DataEngine;
 
 namespace Rennoro
 {
@@ -696,12 +695,12 @@ namespace Rennoro
                 advResonanceRow.paramVal.setText("" + (track.Resonance - 64));
                 advResonanceRow.paramVal.draw();
 
-                advVelocityVal.setText(MidiEditor.GetVelocityName(track.Velocity));
+                advVelocityVal.setText(MidiEditor.VelocityStr[track.Velocity]);
                 advVelocityVal.draw();
                 // Format with an explicit sign: 5 gives "+5", -3 gives "-3", and 0 gives "0".
                 advTranspVal.setText(String.Format("{0:+0;-0;0}", track.Transpose));
                 advTranspVal.draw();
-                advInsertVal.setText(MidiEditor.GetInsertName(track.Insert));
+                advInsertVal.setText(MidiEditor.InsertMidiName[track.Insert]);
                 advInsertVal.draw();
 
                 this.showModifiedSoundButton();
@@ -1223,7 +1222,7 @@ namespace Rennoro
                 byte ins = (byte)instrument.Insert;
                 currentTrack.Insert = ins;
                 this.sendToEngine(currentTrackNum, MidiTrackSettingsParameters.Inserts, ins);
-                advInsertVal.setText(MidiEditor.GetInsertName(currentTrack.Insert));
+                advInsertVal.setText(MidiEditor.InsertMidiName[currentTrack.Insert]);
                 advInsertVal.draw();
             }
             
@@ -1234,7 +1233,7 @@ namespace Rennoro
             {
                 currentTrack.Velocity = (byte)val;
                 this.sendToEngine(currentTrackNum, MidiTrackSettingsParameters.Velocity, val);
-                advVelocityVal.setText(MidiEditor.GetVelocityName(currentTrack.Velocity));
+                advVelocityVal.setText(MidiEditor.VelocityStr[currentTrack.Velocity]);
                 advVelocityVal.draw();
             }
         }
@@ -1260,7 +1259,7 @@ namespace Rennoro
             {
                 currentTrack.Insert = (byte)val;
                 this.sendToEngine(currentTrackNum, MidiTrackSettingsParameters.Inserts, (byte)val);
-                advInsertVal.setText(MidiEditor.GetInsertName(currentTrack.Insert));
+                advInsertVal.setText(MidiEditor.InsertMidiName[currentTrack.Insert]);
                 advInsertVal.draw();
             }
         }

@@ -4083,6 +4083,278 @@ namespace Rennoro
             soundBoard.SendMidiProgramAndBank(SelectedChannel, MidiTrackSettingsParameters.PrgChange, bank, prg);
         }
 
+        #region Master keyboard
+        /// <summary>
+        /// The patch in use (soundBoard.actualPatch) has four parts; each part plays on its
+        /// DestChannel, and its sound values go to the board as MIDI track parameters. Key and
+        /// velocity limits are kept in the patch only: the board has no command for them.
+        /// Patches are text files in the MasterK folder: "name=..." then one "part=" line each.
+        /// </summary>
+        public static string ActualPatchFilename = "ACTUALPATCH";
+        byte masterKeyboardVolume = 127;
+
+        string patchFile(string file)
+        {
+            string f = Path.Combine(Program.mediaBrowser.RootMasterkeyboard, Path.GetFileName(file));
+            return Path.HasExtension(f) ? f : f + ".PTC";
+        }
+
+        /// <summary>
+        /// A part's volume as sent: its own level scaled by the master-keyboard volume.
+        /// </summary>
+        int masterPartVolume(Parts p)
+        {
+            return p.volume * masterKeyboardVolume / 127;
+        }
+
+        public void SendMasterParam(int part, MidiTrackSettingsParameters type, int val)
+        {
+            Parts[] parts = soundBoard.actualPatch.part;
+            switch (type)
+            {
+                case MidiTrackSettingsParameters.Status: parts[part].Mute = (MidiEditor.PlayStatus)val; break;
+                case MidiTrackSettingsParameters.Volume: parts[part].volume = (byte)val; val = masterPartVolume(parts[part]); break;
+                case MidiTrackSettingsParameters.Pan: parts[part].pan = (byte)val; break;
+                case MidiTrackSettingsParameters.Reverb: parts[part].Rev = (byte)val; break;
+                case MidiTrackSettingsParameters.Chorus: parts[part].Chorus = (byte)val; break;
+                case MidiTrackSettingsParameters.Inserts: parts[part].Insert = (byte)val; break;
+                case MidiTrackSettingsParameters.PrgChange: parts[part].PrgChange = (byte)val; break;
+                case MidiTrackSettingsParameters.BankSelect: parts[part].BankSelect = (byte)val; break;
+                case MidiTrackSettingsParameters.Transpose: parts[part].Transpose = (byte)val; break;
+                case MidiTrackSettingsParameters.Attack: parts[part].Attack = (byte)val; break;
+                case MidiTrackSettingsParameters.Decay: parts[part].Decay = (byte)val; break;
+                case MidiTrackSettingsParameters.Sustain: parts[part].Sustain = (byte)val; break;
+                case MidiTrackSettingsParameters.Release: parts[part].Release = (byte)val; break;
+                case MidiTrackSettingsParameters.CutOff: parts[part].CutOff = (byte)val; break;
+                case MidiTrackSettingsParameters.Resonance: parts[part].Resonance = (byte)val; break;
+            }
+            soundBoard.actualPatch.UpdateParameters(part);
+            soundBoard.SendMidiParameter(parts[part].DestChannel, type, val);
+        }
+
+        public void SendMasterContrain(int part, Patches.MasterkeyboardContrains type, int val)
+        {
+            Parts[] parts = soundBoard.actualPatch.part;
+            switch (type)
+            {
+                case Patches.MasterkeyboardContrains.LowRange: parts[part].LowKeyLimit = (byte)val; break;
+                case Patches.MasterkeyboardContrains.HiRange: parts[part].HiKeyLimit = (byte)val; break;
+                case Patches.MasterkeyboardContrains.LowVelocity: parts[part].LowVelLimit = (byte)val; break;
+                case Patches.MasterkeyboardContrains.HighVelocity: parts[part].HiVelLimit = (byte)val; break;
+                case Patches.MasterkeyboardContrains.DestChannel: parts[part].DestChannel = (byte)val; break;
+                case Patches.MasterkeyboardContrains.SrcChannel: parts[part].SrcChannel = (byte)val; break;
+            }
+            soundBoard.actualPatch.UpdateConstrains(part);
+        }
+
+        /// <summary>
+        /// A part switched off is muted on its channel; switched on, it gets its own status back.
+        /// </summary>
+        public void SendMasterActivate(int part, bool active)
+        {
+            if (active)
+                soundBoard.actualPatch.Enable(part);
+            else
+                soundBoard.actualPatch.Disable(part);
+            Parts p = soundBoard.actualPatch.part[part];
+            soundBoard.SendMidiParameter(p.DestChannel, MidiTrackSettingsParameters.Status, active ? (int)p.Mute : (int)MidiEditor.PlayStatus.MUTE);
+        }
+
+        /// <summary>
+        /// Sends every value of the active parts.
+        /// </summary>
+        public void SendMasterActualPatch()
+        {
+            foreach (Parts p in soundBoard.actualPatch.part)
+            {
+                if (!p.IsActive) continue;
+                soundBoard.SendMidiProgramAndBank(p.DestChannel, MidiTrackSettingsParameters.PrgChange, p.BankSelect, p.PrgChange);
+                MidiTrackSettingsParameters[] types = { MidiTrackSettingsParameters.Inserts, MidiTrackSettingsParameters.Volume, MidiTrackSettingsParameters.Pan,
+                    MidiTrackSettingsParameters.Reverb, MidiTrackSettingsParameters.Chorus, MidiTrackSettingsParameters.Transpose, MidiTrackSettingsParameters.Attack,
+                    MidiTrackSettingsParameters.Decay, MidiTrackSettingsParameters.Sustain, MidiTrackSettingsParameters.Release, MidiTrackSettingsParameters.CutOff,
+                    MidiTrackSettingsParameters.Resonance, MidiTrackSettingsParameters.Status };
+                int[] vals = { p.Insert, masterPartVolume(p), p.pan, p.Rev, p.Chorus, p.Transpose, p.Attack, p.Decay, p.Sustain, p.Release, p.CutOff, p.Resonance, (int)p.Mute };
+                for (int i = 0; i < types.Length; i++)
+                    soundBoard.SendMidiParameter(p.DestChannel, types[i], vals[i]);
+            }
+        }
+
+        /// <summary>
+        /// Mutes the active parts on the board; the patch itself is kept.
+        /// </summary>
+        public void SendMasterCancelPatch()
+        {
+            foreach (Parts p in soundBoard.actualPatch.part)
+                if (p.IsActive)
+                    soundBoard.SendMidiParameter(p.DestChannel, MidiTrackSettingsParameters.Status, (int)MidiEditor.PlayStatus.MUTE);
+        }
+
+        /// <summary>
+        /// A new patch: full key and velocity range, centred pan, envelope and filter, part i on
+        /// channel i, only part 0 active.
+        /// </summary>
+        public void InitActualPatch()
+        {
+            Patches patch = new Patches();
+            for (int i = 0; i < patch.part.Length; i++)
+            {
+                patch.part[i].DestChannel = (byte)i;
+                patch.part[i].HiKeyLimit = patch.part[i].HiVelLimit = 127;
+                patch.part[i].volume = 100;
+                patch.part[i].pan = patch.part[i].Attack = patch.part[i].Decay = patch.part[i].Sustain = 64;
+                patch.part[i].Release = patch.part[i].CutOff = patch.part[i].Resonance = 64;
+            }
+            patch.part[0].IsActive = true;
+            soundBoard.actualPatch = patch;
+        }
+
+        public void ClearActualPatch()
+        {
+            InitActualPatch();
+            soundBoard.actualPatch.part[0].IsActive = false;
+        }
+
+        public void SetMasterName(string name)
+        {
+            soundBoard.actualPatch.Name = name;
+        }
+
+        public void SaveActualPatch()
+        {
+            SaveActualPatch(ActualPatchFilename);
+        }
+
+        public void SaveActualPatch(string file)
+        {
+            file = patchFile(file);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            using (StreamWriter w = new StreamWriter(file))
+            {
+                w.WriteLine("name=" + soundBoard.actualPatch.Name);
+                foreach (Parts p in soundBoard.actualPatch.part)
+                {
+                    string line = "part=";
+                    foreach (System.Reflection.FieldInfo f in typeof(Parts).GetFields())
+                        line += f.Name + ":" + f.GetValue(p) + ";";
+                    w.WriteLine(line);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A file that is missing or unreadable gives a new patch (InitActualPatch).
+        /// </summary>
+        public void LoadActualPatch(string file)
+        {
+            InitActualPatch();
+            try
+            {
+                string[] lines = File.ReadAllLines(patchFile(file));
+                Patches patch = soundBoard.actualPatch;
+                patch.Name = lines[0].Substring(lines[0].IndexOf('=') + 1).Trim();
+                for (int i = 0; i < patch.part.Length && i + 1 < lines.Length; i++)
+                {
+                    object p = patch.part[i];
+                    foreach (string kv in lines[i + 1].Substring(5).Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        string[] x = kv.Split(':');
+                        System.Reflection.FieldInfo f = typeof(Parts).GetField(x[0]);
+                        if (f != null)
+                            f.SetValue(p, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, x[1]) : Convert.ChangeType(x[1], f.FieldType));
+                    }
+                    patch.part[i] = (Parts)p;
+                }
+            }
+            catch (Exception)
+            {
+                InitActualPatch();
+            }
+        }
+
+        public bool DeleteMaster(string file)
+        {
+            try
+            {
+                File.Delete(patchFile(file));
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Copies part 'part' of the patch in use into a track, for the track editor.
+        /// </summary>
+        public void getActualMasterFromInstrument(MidiEditor.Track t, int part)
+        {
+            Parts p = soundBoard.actualPatch.part[part];
+            t.InUse = p.IsActive;
+            t.MuteSolo = p.Mute;
+            t.IsDrumTrack = p.IsDrumKit;
+            t.PrgCh = p.PrgChange;
+            t.Bank = p.BankSelect;
+            t.Insert = p.Insert;
+            t.Volume = p.volume;
+            t.Pan = p.pan;
+            t.Reverb = p.Rev;
+            t.Chorus = p.Chorus;
+            t.Transpose = (sbyte)p.Transpose;
+            t.Attack = p.Attack;
+            t.Decay = p.Decay;
+            t.Sustain = p.Sustain;
+            t.Release = p.Release;
+            t.CutOff = p.CutOff;
+            t.Resonance = p.Resonance;
+        }
+
+        public void SetActualMasterFromInstrument(MidiEditor.GS_INSTRUMENT_NAME instr)
+        {
+            setActualMasterSound(instr, false);
+        }
+
+        public void SetActualMasterFromDrumKit(MidiEditor.GS_INSTRUMENT_NAME instr)
+        {
+            setActualMasterSound(instr, true);
+        }
+
+        void setActualMasterSound(MidiEditor.GS_INSTRUMENT_NAME instr, bool isDrumKit)
+        {
+            Parts[] parts = soundBoard.actualPatch.part;
+            parts[0].PrgChange = (byte)instr.PrgCh;
+            parts[0].BankSelect = (byte)instr.bank;
+            parts[0].Insert = (byte)instr.Insert;
+            parts[0].IsDrumKit = isDrumKit;
+        }
+
+        public byte getMasterKeyboardVolume()
+        {
+            return masterKeyboardVolume;
+        }
+
+        public void setMasterKeyboardVolume(byte vol)
+        {
+            masterKeyboardVolume = vol;
+            foreach (Parts p in soundBoard.actualPatch.part)
+                if (p.IsActive)
+                    soundBoard.SendMidiParameter(p.DestChannel, MidiTrackSettingsParameters.Volume, masterPartVolume(p));
+        }
+
+        /// <summary>
+        /// The sequencer is the song player, so its volume is the board's MIDI volume.
+        /// </summary>
+        public byte getSequencerVolume()
+        {
+            return soundBoard.VolMidi;
+        }
+
+        public void setSequencerVolume(byte vol)
+        {
+            soundBoard.VolMidi = vol;
+        }
+        #endregion
+
         public int MidiEfxRevType
         {
             set

@@ -206,7 +206,7 @@ namespace Rennoro
 			for(i=0; i<src.Length && i<d.Length; i++) d[i] = src[i];
 			translateChordITA(d);
 			char[] test = f.GetChars(d);
-			return new string(test);
+			return new string(test).Split('\0')[0];
 		}
 
 		public static int LoadingErrorCode
@@ -388,6 +388,23 @@ namespace Rennoro
 			FormatChords(local, tranpose, italianMode);
 			string ret = Byte2String(local);
 			return ret;
+		}
+
+		/// <summary>
+		/// Splits a formatted chord after its root (note name with # or b) and joins the parts
+		/// with sep: "C#m7" gives "C#" + sep + "m7". A bare root, or text that starts with no
+		/// note name, is returned as is. "Fadd"/"Faug" are F chords, not Fa.
+		/// </summary>
+		public static string divideChord(string chord, string sep)
+		{
+			int n = 0;
+			foreach (string r in new string[] { "Sol", "Do", "Re", "Mi", "Fa", "La", "Si" })
+				if (chord.StartsWith(r) && !chord.StartsWith("Fadd") && !chord.StartsWith("Faug")) { n = r.Length; break; }
+			if (n == 0 && chord.Length > 0 && chord[0] >= 'A' && chord[0] <= 'G')
+				n = 1;
+			if (n > 0 && n < chord.Length && (chord[n] == '#' || chord[n] == 'b'))
+				n++;
+			return (n == 0 || n >= chord.Length) ? chord : chord.Substring(0, n) + sep + chord.Substring(n);
 		}
 
 		public static void GetDbStruct(out byte[] ptr)

@@ -438,6 +438,14 @@ namespace Rennoro
         {
         }
 
+        protected virtual void keyMasterPressed()
+        {
+        }
+
+        protected virtual void keyWebPressed()
+        {
+        }
+
         protected virtual void keyF8Pressed()
         {
         }

@@ -1,7 +1,6 @@
 using System;
-using Rennoro.GUI;
-using PaintCore;
-using PanelTouch;
+using GUI;
+using static Rennoro.PanelTouch;
 
 namespace Rennoro 
 {
@@ -889,7 +888,7 @@ namespace Rennoro
         /// </summary>
         void guiBottonInfo_OnMouseDown(object sender, int x, int y)
         {
-            Program.browserForm.ShowCurrentFolderInfos();
+            Program.browserForm.ShowCurrentFolderInfos(false);
         }
 
         /// <summary>

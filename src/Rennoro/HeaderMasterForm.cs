@@ -192,7 +192,7 @@ namespace Rennoro
             masterTitleLabel.init("Midi In Control - Keyboard", 15, 10, z, 300, 36, display);
             masterTitleLabel.setTextFont(new GUI.GL_Font(default_font_name, 30));
             masterTitleLabel.setTextColor(0x00FFFFFF);
-            masterTitleLabel.setHorizAlign(GUI.GUILabel.HORIZ_ALIGN_LEFT);
+            masterTitleLabel.setHorizAlign(GUI.GraphicLib.TEXT_ALIGN_LEFT);
             masterTitleLabel.setVisible(false);
             masterTitleLabel.draw();
 

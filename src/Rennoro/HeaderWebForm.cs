@@ -99,7 +99,7 @@ namespace Rennoro
             titleLabel.setBackColor(backColor);
             titleLabel.init("Over 10,000 Karaoke songs in MIDI and MP3", x0 + 260, y0 + 33, z, WIDTH - 280, 25, display);
             titleLabel.setTextColor(textColor);
-            titleLabel.setHorizAlign((int)GUILabel.HORIZ_ALIGN_MODES.LEFT);
+            titleLabel.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             titleLabel.setTextFont(new GL_Font(fontName, 20));
             titleLabel.setVisible(false);
             titleLabel.draw();
@@ -113,7 +113,7 @@ namespace Rennoro
             userBtn = new GUIButton(this.gui);
             userBtn.init(userIcon, 600, 7, 1, display);
             userBtn.setBackColor(0x111111);
-            userBtn.setHorizAlign((int)GUIGraphicObject.HORIZ_ALIGN_MODES.RIGHT);
+            userBtn.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             userBtn.setTextOffsetY(10);
 
             userBtn.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 13));

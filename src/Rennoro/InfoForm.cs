@@ -54,15 +54,25 @@ namespace Rennoro {
             this.mediaBrowser = mediaBrws;
         }
 
+        private bool fullWidth = false;
+
+        /// <summary>
+        /// For the next show only: the title, artist and genre captions are left out, as the
+        /// caller draws its own beside the panel.
+        /// </summary>
+        public void setFullWidth() {
+            fullWidth = true;
+        }
+
         private void setVisible(bool mode) {
             backPanel.setVisible(mode);
-            labTitle_descr.setVisible(mode);
+            labTitle_descr.setVisible(mode && !fullWidth);
             labTitle_val.setVisible(mode);
-            labArtist_descr.setVisible(mode);
+            labArtist_descr.setVisible(mode && !fullWidth);
             labArtist_val.setVisible(mode);
             labFilename_descr.setVisible(mode);
             labFilename_val.setVisible(mode);
-            labGenre_descr.setVisible(mode);
+            labGenre_descr.setVisible(mode && !fullWidth);
             labGenre_val.setVisible(mode);
             labFormat_descr.setVisible(mode);
             labFormat_val.setVisible(mode);
@@ -115,6 +125,7 @@ namespace Rennoro {
 
         protected override void hideComponents() {
             this.setVisible(false);
+            fullWidth = false;
         }
 
         /// <summary>

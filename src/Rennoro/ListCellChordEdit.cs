@@ -44,7 +44,7 @@ namespace Rennoro
 			txt.wMax = (int)(w*0.7);
 			// The chord is transposed by the current global transpose before display. The last
 			// argument is true unless the chord mode is ALONE.
-			txt.txt = ExtractInterface.divideChord(ExtractInterface.FormatChord(ce.Name,Program.chords.getTranspose(),(Setup.internChordMode!=Setup.ChordMode.ALONE))," ");
+			txt.txt = ExtractInterface.divideChord(ExtractInterface.FormatChord(ce.Name,Program.chords.getTranspose(),(Setup.internChordMode!=0))," ");
 			txt.align = 0;
 			txt.bkgCol = backColor;
 
@@ -65,7 +65,7 @@ namespace Rennoro
 			else {
 				// For MIDI the tick becomes a bar and beat using the file's TPQN. Bar and beat are
 				// shown counting from 1.
-				bp=Program.engine.getBarBeat((UInt32)tick, Program.engine.currentMidiInfo.Tpqn);
+				bp=Program.engine.getBarBeat((UInt32)tick);
 				t2.txt = "" + (bp.Bar + 1) + "." + (bp.Beat + 1) + "." + (bp.Fraz) + "";
 			}
 			t2.align = 0x6;

@@ -32,7 +32,7 @@ namespace Rennoro
             // pointer mark is placed at that same x, so text cannot run under it.
             param.wMax = (int)(w * 0.7);
             // The last argument is true for every chord mode except C.
-            param.txt = ExtractInterface.FormatChord((string)item, 0, !(Setup.internChordMode == Setup.internChordType.C));
+            param.txt = ExtractInterface.FormatChord((string)item, 0, !(Setup.internChordMode == 0));
             param.align = 0;
             param.bkgCol = backColor;
 

@@ -108,7 +108,7 @@ namespace Rennoro {
             foreColor = foreColorDef;
             backColor = backColorDef;
             backColor2 = backColorDef2;
-            if (song.type == EntryType.Song) {
+            if (song.type == EntryType.File) {
                 // The song's format picks the icon frame; selected rows with a non-empty web value
                 // use the frame 11 further along the selected strip.
                 frame = song.format;
@@ -174,7 +174,7 @@ namespace Rennoro {
                   y = y + (h - fontHeight) / 2,
                   wMax = width - iconW - f,
                   txt = song.titolo,
-                  align = (int)TextAlignment.Left,
+                  align = GraphicLib.TEXT_ALIGN_LEFT,
                   txtCol = foreColor,
                   bkgCol = backColor
                 };
@@ -260,7 +260,7 @@ namespace Rennoro {
                   x = GUI.GraphicLib.getTextPosByAlign(0, width, iconW + f),
                   y = y + (h - fontHeight)/2,
                   wMax = width - iconW - f,
-                  align = (int)TextAlignment.Left,
+                  align = GraphicLib.TEXT_ALIGN_LEFT,
                   txtCol = foreColor,
                   bkgCol = backColor
                 };
@@ -287,7 +287,7 @@ namespace Rennoro {
                   x = GUI.GraphicLib.getTextPosByAlign(0, width2Artist, width),
                   y = y + (h - fontHeight)/2,
                   txt = song.path,
-                  align = (int)TextAlignment.Left,
+                  align = GraphicLib.TEXT_ALIGN_LEFT,
                   wMax = width2Artist,
                   txtCol = foreColor,
                   bkgCol = backColor
@@ -331,7 +331,7 @@ namespace Rennoro {
                   y = y + (h - fontHeight)/2,
                   wMax = width - iconW - f,
                   txt = song.genere,
-                  align = (int)TextAlignment.Left,
+                  align = GraphicLib.TEXT_ALIGN_LEFT,
                   txtCol = foreColor,
                   bkgCol = backColor
                 };
@@ -349,7 +349,7 @@ namespace Rennoro {
                   x = GUI.GraphicLib.getTextPosByAlign(0, width2Genre, width),
                   y = y + (h - fontHeight)/2,
                   txt = song.path,
-                  align = (int)TextAlignment.Left,
+                  align = GraphicLib.TEXT_ALIGN_LEFT,
                   wMax = width2Genre,
                   txtCol = foreColor,
                   bkgCol = backColor

@@ -1,7 +1,7 @@
 namespace Rennoro
 {
     using System;
-    using Rennoro.GUI;
+    using GUI;
     
     
     internal class MasterAccordionForm : Form

@@ -44,7 +44,7 @@ namespace Rennoro
             formTitle.init("PC MIDI CONNECTION", 15, 10, z, 600, 30, display);
             formTitle.setTextFont(new GUI.GL_Font("TitilliumMaps26L-750wt", 30));
             formTitle.setTextColor(0x00FFFFFF);
-            formTitle.setHorizAlign(GUI.GUILabel.HORIZ_ALIGN_LEFT);
+            formTitle.setHorizAlign(GUI.GraphicLib.TEXT_ALIGN_LEFT);
             formTitle.setVisible(false);
             formTitle.draw();
 

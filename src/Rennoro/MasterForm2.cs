@@ -140,6 +140,7 @@ namespace Rennoro
         /// answer and on successful copies, so a failed copy can leave it set for the next scan.
         /// </summary>
         bool exists;
+        bool ax;
         /// <summary>
         /// Outcome of the last Save_Patches or Delete_Patches. Button_Pressed reads it after those
         /// calls to decide between the success message and a plain refresh.
@@ -186,7 +187,7 @@ namespace Rennoro
             selectedLabel.init("Selected instrument", 325, 70, z, 350, 21, display);
             selectedLabel.setTextFont(new GL_Font(fontName, 26));
             selectedLabel.setTextColor(0x00FFE100);
-            selectedLabel.setHorizAlign(GUIBase.HorizAlign.RIGHT);
+            selectedLabel.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             selectedLabel.setRowHeight(28);
             selectedLabel.setVisible(false);
             selectedLabel.draw();
@@ -200,7 +201,7 @@ namespace Rennoro
             backup.setText("Backup");
             backup.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 18));
             backup.setTextColorForState(0x001B1836, GUIButton.States.DEFAULT);
-            backup.setHorizAlign(GUIBase.HorizAlign.RIGHT);
+            backup.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             backup.setState(GUIButton.States.DEFAULT);
             backup.setVisible(false);
             backup.draw();
@@ -212,7 +213,7 @@ namespace Rennoro
             import.setText("Import");
             import.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 18));
             import.setTextColorForState(0x001B1836, GUIButton.States.DEFAULT);
-            import.setHorizAlign(GUIBase.HorizAlign.RIGHT);
+            import.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             import.setState(GUIButton.States.DEFAULT);
             import.setVisible(false);
             import.draw();
@@ -226,7 +227,7 @@ namespace Rennoro
             Prev.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 18));
             Prev.setTextColorForState(0x001B1836, GUIButton.States.DEFAULT);
             Prev.setTextColorForState(0x00B2B2B2, GUIButton.States.DISABLED);
-            Prev.setHorizAlign(GUIBase.HorizAlign.RIGHT);
+            Prev.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             // The paging buttons start disabled. showallPatch enables them once the patch count
             // and current page are known.
             Prev.setState(GUIButton.States.DISABLED);
@@ -241,7 +242,7 @@ namespace Rennoro
             First.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 18));
             First.setTextColorForState(0x001B1836, GUIButton.States.DEFAULT);
             First.setTextColorForState(0x00B2B2B2, GUIButton.States.DISABLED);
-            First.setHorizAlign(GUIBase.HorizAlign.RIGHT);
+            First.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             First.setState(GUIButton.States.DISABLED);
             First.setVisible(false);
             First.draw();
@@ -254,7 +255,7 @@ namespace Rennoro
             Last.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 18));
             Last.setTextColorForState(0x001B1836, GUIButton.States.DEFAULT);
             Last.setTextColorForState(0x00B2B2B2, GUIButton.States.DISABLED);
-            Last.setHorizAlign(GUIBase.HorizAlign.RIGHT);
+            Last.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             Last.setState(GUIButton.States.DISABLED);
             Last.setVisible(false);
             Last.draw();
@@ -267,7 +268,7 @@ namespace Rennoro
             Next.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 18));
             Next.setTextColorForState(0x001B1836, GUIButton.States.DEFAULT);
             Next.setTextColorForState(0x00B2B2B2, GUIButton.States.DISABLED);
-            Next.setHorizAlign(GUIBase.HorizAlign.RIGHT);
+            Next.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             Next.setState(GUIButton.States.DISABLED);
             Next.setVisible(false);
             Next.draw();
@@ -279,7 +280,7 @@ namespace Rennoro
             Page.init("", 300, hPanel * 2 - 55, z + 1, 90, 40, display);
             Page.setBackColor(0x00818181);
             Page.setTextFont(new GL_Font(fontName, 18));
-            Page.setHorizAlign(GUIBase.HorizAlign.RIGHT);
+            Page.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             Page.setVisible(false);
             Page.draw();
             Program.help.add(Page, "Page");
@@ -289,7 +290,7 @@ namespace Rennoro
             PageL.init("Page", 295, hPanel * 2 - 55, z + 1, 90, 40, display);
             PageL.setBackColor(0x00818181);
             PageL.setTextFont(new GL_Font(fontName, 18));
-            PageL.setHorizAlign(GUIBase.HorizAlign.RIGHT);
+            PageL.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             PageL.setVisible(false);
             PageL.draw();
             Program.help.add(PageL, "Page");
@@ -306,7 +307,7 @@ namespace Rennoro
             addBtn = new GUIButton(gui);
             addBtn.init(addBtnBkg, 687, 421, 1, display);
             addBtn.setBackColor(0x00454545);
-            addBtn.setHorizAlign(GUIBase.HorizAlign.RIGHT);
+            addBtn.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             addBtn.setTextOffsetY(17);
             addBtn.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 15));
             addBtn.setRowHeight(12);
@@ -338,7 +339,7 @@ namespace Rennoro
             comboboxHeader.init("  INSTRUMENTS", x0+2, y0, z+1, 283, comboboxCellHeight, display);
             comboboxHeader.setTextColor(0x00FFFFFF);
             comboboxHeader.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 20));
-            comboboxHeader.setHorizAlign(GUIBase.HorizAlign.LEFT);
+            comboboxHeader.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             comboboxHeader.setVisible(false);
             comboboxHeader.draw();
 
@@ -368,7 +369,7 @@ namespace Rennoro
             MasterBtnInstruments = new GUIButton(gui);
             MasterBtnInstruments.init(ButtonPanel, StartBtn_X, StartBtn_Y, z, display);
             MasterBtnInstruments.setBackColor(bgColor);
-            MasterBtnInstruments.setHorizAlign(GUIBase.HorizAlign.RIGHT);
+            MasterBtnInstruments.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             MasterBtnInstruments.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 20));
             MasterBtnInstruments.setText("INSTRUMENTS");
             MasterBtnInstruments.setTextColorForState(0x00DFDFDF, GUIButton.States.DEFAULT);
@@ -383,7 +384,7 @@ namespace Rennoro
             // plus a 5 px gap.
             MasterBtnPatches.init(ButtonPanel, StartBtn_X + 143, StartBtn_Y, z, display);
             MasterBtnPatches.setBackColor(bgColor);
-            MasterBtnPatches.setHorizAlign(GUIBase.HorizAlign.RIGHT);
+            MasterBtnPatches.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             MasterBtnPatches.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 20));
             MasterBtnPatches.setText("PATCHES");
             MasterBtnPatches.setTextColorForState(0x00DFDFDF, GUIButton.States.DEFAULT);
@@ -511,7 +512,7 @@ namespace Rennoro
             GUIButton button = new GUIButton(gui);
             button.init(bgButton, x, y, z, display);
             button.setBackColor(bgColor);
-			button.setHorizAlign(GUIBase.HorizAlign.RIGHT);
+			button.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
 			button.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 20));
             button.setText(text);
             button.setTextColorForState(0x00000000, GUIButton.States.DEFAULT);

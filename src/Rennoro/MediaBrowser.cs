@@ -17,6 +17,8 @@ namespace Rennoro
             MP3,
             IMAGE,
             TEXT,
+            VIDEO,
+            MEDIA,
         }
 
         PlaylistManager playlistManager;
@@ -143,6 +145,7 @@ namespace Rennoro
         string rootPath = "";
         public string RootBasi = "";
         public string rootImages = "Images";
+        public string rootVideos = "Videos";
         string MerDrvFile = "RennoroDriveName.DAT";
         public string
                 onTheFlyVolumeName = "On-The-Fly";
@@ -181,6 +184,8 @@ namespace Rennoro
         private readonly string[] audioAvailableExtensions = new string[] { "MP3" };
         private readonly string[] textAvailableExtensions = new string[] { "TXT" };
         private readonly string[] imageAvailableExtensions = new string[] { "JPG", "JPEG", "PNG", "BMP" };
+        private readonly string[] videoAvailableExtensions = new string[] { "AVI", "WMV", "MPG", "MP4" };
+        private readonly string[] mediaAvailableExtensions = new string[] { "JPG", "JPEG", "PNG", "BMP", "AVI", "WMV", "MPG", "MP4" };
         private readonly string[] midiAvailableExtensions = new string[] { "MID", "KAR", "MF3", "MF4", "MF5" };
       
 
@@ -304,6 +309,13 @@ namespace Rennoro
                 
             }
         }
+        public string RootVideos
+        {
+            get
+            {
+                return Path.Combine(InternalStoragePath, rootVideos);
+            }
+        }
         public void clearCache()
         {
             cache.clear();
@@ -315,6 +327,17 @@ namespace Rennoro
             {
                 string d = Path.Combine(InternalStoragePath, RootBasi);
                 return Path.Combine(d, "Recorded files");
+            }
+        }
+        /// <summary>
+        /// Where the song shop's downloads go, beside the recorded files.
+        /// </summary>
+        public string DownloadSongPath
+        {
+            get
+            {
+                string d = Path.Combine(InternalStoragePath, RootBasi);
+                return Path.Combine(d, "Downloaded songs");
             }
         }
         public string RootInternalSongs
@@ -341,6 +364,14 @@ namespace Rennoro
             {
                 string d = Path.Combine(InternalStoragePath, RootBasi);
                 return Path.Combine(d, BridgeFolderName);
+            }
+        }
+
+        public string RootMasterkeyboard
+        {
+            get
+            {
+                return Path.Combine(ApplicationPathDir, "MasterK");
             }
         }
 
@@ -494,6 +525,58 @@ namespace Rennoro
             setAvailableExtensions(imageAvailableExtensions);          
             rootPath = rootImages;
             useDatbaseForRemoveble = false;
+        }
+
+        public void setVideoFilter()
+        {
+            activeBrowserFilter = BROWSER_FILTER.VIDEO;
+            setAvailableExtensions(videoAvailableExtensions);
+            rootPath = rootVideos;
+            useDatbaseForRemoveble = false;
+        }
+
+        /// <summary>
+        /// Images and videos together, on the drive already selected (import from a stick).
+        /// </summary>
+        public void setMediaFilter()
+        {
+            activeBrowserFilter = BROWSER_FILTER.MEDIA;
+            setAvailableExtensions(mediaAvailableExtensions);
+            useDatbaseForRemoveble = false;
+        }
+
+        public bool isImageExtensions(string path)
+        {
+            return Array.IndexOf(imageAvailableExtensions, Path.GetExtension(path).TrimStart('.').ToUpper()) >= 0;
+        }
+
+        /// <summary>
+        /// Files of the image and video roots whose name contains s (any case): images get
+        /// format 5, videos format 10, as the media lists read them.
+        /// </summary>
+        public ArrayList getImagesAndVideos(string s)
+        {
+            ArrayList l = new ArrayList();
+            foreach (string root in new string[] { RootImages, RootVideos })
+            {
+                if (!Directory.Exists(root))
+                    continue;
+                foreach (string f in Directory.GetFiles(root))
+                {
+                    string ext = Path.GetExtension(f).TrimStart('.').ToUpper();
+                    string name = Path.GetFileName(f);
+                    if (Array.IndexOf(mediaAvailableExtensions, ext) < 0 || name.IndexOf(s, StringComparison.OrdinalIgnoreCase) < 0)
+                        continue;
+                    SongInfos si = new SongInfos();
+                    si.type = EntryType.File;
+                    si.path = f;
+                    si.filename = name;
+                    si.titolo = name;
+                    si.format = (short)(isImageExtensions(f) ? 5 : 10);
+                    l.Add(si);
+                }
+            }
+            return l;
         }
 
         private void setAvailableExtensions(string[] exts)
@@ -702,7 +785,7 @@ namespace Rennoro
             get
             {
                 int nDrives = 0;
-                string[] s = Directory.GetDirectories(@"\");
+                string[] s = Directory.GetDirectories(Path.DirectorySeparatorChar.ToString());
                 foreach (string s1 in s)
                 {
                     if (isValidDrive(s1))
@@ -769,7 +852,7 @@ namespace Rennoro
         {
             scanDrivesOp = true;
 
-            string[] s = Directory.GetDirectories(@"\");
+            string[] s = Directory.GetDirectories(Path.DirectorySeparatorChar.ToString());
             
             driveList = null;
             driveList = new System.Collections.ArrayList();

@@ -15,11 +15,11 @@ namespace Rennoro
         /// <summary>
         /// The position is the track's Velocity byte, so the 8 entries cover the values 0..7.
         /// </summary>
-        public string[] VelocityStr = { "NORM", "-3dB", "COMP", "PUSH", "+3db", "+6db", "MAX ", "----" };
+        public static string[] VelocityStr = { "NORM", "-3dB", "COMP", "PUSH", "+3db", "+6db", "MAX ", "----" };
         /// <summary>
         /// The position is the track's Insert value, so the entries cover 0..16.
         /// </summary>
-        public string[] InsertMidiName =
+        public static string[] InsertMidiName =
         {
 	        "Off",
 	        "Chorus",
@@ -42,7 +42,7 @@ namespace Rennoro
         /// <summary>
         /// Index 0 is never returned by GetEffectReverbName.
         /// </summary>
-        public string[] EffectReverbName =
+        public static string[] EffectReverbName =
         {
 	        "Room1",
 	        "Room2",
@@ -56,7 +56,7 @@ namespace Rennoro
         /// <summary>
         /// Index 0 is never returned by GetEffectChorusName.
         /// </summary>
-        public string[] EffectChorusName =
+        public static string[] EffectChorusName =
         {
 	        "Chorus1",
 	        "Chorus2",
@@ -95,7 +95,7 @@ namespace Rennoro
         /// <summary>
         /// Semitone shifts for the three octave choices, used as +12, 0 and -12.
         /// </summary>
-        public int[] TransposeVal =
+        public static int[] TransposeVal =
         {
 	        +12,   //+1 Octave
             0,     //0  Octave
@@ -106,7 +106,7 @@ namespace Rennoro
         /// wins. Rows with a nonzero Insert are only reachable through InstrName with that exact
         /// insert.
         /// </summary>
-        public GS_INSTRUMENT_NAME[] GsNames = {
+        public static GS_INSTRUMENT_NAME[] GsNames = {
 	            new GS_INSTRUMENT_NAME( 0, 0, 0, "Stereo Grand Piano",		-1, -1),
 	            new GS_INSTRUMENT_NAME( 0, 2, 0, "Mono Grand",				-1, -1),
 	            new GS_INSTRUMENT_NAME( 0, 98, 0, "Pianovox 2",			    -1, -1),
@@ -500,7 +500,7 @@ namespace Rennoro
         /// Drum kits are keyed by program and bank like GsNames. DrumIndex returns positions in
         /// this array, so inserting rows shifts the indices that callers see.
         /// </summary>
-        public GS_INSTRUMENT_NAME[] GSshrtDrumKit =
+        public static GS_INSTRUMENT_NAME[] GSshrtDrumKit =
         {
             new GS_INSTRUMENT_NAME(0,0,0,	"Standard Rennoro", -1, -1),	//<- 0- 0
             new GS_INSTRUMENT_NAME(1,0,0,	"Standard 1"	 , -1, -1),	//  1- 0
@@ -555,7 +555,7 @@ namespace Rennoro
         /// The order must follow program blocks of 8, because GetInstrumentFamilyName_16 indexes
         /// this array with prgCh / 8.
         /// </summary>
-        public string[] GSInstrFamilies =
+        public static string[] GSInstrFamilies =
         {
 	        "Piano",
 	        "Chromatic Percussion",
@@ -581,6 +581,14 @@ namespace Rennoro
         /// </summary>
         public Track[] track = new Track[32];
         public enum PlayStatus { PLAY, MUTE, SOLO };
+
+        /// <summary>
+        /// Song-wide reverb and chorus: effect type and send level.
+        /// </summary>
+        public class Effect
+        {
+            public byte reverbType, reverbVolume, chorusType, chorusVolume;
+        }
 
         /// <summary>
         /// Holds one channel's state in three layers: the Orig values from the file, the Off deltas
@@ -609,6 +617,7 @@ namespace Rennoro
             public int Off_CutOff;
             public int OffResonance;
             public int OffDecay;
+            public int OffSustain;
 
             //initial state of Midi1 file SYX file
             //a value of 255 means do not use
@@ -743,13 +752,17 @@ namespace Rennoro
 
             /// <summary>
             /// There is no 255 check here, so a 255 in the file is summed like any other value.
-            /// These envelope and filter values are read-only.
+            /// Setting one of these envelope and filter values stores its offset.
             /// </summary>
             public int Attack
             {
                 get
                 {
                     return (OrigAttack + OffAttack);
+                }
+                set
+                {
+                    OffAttack = value - OrigAttack;
                 }
             }
 
@@ -759,6 +772,10 @@ namespace Rennoro
                 {
                     return (OrigRelease + OffRelease);
                 }
+                set
+                {
+                    OffRelease = value - OrigRelease;
+                }
             }
 
             public int CutOff
@@ -766,6 +783,10 @@ namespace Rennoro
                 get
                 {
                     return (OrigCutOff + Off_CutOff);
+                }
+                set
+                {
+                    Off_CutOff = value - OrigCutOff;
                 }
             }
 
@@ -775,12 +796,45 @@ namespace Rennoro
                 {
                     return (OrigResonance + OffResonance);
                 }
+                set
+                {
+                    OffResonance = value - OrigResonance;
+                }
             }
             public int Decay
             {
                 get
                 {
                     return (OrigDecay + OffDecay);
+                }
+                set
+                {
+                    OffDecay = value - OrigDecay;
+                }
+            }
+            /// <summary>
+            /// The file gives no sustain, so the base is the centre value 64.
+            /// </summary>
+            public int Sustain
+            {
+                get
+                {
+                    return (64 + OffSustain);
+                }
+                set
+                {
+                    OffSustain = value - 64;
+                }
+            }
+
+            /// <summary>
+            /// True when any envelope or filter value is away from 64, the centre value.
+            /// </summary>
+            public bool IsSoundModified
+            {
+                get
+                {
+                    return Attack != 64 || Decay != 64 || Sustain != 64 || Release != 64 || CutOff != 64 || Resonance != 64;
                 }
             }
 
@@ -1043,7 +1097,7 @@ namespace Rennoro
         /// Insert is ignored, so for (4, 0) it returns index 12, "Stage El. Piano", never the later
         /// phaser or tremolo rows. (4, 5) also falls back to 12, and (200, 0) gives 0.
         /// </summary>
-        public int InstrIndex(int prgCh,int bank)
+        public static int InstrIndex(int prgCh,int bank)
         {
             int acceptableIndex = -1;
             for (int a = 0; a < GsNames.Length; a++ )
@@ -1069,7 +1123,7 @@ namespace Rennoro
         /// the same program and bank, and only then returns "Unknown". Rows with identical triples,
         /// such as the two (4, 0, 3) entries, always resolve to the earlier one.
         /// </summary>
-        private string InstrName(int prgCh,int bank,int Insert)
+        private static string InstrName(int prgCh,int bank,int Insert)
         {
             foreach (GS_INSTRUMENT_NAME GNx in GsNames)
             {
@@ -1092,7 +1146,7 @@ namespace Rennoro
         /// Returns 0 when no kit matches. That is also the index of the first real kit, so callers
         /// cannot tell a miss from "Standard Rennoro".
         /// </summary>
-        private int DrumIndex(int prgCh,int bank)
+        public static int DrumIndex(int prgCh,int bank)
         {
             for (int a = 0; a < GSshrtDrumKit.Length; a++ )
             {
@@ -1108,7 +1162,7 @@ namespace Rennoro
         /// <summary>
         /// Unlike DrumIndex, a miss here gives "Unknown" rather than the first kit's name.
         /// </summary>
-        private string DrumName(int prgCh, int bank)
+        private static string DrumName(int prgCh, int bank)
         {
             foreach (GS_INSTRUMENT_NAME GNx in GSshrtDrumKit)
             {
@@ -1160,6 +1214,28 @@ namespace Rennoro
             return "";
         }
 
+        /// <summary>
+        /// The same lookup as above for a program, bank and insert not tied to a channel.
+        /// </summary>
+        public static string GetInstrumentName(int prgCh, int bank, int insert, bool isDrum)
+        {
+            return isDrum ? DrumName(prgCh, bank) : InstrName(prgCh, bank, insert);
+        }
+
+        /// <summary>
+        /// A family is a block of 8 programs (see GetInstrumentFamilyName_16). Its rows lie
+        /// together in GsNames, so pos counts from the family's first row.
+        /// </summary>
+        public static int GetFamilyInstrCount(int family)
+        {
+            return GsNames.Count(g => g.PrgCh / 8 == family);
+        }
+
+        public static GS_INSTRUMENT_NAME GetInstrumentByFamilyPos(int family, int pos)
+        {
+            return GsNames.Where(g => g.PrgCh / 8 == family).ElementAtOrDefault(pos);
+        }
+
 
         /// <summary>
         /// Returns -1 for an out-of-range or unused channel and 0 for any drum track. Otherwise it
@@ -1184,7 +1260,7 @@ namespace Rennoro
         /// gives 33 / 8 = 4, "Bass", and 127 gives 15, "Sound Effects". Integer division truncates
         /// toward zero, so -1 to -7 also give index 0, and anything at or above 128 gives "".
         /// </summary>
-        public string GetInstrumentFamilyName_16(int prgCh, int bank)
+        public static string GetInstrumentFamilyName_16(int prgCh, int bank)
         {
             int ifam = prgCh / 8;
             if ((ifam >= 0) && (ifam < GSInstrFamilies.Length))
@@ -1222,7 +1298,7 @@ namespace Rennoro
         /// <summary>
         /// Index 0 and anything at or above the array length give "", so only 1..7 return a name.
         /// </summary>
-        public string GetEffectChorusName(int index)
+        public static string GetEffectChorusName(int index)
         {
             if ((index > 0) && (index < EffectChorusName.Length))
             {
@@ -1234,7 +1310,7 @@ namespace Rennoro
         /// <summary>
         /// Same bounds as the chorus lookup: 1..7 give a name, and 0 gives "".
         /// </summary>
-        public string GetEffectReverbName(int index)
+        public static string GetEffectReverbName(int index)
         {
             if ((index > 0) && (index < EffectReverbName.Length))
             {

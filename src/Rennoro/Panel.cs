@@ -380,6 +380,17 @@ namespace Rennoro
             } 
         }
 
+        /// <summary>
+        /// This version's panel has no Web key, so there is no LED to set.
+        /// </summary>
+        public LED_MODE LedWeb { set { } }
+
+        /// <summary>
+        /// A signed time from the song shop (dd/MM/yyyy HH:mm:ss and one more character). When set,
+        /// enableSetDate sets the clock from it instead of from the date file.
+        /// </summary>
+        public string web_date = null;
+
         //
         //
         //variabili private di classe
@@ -470,7 +481,12 @@ namespace Rennoro
 						// the date succeeded, and the file is deleted only after a good date, so a
 						// bad date leaves it for the next request.
 						if (setDate) {
-							if (File.Exists(MediaBrowser.DateTimeFile)) {
+							if (web_date != null) {
+								if (SetDate(web_date.Substring(0, web_date.Length - 1)))
+									readDate();
+								web_date = null;
+							}
+							else if (File.Exists(MediaBrowser.DateTimeFile)) {
 								StreamReader f = new StreamReader(MediaBrowser.DateTimeFile);
 								string s = f.ReadLine();
 								string[] tokens = s.Split(';');

@@ -61,6 +61,10 @@ namespace Rennoro
             KGOTO = 0x21,
             KIMMEDIATE = 0x22,
             KWIZARD = 0x23,
+            KIMAGE = 0x24,
+            KVIDEO = 0x25,
+            KSLIDE = 0x26,
+            KIMPORTMEDIA = 0x27,
             KFX3 = 0x2a,
             KFX4 = 0x2b,
             R_KFX2 = 0x40,
@@ -95,6 +99,7 @@ namespace Rennoro
             KSELECT_ALL = 0x6D,
             KDELETE_ALL = 0x6E,
             KBACK = 0x6F,
+            KMEDIA = 0x71,
             NONE = 0x70
         }
 

@@ -155,7 +155,7 @@ namespace Rennoro
             }
 		    // Every matching file is read into memory at once; the list order follows what
 		    // GetFiles returns.
-		    string[] files = Directory.GetFiles(fullPath, "*.PLS");
+		    string[] files = Directory.GetFiles(fullPath, "*.pls");
 
             // Create media libraries objects
             foreach (string path in files)

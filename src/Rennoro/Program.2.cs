@@ -26,7 +26,7 @@ namespace Rennoro
     /// fixed order, then runs the UI loop; the other members are shared entry points that forms and
     /// event handlers call back into.
     /// </summary>
-    class Program
+    partial class Program
     {
 
         #region Constructor and Destructor
@@ -220,6 +220,111 @@ namespace Rennoro
                 saveBtnBg.setVisible(false);
             }
             return saveBtnBg;
+        }
+
+        /// <summary>
+        /// Shared skin panels and combobox, created on first use like getSaveBtnPanel.
+        /// </summary>
+        public static GUI.GUIPanel getAddBtnBkg()
+        {
+            if (addBtnBg == null)
+            {
+                addBtnBg = new GUI.GUIPanel(gui);
+                addBtnBg.init("addmarker_?.png", 1000, 1200, 0, 52, 52, 3, true, 0);
+                addBtnBg.setVisible(false);
+            }
+            return addBtnBg;
+        }
+
+        public static GUI.GUIPanel getBackBtnBkg()
+        {
+            if (backBtnBg == null)
+            {
+                backBtnBg = new GUI.GUIPanel(gui);
+                backBtnBg.init("library_btn_back_?.png", 1024, 100, 0, 36, 31, 3, true, 0);
+                backBtnBg.setVisible(false);
+            }
+            return backBtnBg;
+        }
+
+        public static GUI.GUIPanel getSlidePlayBtnBkg()
+        {
+            if (slidePlayBtnBg == null)
+            {
+                slidePlayBtnBg = new GUI.GUIPanel(gui);
+                slidePlayBtnBg.init("library_newpl_btn_?.png", 1000, 300, 0, 107, 31, 3, true, 0);
+                slidePlayBtnBg.setVisible(false);
+            }
+            return slidePlayBtnBg;
+        }
+
+        public static ComboboxView getCombobox()
+        {
+            if (combobox == null)
+                combobox = new ComboboxView(gui);
+            return combobox;
+        }
+
+        public static InstrumentsCombobox getCombobox_instruments()
+        {
+            if (instrumentsCombobox == null)
+                instrumentsCombobox = new InstrumentsCombobox(gui);
+            return instrumentsCombobox;
+        }
+
+        /// <summary>
+        /// Skin panels of the master-keyboard screens, created on first use. The slider, status
+        /// and plus images are those EditMidiForm2 uses for its rows.
+        /// </summary>
+        static GUI.GUIPanel skinPanel(ref GUI.GUIPanel panel, string file, int y, int w, int h, int frames, bool transp)
+        {
+            if (panel == null)
+            {
+                panel = new GUI.GUIPanel(gui);
+                panel.init(file, 1000, y, 0, w, h, frames, transp, 0);
+                panel.setVisible(false);
+            }
+            return panel;
+        }
+
+        public static GUI.GUIPanel getSliderCursor184() { return skinPanel(ref sliderCursor184, "edit_slider_small_cursor_?.png", 350, 45, 27, 2, true); }
+        public static GUI.GUIPanel getSliderOver184() { return skinPanel(ref sliderOver184, "edit_slider_small_over_?.png", 350, 184, 8, 2, false); }
+        public static GUI.GUIPanel getSliderCursor350() { return skinPanel(ref sliderCursor350, "edit_adv_slider_cursor_?.png", 300, 45, 27, 2, true); }
+        public static GUI.GUIPanel getSliderOver350() { return skinPanel(ref sliderOver350, "edit_adv_slider_over_?.png", 300, 350, 14, 2, true); }
+        public static GUI.GUIPanel getStatusBtnBkg() { return skinPanel(ref statusBtnBg, "edit_status_btn_?.png", 350, 40, 33, 3, true); }
+        public static GUI.GUIPanel getPlusBtnBkg() { return skinPanel(ref plusBtnBg, "edit_plus_btn_?.png", 350, 35, 33, 3, true); }
+        public static GUI.GUIPanel getMasterPatchBtnBgPanel() { return skinPanel(ref masterPatchBtnBg, "master_patch_btn_?.png", 350, 110, 39, 3, true); }
+        public static GUI.GUIPanel getMasterBtnBgPanel() { return skinPanel(ref masterBtnBg, "master_btn_?.png", 350, 138, 59, 3, true); }
+        public static GUI.GUIPanel getMasterBtnBgPanelSmall() { return skinPanel(ref masterBtnBgSmall, "master_btn_small_?.png", 350, 138, 26, 3, true); }
+
+        /// <summary>
+        /// The master-keyboard screens. Nothing in this version creates them, so the show and hide
+        /// calls do nothing until one is set.
+        /// </summary>
+        public static void showMasterFromInstruments()
+        {
+            if (masterForm2 != null) masterForm2.Show();
+        }
+
+        public static void HideMasterForm2()
+        {
+            if (masterForm2 != null) masterForm2.Hide();
+        }
+
+        public static void showMasterComputer()
+        {
+            if (masterComputerForm2 != null) masterComputerForm2.Show();
+        }
+
+        /// <summary>
+        /// There is no patch editor screen in this version: the patch is loaded and sent, and the
+        /// master screen comes back.
+        /// </summary>
+        public static void showEditPatch(string file)
+        {
+            engine.LoadActualPatch(file);
+            engine.SendMasterActualPatch();
+            showMasterFromInstruments();
         }
 
         /// <summary>
@@ -2630,6 +2735,7 @@ namespace Rennoro
         public static HeaderForm headerForm;
         public static FooterForm footerForm;
         public static BrowserForm browserForm;
+        public static BrowserMediaForm browserMediaForm;
         public static BrowserCopyForm browserCopyForm;
         public static MainBarForm mainBarForm;
 
@@ -2689,6 +2795,19 @@ namespace Rennoro
         private static GUI.GUIPanel chordTextPanel = null;
 
         private static GUI.GUIPanel saveBtnBg = null;
+        private static GUI.GUIPanel addBtnBg = null;
+        private static GUI.GUIPanel backBtnBg = null;
+        private static GUI.GUIPanel slidePlayBtnBg = null;
+        private static ComboboxView combobox = null;
+        private static InstrumentsCombobox instrumentsCombobox = null;
+        private static GUI.GUIPanel sliderCursor184, sliderOver184, sliderCursor350, sliderOver350, statusBtnBg, plusBtnBg;
+        private static GUI.GUIPanel masterPatchBtnBg, masterBtnBg, masterBtnBgSmall;
+        public static MasterKeyboards masterKeyboards = new MasterKeyboards();
+        public static MasterForm2 masterForm2;
+        public static MasterComputerForm2 masterComputerForm2;
+        public static MasterAccordionForm masterAccordionForm;
+        public static EditMidiTracks editMidiTracksView;
+        public static EditMidiTrackAdv editMidiTrackAdvView;
         public static GUIController gui;
         public static CdgReader cdgReader;
         private static Microphone microphone;

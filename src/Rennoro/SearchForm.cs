@@ -13,6 +13,7 @@ namespace Rennoro
         int z = 2;
 
         public string path = "";
+        public bool searchbutt;
         private byte display;
         int box_offx = 205;
         int box_offy = 13;

@@ -66,7 +66,7 @@ namespace Rennoro {
             titleLabel.setTextColor(0xFFFFFF);
             titleLabel.setTextFont(new GL_Font(fontName, 24));
             titleLabel.setVisible(false);
-            titleLabel.setHorizAlign((int)TextAlignment.Left);
+            titleLabel.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
             titleLabel.setTextOffset(10, -3);
             titleLabel.draw();
 
@@ -92,7 +92,7 @@ namespace Rennoro {
             backBtn.setTextOffset(1, -1);
             backBtn.setBackColor(0xffd101);
             backBtn.setTextColor(0);
-            backBtn.setHorizAlign((int)TextAlignment.Right);
+            backBtn.setHorizAlign(GraphicLib.TEXT_ALIGN_RIGHT);
             backBtn.setTextFont(new GL_Font("TitilliumMaps26L-750wt", 23));
             backBtn.setTextColorForState(0x111111, GUIButton.States.DEFAULT);
             backBtn.setTextColorForState(0x111111, GUIButton.States.SELECTED);
@@ -374,7 +374,7 @@ namespace Rennoro {
 
                     backBtn.draw();
 
-                } else if (song.type == EntryType.Song) {
+                } else if (song.type == EntryType.File) {
                     guiListSong.setSize(guiListSong.getCurW(), listHeight_Half);
                     guiListSong.draw();
 

@@ -499,6 +499,14 @@ namespace Rennoro
             }
         }
 
+        /// <summary>
+        /// Values of midiInEn, in the order of the list on the MIDI setup page.
+        /// </summary>
+        public static class MidiInMode
+        {
+            public const byte MasterKeyboard = 0, Sequencer = 1, Disabled = 2;
+        }
+
         public static byte midiInEn
         {
             get { return Setup.p_midiInEn; }
@@ -1077,6 +1085,48 @@ namespace Rennoro
             return path == defaultPath;
         }
 
+        /// <summary>
+        /// Custom presets: the default file ("DEFAULT", index 0) plus the NAME.DAT files of the
+        /// Presets folder beside it. A song's own .DAT is not one of them.
+        /// </summary>
+        public static string[] getCustomPresetsList()
+        {
+            ArrayList l = new ArrayList();
+            l.Add("DEFAULT");
+            string dir = Path.Combine(Path.GetDirectoryName(defaultPath), "Presets");
+            if (Directory.Exists(dir))
+                foreach (string f in Directory.GetFiles(dir, "*.DAT"))
+                    l.Add(Path.GetFileNameWithoutExtension(f));
+            return (string[])l.ToArray(typeof(string));
+        }
+        public static string getCustomPresetName(string p)
+        {
+            return p == defaultPath ? "DEFAULT" : Path.GetFileNameWithoutExtension(p);
+        }
+        public static void loadCustomPreset(string name, int index)
+        {
+            activeCustomPreset = index == 0 ? defaultPath : Path.Combine(Path.Combine(Path.GetDirectoryName(defaultPath), "Presets"), name + ".DAT");
+            if (index == 0)
+                loadPresetDefault();
+            else
+                loadPreset(activeCustomPreset);
+        }
+        public static string getActiveCustomPresetPath()
+        {
+            return activeCustomPreset ?? defaultPath;
+        }
+        public static bool isDefaultPresetActive()
+        {
+            return getActiveCustomPresetPath() == defaultPath;
+        }
+        /// <summary>
+        /// True while the active file is the custom preset, not a song's own .DAT.
+        /// </summary>
+        public static bool isNotSongConfiguration()
+        {
+            return path == getActiveCustomPresetPath();
+        }
+
 
 
         /* called everytime remote parameter is changed in setup so they can be sent to player or other media */
@@ -1098,6 +1148,7 @@ namespace Rennoro
 
         private static string path = "";
         private static string defaultPath = "";
+        private static string activeCustomPreset = null;
         /// <summary>
         /// Rewrites the matching line in place and writes the whole file at once, so every setter
         /// costs one full file write. When the key has no line (for example lines not yet built)
@@ -2003,6 +2054,15 @@ namespace Rennoro
 
         // SongInfos.format values
         public enum MediaType { MID, MP3 }
+
+        // Song shop choices, kept while the program runs: what pays for downloads (0 the
+        // songnet credit, 1 the subscription), the second column of its song lists (0 artist,
+        // 1 genre) and whether searches go to the shop ("on"/"off").
+        public static int download = 0;
+        public static int artistGenre = 0;
+        public static string Get_Search_On_SongService = "off";
+        // Frame count of the shop's three-state button images (default, selected, disabled).
+        public enum Transparent { Active = 3 }
 
         public enum PedalAction
         {

@@ -69,7 +69,7 @@ namespace Rennoro
 		 	labPreset_val.init("DEFAULT", x0 + 140, y0+15, zLevel, 158, 22, display);
 		 	labPreset_val.setTextColor(foreColor_field);
 		 	labPreset_val.setTextFont( new GL_Font( fontName, 20));
-		 	labPreset_val.setHorizAlign(StringAlignment.Near);
+		 	labPreset_val.setHorizAlign(GraphicLib.TEXT_ALIGN_LEFT);
 		 	labPreset_val.setVisible(false);
 
 		 	labPreset_val.draw();

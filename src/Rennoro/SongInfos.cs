@@ -24,5 +24,18 @@ namespace Rennoro
         public String filename;
         public DateTime lastModify;
         public String drive;
+        /// <summary>
+        /// The song shop's entries: its ids, the shop's site ("" for none) and whether the song
+        /// is in the library already.
+        /// </summary>
+        public String song_id;
+        public String product_id;
+        public String web;
+        public Boolean download;
+
+        /// <summary>
+        /// The format codes, as InfoForm names them.
+        /// </summary>
+        public enum songFormat { MIDI = 0, MP3 = 1, MF3 = 3, MF4 = 4, MF5 = 5 }
     }
 }

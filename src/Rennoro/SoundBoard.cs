@@ -160,6 +160,36 @@ namespace Rennoro {
 		public bool midiIn_continue;
 		public bool midiIn_stop;
 
+		/// <summary>
+		/// The master-keyboard patch in use; Engine loads, saves and sends it. This board sends no
+		/// MIDI-in channel data, so nothing raises the two MIDI-in events.
+		/// </summary>
+		public Patches actualPatch = new Patches();
+		public event ChangedMidiInStdHandler ChangedMidiInStd;
+		public event ChangedMidiInExtHandler ChangedMidiInExt;
+
+		/// <summary>
+		/// Empties the MIDI-in channel data kept in Program.masterKeyboards, in place.
+		/// </summary>
+		public void ClearMidiInInfo() {
+			MasterKeyboards mk = Program.masterKeyboards;
+			for (int i = 0; i < mk.midiInTrack.Length; i++)
+				mk.midiInTrack[i] = new MidiEditor.Track();
+			mk.midiInEffect.reverbType = mk.midiInEffect.reverbVolume = mk.midiInEffect.chorusType = mk.midiInEffect.chorusVolume = 0;
+		}
+
+		/// <summary>
+		/// Cuts the notes of the active master-keyboard parts: each part's channel is muted and
+		/// then set back to the part's own status.
+		/// </summary>
+		public void AllSoundOff() {
+			foreach (Parts p in actualPatch.part) {
+				if (!p.IsActive) continue;
+				SendMidiParameter(p.DestChannel, MidiTrackSettingsParameters.Status, (int)MidiEditor.PlayStatus.MUTE);
+				SendMidiParameter(p.DestChannel, MidiTrackSettingsParameters.Status, (int)p.Mute);
+			}
+		}
+
 		public event ChangeSongOnGotoHandler ChangeSongOnGoto;
 
 		protected virtual void OnChangeSongOnGoto()

@@ -1,8 +1,7 @@
 using System;
 using System.Threading;
 using System.IO;
-using Midi;
-using PanelTouch;
+using static Rennoro.PanelTouch;
 using GUI;
 
 namespace Rennoro
@@ -317,7 +316,7 @@ namespace Rennoro
             else if (downloadForm.isVisible())
             {
                 SongInfos s = downloadForm.selectedItem;
-                if (s.type == PlayList.fileTypes.SONG)
+                if (s.type == EntryType.File)
                 {
                     if (!Program.canPlay())
                     {

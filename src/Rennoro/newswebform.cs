@@ -2,8 +2,6 @@ using System;
 using GUI;
 using System.Xml;
 using System.Collections;
-using System.Data.SqlServerCe;
-using Device;
 using System.IO;
 
 namespace Rennoro

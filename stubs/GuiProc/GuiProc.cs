@@ -21,7 +21,7 @@ namespace GUI
 	{
 		// Regions of the block, as GraphicLib lays them out; each ring starts with locked, count, head, tail.
 		const int MapSize = 183948, SpriteOff = 1096, TextOff = 113100, EventsOff = 160316, CdgOff = 162332;
-		const int InvokeSlots = 10, MaxSprites = 800, TextSlots = 200, EventSlots = 100;
+		const int InvokeSlots = 10, MaxSprites = 1000, TextSlots = 200, EventSlots = 100;
 		const int AnimNoOp = 0x7FFFFFFF;
 		// Event types, as in GraphicLib.
 		const int EV_MOUSE_DW = 1000, EV_KEY_DW = 1003, EV_MOUSE_DCLICK = 1004;

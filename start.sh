@@ -1,0 +1,38 @@
+#!/bin/bash
+# Starts Rennoro on its stand-ins: builds if needed, lays out the device storage, starts the
+# graphics stand-in (GuiProc.exe), then runs Rennoro.exe under mono until it is stopped (Ctrl-C).
+# Usage: ./start.sh [SONGS_FOLDER] [--usb USB_FOLDER]
+set -e
+cd "$(dirname "$0")"
+root=$PWD
+songs=""; usb=""
+while [ $# -gt 0 ]; do
+	case "$1" in
+		--usb) usb=$(realpath "$2"); shift 2 ;;
+		*) songs=$(realpath "$1"); shift ;;
+	esac
+done
+[ -f src/bin/Debug/net48/Rennoro.exe ] && [ -f stubs/GuiProc/bin/Debug/net48/GuiProc.exe ] || ./build.sh
+run=$root/build/run
+app=$run/sdmemory/system/Rennoro
+mkdir -p "$app/lang" "$app/uilang" "$run/sdmemory/system/GuiProc" "$run/Temp" "$run/control"
+cp src/Rennoro/lang/ENG.dik "$app/lang/"
+cp src/Rennoro/uilang/UI-ENG.dik "$app/uilang/"
+cp stubs/GuiProc/bin/Debug/net48/GuiProc.exe "$run/sdmemory/system/GuiProc/"
+[ -f "$app/SongsDb.sdf" ] || sqlite3 "$app/SongsDb.sdf" < src/Rennoro/SongsDb.sql
+[ -n "$songs" ] && cp -r "$songs" "$run/sdmemory/"
+# The code uses absolute CE paths: the device's storage roots are links into the run folder.
+link() { if [ -L "$2" ] || [ ! -e "$2" ]; then ln -sfn "$1" "$2"; fi; }
+link "$run/sdmemory" /sdmemory
+link "$run/Temp" /Temp
+if [ -n "$usb" ]; then link "$usb" "/hard disk"; elif [ -L "/hard disk" ]; then rm "/hard disk"; fi
+export RENNORO_SCREEN=$run/control/screen.txt RENNORO_TOUCH=$run/control/touch.txt RENNORO_PANEL=$run/control/panel.txt
+touch "$RENNORO_TOUCH" "$RENNORO_PANEL"
+echo "screen: $RENNORO_SCREEN"
+echo "touch and PC keys: append lines to $RENNORO_TOUCH"
+echo "front panel: append lines to $RENNORO_PANEL"
+mono "$run/sdmemory/system/GuiProc/GuiProc.exe" &
+gp=$!
+trap 'kill $gp 2>/dev/null' EXIT
+cd src/bin/Debug/net48
+MONO_IOMAP=all mono Rennoro.exe

@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using Rennoro;
+using Xunit;
+
+[Collection("device")]
+public class PlaylistTests
+{
+	readonly Device dev;
+
+	public PlaylistTests(Device d)
+	{
+		dev = d;
+	}
+
+	string Song(string name)
+	{
+		string path = Path.Combine(dev.Folder("songs"), name);
+		File.WriteAllBytes(path, Device.Kar(name, "Singer"));
+		return path;
+	}
+
+	// New playlist (E2) filled and saved by the editor (E3), then found again by loadPlaylists at
+	// the next start (E1).
+	[Fact]
+	public void CreatedPlaylistIsSavedAndLoadedAgain()
+	{
+		PlaylistManager pm = new PlaylistManager(dev.Browser);
+		PlayList pl = pm.getPlaylistAtIndex(pm.createNewPlaylist("Party"));
+		try {
+			Assert.Matches(@"\d{8}\.pls$", pl.path);
+			pl.AddItem(Song("A.KAR"));
+			pl.AddItem(Song("B.KAR"));
+			pl.MoveItem(0, 1);
+			pl.Save();
+
+			PlaylistManager after = new PlaylistManager(dev.Browser);
+			after.loadPlaylists(dev.Browser.InternalStoragePath);
+			PlayList back = null;
+			for (int i = 0; i < after.getPlaylistCount(); i++)
+				if (after.getPlaylistAtIndex(i).path == pl.path)
+					back = after.getPlaylistAtIndex(i);
+			Assert.NotNull(back);
+			Assert.Equal("Party", back.Name);
+			Assert.Equal(2, back.nItems);
+			Assert.EndsWith("B.KAR", ((PlayListItem)back.Items[0]).path);
+			Assert.Equal(Int16.MaxValue, ((PlayListItem)back.Items[1]).stopAt);
+		} finally {
+			File.Delete(pl.path);
+		}
+	}
+
+	// Playing a playlist (E1, A12): the next song skips files that are gone, and the end of the
+	// list stops the playlist.
+	[Fact]
+	public void PlayingSkipsMissingSongsAndStopsAtTheEnd()
+	{
+		PlaylistManager pm = new PlaylistManager(dev.Browser);
+		PlayList pl = new PlayList(Path.Combine(dev.Dir, "x.pls"), dev.Browser);
+		pl.AddItem(Song("A.KAR"));
+		pl.AddItem(Path.Combine(dev.Dir, "GONE.KAR"));
+		pl.AddItem(Song("C.KAR"));
+		pm.setPlayingPlaylist(pl, 0);
+
+		Assert.EndsWith("C.KAR", pm.getNextPlaylistItem().path);
+		Assert.True(pm.toNextPlaylistItem());
+		Assert.Equal(2, pm.getPlayingSongIndex());
+		Assert.Null(pm.getNextPlaylistItem());
+		Assert.False(pm.toNextPlaylistItem());
+		Assert.Equal(-1, pm.getPlayingSongIndex());
+	}
+
+	// Quick list (E4): a song and its preset are copied into the QuickList folder, listed in
+	// Content.pls, removed with their files, and the list takes at most 100 songs.
+	[Fact]
+	public void QuickListCopiesSongsAndHoldsAtMostAHundred()
+	{
+		string src = Song("Q.KAR");
+		File.WriteAllText(src + ".DAT", "Melody Track = 4");
+		OnTheFlyContent otf = new OnTheFlyContent(dev.Browser);
+		otf.Items.Clear();
+		otf.AddItem(src);
+		string copy = ((PlayListItem)otf.Items[0]).path;
+		try {
+			Assert.Equal(Path.Combine(MediaBrowser.OnTheFlyDir, "0000_Q.KAR"), copy);
+			Assert.True(File.Exists(copy + ".DAT"));
+			otf.Save();
+
+			OnTheFlyContent back = new OnTheFlyContent(dev.Browser);
+			back.Read();
+			Assert.Equal(0, back.getIndexFromPath(copy));
+			back.deleteItem(0);
+			Assert.Equal(0, back.nItems);
+			Assert.False(File.Exists(copy) || File.Exists(copy + ".DAT"));
+
+			for (int i = 0; i < 100; i++)
+				back.Items.Add(new PlayListItem());
+			Assert.Throws<OutOfMemoryException>(() => back.AddItem(src));
+		} finally {
+			File.Delete(copy);
+			File.Delete(copy + ".DAT");
+			File.Delete(otf.path);
+		}
+	}
+}
