@@ -3,8 +3,8 @@
  * work on standard files:
  * - the fast song db: 1000-byte song records in memory, internal songs first and external ones
  *   (setExtSongs/insertSongInfo(ext)) at the end, with the searches by field (SEARCH_FAST_DB_MODE);
- * - song info from the file: MIDI/KAR (KAR @T lines, else the first track's name; tempo, key, length,
- *   markers) and MP3 (ID3v2/ID3v1 tags, length from the bit rate);
+ * - song info from the file: MIDI/KAR (the program's FF 4B tags, KAR @T lines, else the first track's
+ *   name; tempo, key, length, markers) and MP3 (ID3v2/ID3v1 tags, length from the bit rate);
  * - Standard MIDI and KAR files: TPQN, tempo, bars and beats, lyrics lines and syllables (FF05 lyrics,
  *   or KAR FF01 text with / and \ breaks), FF06 markers, chords from XF chord events or chord-shaped
  *   text events outside the lyrics, the track table of the MIDI editor (per channel), GS effects;
@@ -385,8 +385,8 @@ static void add_chord(Song *s, const char *name, uint32_t tick)
 static void analyze(Song *s, int full)
 {
 	Ev *E = s->ev.p;
-	int n = s->ev.n, i, nT = 0, lt = -1, ltype = 0;
-	char tname[130] = "";
+	int n = s->ev.n, i, nT = 0, lt = -1, ltype = 0, tags = 0, ubpm = 0;
+	char tname[130] = "", kt[2][130] = {"", ""};
 	int prg[16] = {0}, used[16] = {0}, seen[16] = {0}, rev[4] = {64, 4, 64, 2};   /* GS reverb level/macro, chorus level/macro */
 	/* first values kept per channel: volume, pan, bank, chorus, reverb, release, cutoff, resonance, decay */
 	static const u8 ccs[9] = {7, 10, 0, 93, 91, 72, 74, 71, 75}, ccoff[9] = {2, 3, 4, 6, 7, 14, 15, 16, 17};
@@ -411,9 +411,22 @@ static void analyze(Song *s, int full)
 		else if (e->type == 3 && e->trk == 0 && !tname[0])
 			scopy(tname, d, e->len, sizeof tname);
 		else if (e->type == 1 && e->len > 2 && d[0] == '@' && d[1] == 'T' && nT < 2)
-			scopy(nT++ ? s->artist : s->title, d + 2, e->len - 2, 130);
+			scopy(kt[nT++], d + 2, e->len - 2, 130);
+		else if (e->type == 0x4B && e->trk == 0 && e->len && d[0] < 6 && (0x2E >> d[0] & 1) && !(tags & 1 << d[0])) {
+			/* MidiRW's tags, FF 4B len subtype text (trimmed): 1 genre, 2 artist, 3 author, 5 user bpm */
+			char t[130], *dst[] = {0, s->genre, s->artist, s->author, 0, t};
+			const u8 *p = d + 1;
+			int l = e->len - 1;
+			while (l && *p <= ' ') p++, l--;
+			while (l && p[l - 1] <= ' ') l--;
+			scopy(dst[d[0]], p, l, 130);
+			if (d[0] == 5) ubpm = atoi(t);
+			tags |= 1 << d[0];
+		}
 	}
-	if (!s->title[0]) strcpy(s->title, tname);
+	/* a file saved by the program (tags present) has its edited title as the first track's name */
+	strcpy(s->title, (tags && tname[0]) || !kt[0][0] ? tname : kt[0]);
+	if (!(tags & 4)) strcpy(s->artist, kt[1]);
 	s->us0 = s->tempo.n ? AT(s->tempo, Tempo, 0).us : 500000;
 	s->bpm = (60000000 + s->us0 / 2) / s->us0;
 	s->ms = tick2ms(s, s->total);
@@ -505,7 +518,10 @@ static void analyze(Song *s, int full)
 			}
 		}
 	}
-	if (!full) return;
+	if (!full) {
+		if (ubpm > 0) s->bpm = ubpm;   /* the info record's bpm; the board keeps the file's tempo */
+		return;
+	}
 	for (i = 0; i < s->bars.n; i++) *(uint32_t *)vadd(&s->barms, 4) = tick2ms(s, AT(s->bars, uint32_t, i));
 	efx = rev[2] | rev[3] << 8 | rev[0] << 16 | (uint32_t)rev[1] << 24;
 	/* editor track table: one entry per channel */
