@@ -988,32 +988,14 @@ int GetSongInfo(const u8 *entry, int entryLength, u8 *sInfo, const char *nomeFil
 	return info(entry, entryLength, entryLength >= 128 ? entry + entryLength - 128 : NULL, entryLength, sInfo);
 }
 
-/* Opens a device path ("\/sdmemory/songs\x.MID", "\Hard Disk\x.KAR"): \ as /, letter case ignored. */
+#include "cepath.h"
+
+/* Opens a device path ("\\/sdmemory/songs\\x.MID", "\\Hard Disk\\x.KAR") mapped by mappath. */
 static FILE *openpath(const char *in)
 {
-	char p[1024], q[2048] = "";
-	int n = 0;
-	for (; *in && n < 1000; in++) {
-		char c = *in == '\\' ? '/' : *in;
-		if (!(c == '/' && n && p[n - 1] == '/')) p[n++] = c;
-	}
-	p[n] = 0;
-	FILE *f = fopen(p, "rb");
-	if (f || p[0] != '/') return f;
-	for (char *sv, *c = strtok_r(p, "/", &sv); c; c = strtok_r(NULL, "/", &sv)) {
-		struct stat st;
-		size_t l = strlen(q);
-		snprintf(q + l, sizeof q - l, "/%s", c);
-		if (!stat(q, &st)) continue;
-		q[l] = 0;
-		DIR *d = opendir(l ? q : "/");
-		struct dirent *de = NULL;
-		while (d && (de = readdir(d)) && strcasecmp(de->d_name, c)) ;
-		if (!d || !de) { if (d) closedir(d); return NULL; }
-		snprintf(q + l, sizeof q - l, "/%s", de->d_name);
-		closedir(d);
-	}
-	return fopen(q, "rb");
+	char p[4096];
+	mappath(in, p, sizeof p);
+	return fopen(p, "rb");
 }
 
 int GetSongInfoOpenFile(int entryLength, u8 *sInfo, const char *nomeFile)

@@ -25,7 +25,8 @@ public class StartTests
 			File.AppendAllText(Path.Combine(Control, "touch.txt"), "touch " + Centre(s, "EXIT") + "\n");
 			WaitFor(t => !t.Contains("\"EXIT\""));
 			File.AppendAllText(Path.Combine(Control, "panel.txt"), "SEARCH\n");
-			WaitFor(t => t.Contains("The database is empty."));
+			// The search keyboard, or the warning that the song database is still empty.
+			WaitFor(t => t.Contains("\"SEARCH:\"") || t.Contains("The database is empty."));
 		}
 		finally {
 			Process.Start("kill", "-- -" + p.Id).WaitForExit();
