@@ -154,4 +154,22 @@ public class SongLibraryTests
 		byte[] file = File.ReadAllBytes(path);
 		Assert.Equal(audio, new System.ArraySegment<byte>(file, file.Length - audio.Length, audio.Length));
 	}
+
+	// Search results and the info form read songs back from the fast song db: an MP3's length is
+	// kept in ms, which does not fit 16 bits.
+	[Fact]
+	public void FastDbGivesBackAnMp3sWholeLength()
+	{
+		SongInfos si = new SongInfos();
+		si.titolo = "Long Mp3";
+		si.path = @"\sdmemory\songs\LONG.MP3";
+		si.filename = "LONG.MP3";
+		si.format = 1;
+		si.length = 215000;
+		Assert.True(ExtractInterface.AddInfos(si));
+		SongInfos back = new SongInfos();
+		ExtractInterface.GetInfosItem(ref back, ExtractInterface.GetNumSongs() - ExtractInterface.GetExtSongs() - 1);
+		Assert.Equal("LONG.MP3", back.filename);
+		Assert.Equal(215000, back.length);
+	}
 }

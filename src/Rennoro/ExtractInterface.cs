@@ -803,7 +803,7 @@ namespace Rennoro
 			sInfo.autore = Byte2String(cfile, (int)POS_IN_TRANSF_BUFFER.Autore);
 			sInfo.bpm = BitConverter.ToInt16(cfile, (int)POS_IN_TRANSF_BUFFER.Bpm);
 			sInfo.keySign = Byte2String(cfile, (int)POS_IN_TRANSF_BUFFER.KeySign);
-			sInfo.length = BitConverter.ToInt16(cfile, (int)POS_IN_TRANSF_BUFFER.Length);
+			sInfo.length = BitConverter.ToInt32(cfile, (int)POS_IN_TRANSF_BUFFER.Length);
 			// Here the marker counts only when the byte is exactly 1, while the GetInfos readers
 			// accept any non-zero byte.
 			sInfo.marker = (cfile[552] == 1);
