@@ -17,7 +17,7 @@ public class DatabaseTests
 
 	// The flash copy of the song db, made from the schema shipped with the code, in a fresh
 	// application folder.
-	string FlashDb()
+	internal string FlashDb()
 	{
 		string dir = dev.Folder(Guid.NewGuid().ToString("N"));
 		string sql = typeof(DatabaseTests).Assembly.Location;

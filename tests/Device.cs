@@ -33,7 +33,7 @@ public class Device : IDisposable
 	{
 		if (Directory.Exists(root))
 			return;
-		Run("ln", "-s " + Folder(root.Substring(1)) + " " + root);
+		Run("ln", "-sfn " + Folder(root.Substring(1)) + " " + root);
 		links.Add(root);
 	}
 

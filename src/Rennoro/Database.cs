@@ -2207,8 +2207,8 @@ namespace Rennoro
 
 			// Working copies with room for one new artist and genre per file. Only the filled part
 			// is kept at the end.
-			SongInfos[] fastartist = new SongInfos[fastartistDB.Length+mediaBrowser.fInfos.Length-1];
-			SongInfos[] fastgenres = new SongInfos[fastgenresDB.Length+mediaBrowser.fInfos.Length-1];
+			SongInfos[] fastartist = new SongInfos[fastartistDB.Length+mediaBrowser.fInfos.Length];
+			SongInfos[] fastgenres = new SongInfos[fastgenresDB.Length+mediaBrowser.fInfos.Length];
 			fastartistDB.CopyTo(fastartist,0);
 			fastgenresDB.CopyTo(fastgenres,0);
 			int newgenre=0;

@@ -157,7 +157,7 @@ namespace Rennoro
 			len = textLines.Count;
 			// The loop ends only when the last text line has been emitted. Steps that synthesise
 			// an event decrement i, so a colour event can be read again on the next pass.
-			for (i=0; row+1 < len; i++)
+			for (i=0; row+1 < len || offset < ((TEXT_EV)textLines[row]).Text.Length; i++)
 			{
 				// get the next super color event
 				if (i < colorList.Count)
@@ -172,7 +172,7 @@ namespace Rennoro
 				if (evColor.row > row+1 || i >= colorList.Count)
 				{
 					evColor = new SYL_EV();
-					evColor.row = (short)(row+1);
+					evColor.row = (short)Math.Min(row+1, len-1);
 					evColor.offset = 127;						// force to display next line
 					evColor.Tick = ((TEXT_EV)(textLines[(int)evColor.row])).Tick;	// force delaTa Time to be 0
 					i--;
