@@ -25,7 +25,10 @@ cp stubs/GuiProc/bin/Debug/net48/GuiProc.exe "$run/sdmemory/system/GuiProc/"
 link() { if [ -L "$2" ] || [ ! -e "$2" ]; then ln -sfn "$1" "$2"; fi; }
 link "$run/sdmemory" /sdmemory
 link "$run/Temp" /Temp
-if [ -n "$usb" ]; then link "$usb" "/hard disk"; elif [ -L "/hard disk" ]; then rm "/hard disk"; fi
+# The code names the USB stick both \hard disk and \Hard Disk; names are case-sensitive here.
+for u in "/hard disk" "/Hard Disk"; do
+	if [ -n "$usb" ]; then link "$usb" "$u"; elif [ -L "$u" ]; then rm "$u"; fi
+done
 export RENNORO_SCREEN=$run/control/screen.txt RENNORO_TOUCH=$run/control/touch.txt RENNORO_PANEL=$run/control/panel.txt
 touch "$RENNORO_TOUCH" "$RENNORO_PANEL"
 echo "screen: $RENNORO_SCREEN"
