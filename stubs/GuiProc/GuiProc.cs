@@ -28,7 +28,7 @@ namespace GUI
 
 		class Item
 		{
-			public int x, y, h, pictId, pictFr;
+			public int x, y, h, pictId, pictFr, left; // left: where a centred or right-aligned text starts
 			public uint col;
 			public string text;
 		}
@@ -210,14 +210,15 @@ namespace GUI
 					continue;
 				// A filled rectangle covers what overlaps it (a text taken as len*h/2 by h, a picture as a point).
 				if (t.fillRect)
-					s.items.RemoveAll(i => i.x + (i.text ?? "").Length * i.h / 2 >= t.rectX && i.x < t.rectX + t.rectW
+					s.items.RemoveAll(i => i.left + (i.text ?? "").Length * i.h / 2 >= t.rectX && i.left < t.rectX + t.rectW
 						&& i.y + i.h >= t.rectY && i.y < t.rectY + t.rectH);
 				string text = t.text;
 				text = text.Substring(0, (text + "\0").IndexOf('\0'));
 				if (text != "")
-					Draw(s, new Item { x = t.textX, y = t.textY, h = t.fontHeight, col = Argb(t.textCol), text = text, pictId = -1 });
+					Draw(s, new Item { x = t.textX, y = t.textY, h = t.fontHeight, col = Argb(t.textCol), text = text, pictId = -1,
+						left = t.textX - (t.align == 2 ? 2 : t.align == 6 ? 1 : 0) * text.Length * t.fontHeight / 4 });
 				if (t.pictID >= 0)
-					Draw(s, new Item { x = t.pictX, y = t.pictY, pictId = t.pictID, pictFr = t.pictFr });
+					Draw(s, new Item { x = t.pictX, y = t.pictY, left = t.pictX, pictId = t.pictID, pictFr = t.pictFr });
 				dirty = true;
 			}
 			Marshal.WriteInt32(b, TextOff + 8, (int)head);
@@ -304,7 +305,7 @@ namespace GUI
 					s.display == 0 ? "LCD" : s.display == 1 ? "TV" : "D" + s.display, s.id, s.z, s.x, s.y, s.w, s.h,
 					s.offX, s.offY, s.frame, s.alpha, s.refId >= 0 ? "virt=" + s.refId + " " : "", s.src);
 				// Only what lies in the sprite's window (offset and size) on its surface.
-				foreach (Item i in s.items.Where(i => i.x < s.offX + s.w && i.y + i.h >= s.offY && i.y < s.offY + s.h).OrderBy(i => i.y).ThenBy(i => i.x))
+				foreach (Item i in s.items.Where(i => i.left < s.offX + s.w && i.y + i.h >= s.offY && i.y < s.offY + s.h).OrderBy(i => i.y).ThenBy(i => i.x))
 					if (i.text != null)
 						o.AppendFormat("  text x={0} y={1} col={2:X8} \"{3}\"\n", i.x - s.offX, i.y - s.offY, i.col, i.text);
 					else

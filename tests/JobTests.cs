@@ -1,0 +1,279 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+// The screen file of a running program (start.sh): waits on it, finds sprites in it, and appends
+// touches and panel keys to the control files.
+static class ScreenFile
+{
+	public static readonly string Root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(ScreenFile).Assembly.Location), "../../../.."));
+	public static readonly string Control = Path.Combine(Root, "build/run/control");
+
+	public static string WaitFor(Func<string, bool> shown, int seconds = 120)
+	{
+		string file = Path.Combine(Control, "screen.txt");
+		for (int i = 0; i < seconds * 10; i++) {
+			string s = File.Exists(file) ? File.ReadAllText(file) : "";
+			if (shown(s))
+				return s;
+			Thread.Sleep(100);
+		}
+		throw new TimeoutException(File.Exists(file) ? File.ReadAllText(file) : "no screen");
+	}
+
+	// The middle of the sprite that holds the item (a quoted text, or a picture such as "img=NAME").
+	public static string Centre(string screen, string item)
+	{
+		Match m = Regex.Match(screen, "x=(\\d+) y=(\\d+) w=(\\d+) h=(\\d+)[^\\n]*\\n(  [^\\n]*\\n)*?  [^\\n]*" + Regex.Escape(item));
+		Assert.True(m.Success, item);
+		int[] v = new int[4];
+		for (int i = 0; i < 4; i++)
+			v[i] = int.Parse(m.Groups[i + 1].Value);
+		return (v[0] + v[2] / 2) + " " + (v[1] + v[3] / 2);
+	}
+
+	// Just inside where a text starts: a row of a list, a key of the keyboard.
+	public static string At(string screen, string text)
+	{
+		Match m = Regex.Match(screen, "x=(\\d+) y=(\\d+) w=[^\\n]*\\n(  [^\\n]*\\n)*?  text x=(-?\\d+) y=(-?\\d+) [^\\n]*\"" + Regex.Escape(text) + "\"");
+		Assert.True(m.Success, text);
+		return (int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[4].Value) + 8) + " " + (int.Parse(m.Groups[2].Value) + int.Parse(m.Groups[5].Value) + 10);
+	}
+
+	public static void Touch(string at)
+	{
+		File.AppendAllText(Path.Combine(Control, "touch.txt"), "touch " + at + "\n");
+	}
+
+	public static void Panel(params string[] keys)
+	{
+		File.AppendAllText(Path.Combine(Control, "panel.txt"), string.Join("\n", keys) + "\n");
+	}
+}
+
+// Runs the program once for the class with the songs folder (songs/Demo.KAR: lyrics, markers
+// Intro/Verse/Chorus at bars 1/3/7, 120 bpm, about 20 s).
+public class ProgramRun : IDisposable
+{
+	readonly bool hadStorage = Directory.Exists("/sdmemory"), hadTemp = Directory.Exists("/Temp");
+	readonly Process p;
+
+	public ProgramRun()
+	{
+		File.Delete(Path.Combine(ScreenFile.Control, "screen.txt"));
+		p = Process.Start(new ProcessStartInfo("setsid", "./start.sh songs") { WorkingDirectory = ScreenFile.Root, UseShellExecute = false });
+		ScreenFile.WaitFor(t => t.Contains("\"SETUP\"") && t.Contains("\"FILES\"") && !t.Contains("splash"));
+	}
+
+	public void Dispose()
+	{
+		Process.Start("kill", "-- -" + p.Id).WaitForExit();
+		p.WaitForExit();
+		if (!hadStorage)
+			File.Delete("/sdmemory");
+		if (!hadTemp)
+			File.Delete("/Temp");
+	}
+}
+
+// One test a job, through the panel keys and touches of the running program, read off its screen.
+// Each starts and ends on the song library with no song in play.
+public class JobTests : IClassFixture<ProgramRun>
+{
+	const string Idle = "\"Title (select a song)\"";
+
+	static string WaitFor(Func<string, bool> shown, int seconds = 20) { return ScreenFile.WaitFor(shown, seconds); }
+	static void Tap(string screen, string item) { ScreenFile.Touch(ScreenFile.Centre(screen, item)); }
+	static void Panel(params string[] keys) { ScreenFile.Panel(keys); }
+
+	static bool Library(string s) { return s.Contains(Idle) && s.Contains("\"FILES\"") && s.Contains("\"Add to Quick\""); }
+	// The play status icon: 1 play, 0 pause, 4 stop.
+	static int Status(string s) { return int.Parse(Regex.Match(s, "frame=(\\d+) alpha=\\d+ img=topbar_status_").Groups[1].Value); }
+	// The bar of the header's bar.beat label.
+	static int Bar(string s) { Match m = Regex.Match(s, "\"(\\d+)\\.\\d\""); return m.Success ? int.Parse(m.Groups[1].Value) : -1; }
+	static string Colour(string s, string text) { return Regex.Match(s, "col=(\\w+) \"" + Regex.Escape(text) + "\"").Groups[1].Value; }
+
+	// The library in the songs folder, with Demo, its only song, selected.
+	static void OpenSongs()
+	{
+		Tap(WaitFor(Library), "\"FILES\"");
+		string s = WaitFor(t => t.Contains("/sdmemory/songs:") || t.Contains("\"songs\""));
+		if (!s.Contains("/sdmemory/songs:"))
+			ScreenFile.Touch(ScreenFile.At(s, "songs"));
+		WaitFor(t => t.Contains("/sdmemory/songs:"));
+	}
+
+	static string Play()
+	{
+		OpenSongs();
+		Panel("PLAY");
+		return WaitFor(t => t.Contains("\"Demo - Rennoro\"") && Status(t) == 1);
+	}
+
+	// The first STOP pauses, the second stops.
+	static void Stop()
+	{
+		Panel("STOP");
+		if (!Library(WaitFor(t => Status(t) != 1 || Library(t))))
+			Panel("STOP");
+		WaitFor(t => Library(t) && Status(t) == 4);
+	}
+
+	// Characters sung so far on the lyrics view: a highlight is a second text drawn at a row's place.
+	static int Sung(string s)
+	{
+		Match b = Regex.Match(s, "\\n\\S[^\\n]*\\n(  [^\\n]*\\n)*?  text [^\\n]*\"Like a diamond in the sky\"\\n(  [^\\n]*\\n)*");
+		var rows = new System.Collections.Generic.HashSet<string>();
+		int n = 0;
+		foreach (Match m in Regex.Matches(b.Value, "text x=(-?\\d+) y=(-?\\d+) col=\\w+ \"([^\"]*)\""))
+			if (!rows.Add(m.Groups[1].Value + "," + m.Groups[2].Value))
+				n += m.Groups[3].Length;
+		return n;
+	}
+
+	[Fact]
+	public void PlayShowsTheLyricsAndTheHighlightMoves()
+	{
+		Play();
+		int sung = Sung(WaitFor(t => t.Contains("\"How I wonder what you are\"") && Sung(t) > 0));
+		WaitFor(t => Sung(t) > sung + 5);
+		Stop();
+	}
+
+	[Fact]
+	public void StopPausesThenStops()
+	{
+		Play();
+		Panel("STOP");
+		string s = WaitFor(t => Status(t) == 0);
+		string left = Regex.Match(s, "\"-\\d\\d:\\d\\d\"").Value;
+		Thread.Sleep(1500);
+		s = WaitFor(t => true);
+		Assert.Contains(left, s);
+		Assert.Contains("\"Twinkle twinkle\"", s);
+		Panel("STOP");
+		WaitFor(t => Library(t) && Status(t) == 4);
+	}
+
+	[Fact]
+	public void KeyAndTempoKeysChangeTheHeader()
+	{
+		Play();
+		Panel("KEY_INC", "KEY_INC", "BPM_INC");
+		WaitFor(t => t.Contains("\"[+2]\"") && t.Contains("\"[+1]\""));
+		Stop();
+	}
+
+	[Fact]
+	public void MixerShowsTheSixGroupsOfAMidiSong()
+	{
+		Tap(Play(), "\"MIXER\"");
+		WaitFor(t => t.Contains("\"DRUM\"") && t.Contains("\"BASS\"") && t.Contains("\"GUITAR\"") && t.Contains("\"KEYBOARD\"")
+			&& t.Contains("\"ORCHESTRA\"") && t.Contains("\"WIND\""));
+		Stop();
+	}
+
+	[Fact]
+	public void MarkerListJumpsToTheChorus()
+	{
+		Play();
+		// A jump asked for while the song is still being sent to the board (bar 1) is dropped.
+		Tap(WaitFor(t => Bar(t) == 2), "img=topbar_btn_marker_");
+		WaitFor(t => t.Contains("\"Intro\"") && t.Contains("\"Verse\"") && t.Contains("\"Chorus\""));
+		Panel("DN", "DN", "ENTER");
+		// Played on from bar 2, the song would need 8 s to get there.
+		WaitFor(t => Bar(t) >= 6 && Status(t) == 1, 5);
+		Stop();
+	}
+
+	[Fact]
+	public void DjKeyShowsTheCueModesAndSwitchesThem()
+	{
+		WaitFor(Library);
+		Panel("DJ");
+		string s = WaitFor(t => t.Contains("\"WIZARD\"") && t.Contains("\"SHORT\"") && t.Contains("\"IMMEDIATE\""));
+		string on = Colour(s, "X-FADE"), off = Colour(s, "IMMEDIATE");
+		Assert.NotEqual(on, off);
+		Tap(s, "\"IMMEDIATE\"");
+		s = WaitFor(t => Colour(t, "IMMEDIATE") == on && Colour(t, "X-FADE") == off);
+		Tap(s, "\"X-FADE\"");
+		WaitFor(t => Colour(t, "IMMEDIATE") == off && Colour(t, "X-FADE") == on);
+		Panel("DJ");
+		WaitFor(t => !t.Contains("\"WIZARD\""));
+	}
+
+	[Fact]
+	public void RecKeyRecordsAndSavesTheRecording()
+	{
+		WaitFor(Library);
+		Panel("REC");
+		WaitFor(t => t.Contains("\"RECORDING SETUP\""));
+		Panel("REC");
+		WaitFor(t => t.Contains("\"STOP\"") && t.Contains("\"Time 00:01"));
+		Panel("REC");
+		Tap(WaitFor(t => t.Contains("\"Do you want to save this recording?\"")), "\"YES\"");
+		string s = WaitFor(t => t.Contains("\"FILE NAME:\""));
+		string file = Path.Combine(ScreenFile.Root, "build/run/sdmemory/Recorded files", Regex.Match(s, "\"(rec_\\d+)\"").Groups[1].Value + ".MP3");
+		ScreenFile.Touch(ScreenFile.At(s, "OK"));
+		try {
+			WaitFor(t => !t.Contains("\"FILE NAME:\"") && File.Exists(file));
+			Assert.True(new FileInfo(file).Length > 0);
+		}
+		finally {
+			File.Delete(file);
+		}
+		Panel("ESC");
+		WaitFor(Library);
+	}
+
+	[Fact]
+	public void LongEnterShowsTheHelpOfTheKeysPressed()
+	{
+		WaitFor(Library);
+		Panel("ENTER long");
+		WaitFor(t => t.Contains("\" SONG LIBRARY\"") && t.Contains("\"Choose a song in the list and press ENTER to load it or\""));
+		// The ENTER release and the next key close the window; a key then shows its own help.
+		Panel("PLAY");
+		string s = WaitFor(t => !t.Contains("\" SONG LIBRARY\""));
+		if (!s.Contains("\" PLAY\""))
+			Panel("PLAY");
+		WaitFor(t => t.Contains("\" PLAY\"") && t.Contains("\"Plays the selected song. While a song is paused it\""));
+		Panel("ESC");
+		Assert.True(Library(WaitFor(t => !t.Contains("\" PLAY\""))));
+		Assert.Equal(4, Status(WaitFor(t => true)));
+	}
+
+	// Setup, DATABASE, HARD DISK, YES, then back to the library.
+	static void Rebuild()
+	{
+		Tap(WaitFor(Library), "\"SETUP\"");
+		Tap(WaitFor(t => t.Contains("\"DATABASE\"")), "\"DATABASE\"");
+		Tap(WaitFor(t => t.Contains("\"REBUILD DATABASE\"")), "\"HARD DISK\"");
+		Tap(WaitFor(t => t.Contains("\"Rebuild Database HD\"")), "\"YES\"");
+		Tap(WaitFor(t => !t.Contains("\"Rebuild Database HD\"") && !t.Contains("\"Rebuilding database\"")), "\"EXIT\"");
+		Tap(WaitFor(Library), "\"ARTISTS\"");
+	}
+
+	[Fact]
+	public void DatabaseRebuildFollowsTheSongsOnDisk()
+	{
+		Encoding Latin1 = Encoding.GetEncoding(28591);
+		string song = Path.Combine(ScreenFile.Root, "build/run/sdmemory/songs/Zephyro.KAR");
+		byte[] kar = File.ReadAllBytes(Path.Combine(ScreenFile.Root, "songs/Demo.KAR"));
+		File.WriteAllBytes(song, Latin1.GetBytes(Latin1.GetString(kar).Replace("Rennoro", "Zephyro")));
+		try {
+			Rebuild();
+			WaitFor(t => t.Contains("\"ZEPHYRO\"") && t.Contains("\"RENNORO\""));
+		}
+		finally {
+			File.Delete(song);
+		}
+		Rebuild();
+		WaitFor(t => t.Contains("\"RENNORO\"") && !t.Contains("\"ZEPHYRO\""));
+		OpenSongs();
+	}
+}
