@@ -55,7 +55,7 @@ static class ScreenFile
 	}
 }
 
-// Runs the program once for the class with the songs folder (songs/Demo.KAR: lyrics, markers
+// Runs the program (once for a test class) with the songs folder (songs/Demo.KAR: lyrics, markers
 // Intro/Verse/Chorus at bars 1/3/7, 120 bpm, about 20 s).
 public class ProgramRun : IDisposable
 {
