@@ -95,6 +95,8 @@ public class JobTests : IClassFixture<ProgramRun>
 	static int Status(string s) { return int.Parse(Regex.Match(s, "frame=(\\d+) alpha=\\d+ img=topbar_status_").Groups[1].Value); }
 	// The bar of the header's bar.beat label.
 	static int Bar(string s) { Match m = Regex.Match(s, "\"(\\d+)\\.\\d\""); return m.Success ? int.Parse(m.Groups[1].Value) : -1; }
+	// The seconds left of the song in play.
+	static int Left(string s) { return int.Parse(Regex.Match(s, "\"-\\d\\d:(\\d\\d)\"").Groups[1].Value); }
 	static string Colour(string s, string text) { return Regex.Match(s, "col=(\\w+) \"" + Regex.Escape(text) + "\"").Groups[1].Value; }
 
 	// The library in the songs folder, with Demo, its only song, selected.
@@ -206,8 +208,8 @@ public class JobTests : IClassFixture<ProgramRun>
 		WaitFor(t => !t.Contains("\"WIZARD\""));
 	}
 
-	[Fact]
-	public void RecKeyRecordsAndSavesTheRecording()
+	// From the library: the REC page, a recording started and stopped, saved under the name proposed.
+	static string Record()
 	{
 		WaitFor(Library);
 		Panel("REC");
@@ -217,8 +219,14 @@ public class JobTests : IClassFixture<ProgramRun>
 		Panel("REC");
 		Tap(WaitFor(t => t.Contains("\"Do you want to save this recording?\"")), "\"YES\"");
 		string s = WaitFor(t => t.Contains("\"FILE NAME:\""));
-		string file = Path.Combine(ScreenFile.Root, "build/run/sdmemory/Recorded files", Regex.Match(s, "\"(rec_\\d+)\"").Groups[1].Value + ".MP3");
 		ScreenFile.Touch(ScreenFile.At(s, "OK"));
+		return Path.Combine(ScreenFile.Root, "build/run/sdmemory/Recorded files", Regex.Match(s, "\"(rec_\\d+)\"").Groups[1].Value + ".MP3");
+	}
+
+	[Fact]
+	public void RecKeyRecordsAndSavesTheRecording()
+	{
+		string file = Record();
 		try {
 			WaitFor(t => !t.Contains("\"FILE NAME:\"") && File.Exists(file));
 			Assert.True(new FileInfo(file).Length > 0);
@@ -275,5 +283,83 @@ public class JobTests : IClassFixture<ProgramRun>
 		Rebuild();
 		WaitFor(t => t.Contains("\"RENNORO\"") && !t.Contains("\"ZEPHYRO\""));
 		OpenSongs();
+	}
+
+	[Fact]
+	public void EnterWhilePlayingCuesTheNextSongAndGotoJumpsIntoIt()
+	{
+		Play();
+		Tap(WaitFor(t => t.Contains("\"Next song: No song\"") && Bar(t) >= 4), "\"SONGS\"");
+		WaitFor(t => t.Contains("\"Add to Quick\"") && t.Contains("/sdmemory/songs:"));
+		Panel("ENTER");
+		// The footer names the cued song under the header's.
+		int left = Left(WaitFor(t => t.Contains("\"NEXT\"") && Regex.Matches(t, "\"Demo - Rennoro\"", RegexOptions.IgnoreCase).Count == 2));
+		Panel("GOTO");
+		WaitFor(t => t.Contains("\"Next song: No song\"") && Left(t) > left, 8);
+		Stop();
+	}
+
+	[Fact]
+	public void SearchTypedOnTheKeyboardFindsTheSong()
+	{
+		Rebuild();
+		Panel("SEARCH");
+		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"SEARCH:\"")), "D"));
+		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"D\"") && t.Contains("\"e\"")), "e"));
+		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"De\"")), "OK"));
+		WaitFor(t => !t.Contains("\"SEARCH:\"") && t.Contains(" Midi: 1, MP3: 0") && t.Contains("\"DEMO\""));
+		OpenSongs();
+	}
+
+	[Fact]
+	public void NewPlaylistGetsTheSongAddedInItsEditor()
+	{
+		string lists = Path.Combine(ScreenFile.Root, "build/run/sdmemory/system/Playlist");
+		int had = Directory.GetFiles(lists).Length;
+		Tap(WaitFor(t => Library(t) && t.Contains("\"PLAYLIST\"")), "\"PLAYLIST\"");
+		Tap(WaitFor(t => t.Contains("\"New Playlist\"")), "\"New Playlist\"");
+		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"PLAYLIST NAME:\"")), "Z"));
+		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"Z\"") && t.Contains("\"q\"")), "q"));
+		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"Zq\"")), "OK"));
+		WaitFor(t => t.Contains("\"ADD\"") && t.Contains("\"INSERT\""));
+		OpenSongs();
+		Tap(WaitFor(t => true), "\"ADD\"");
+		Tap(WaitFor(t => t.Contains("\"001\"")), "\"EXIT\"");
+		WaitFor(t => t.Contains("\"Zq\"") && t.Contains("\"1 songs\""));
+		Assert.Equal(had + 1, Directory.GetFiles(lists).Length);
+		// Deleted again: the first row below New Playlist, the only playlist.
+		Panel("DN");
+		Tap(WaitFor(t => Regex.IsMatch(t, "col=00FFFFFF \"Zq\"")), "\"DEL\"");
+		Tap(WaitFor(t => t.Contains("\"Delete Playlist\"")), "\"YES\"");
+		Tap(WaitFor(t => !t.Contains("\"Zq\"")), "\"FILES\"");
+		Assert.Equal(had, Directory.GetFiles(lists).Length);
+		OpenSongs();
+	}
+
+	[Fact]
+	public void MicrophonePresetSetsItsReverbAndExitAsksToSave()
+	{
+		Tap(WaitFor(Library), "\"SETUP\"");
+		Tap(WaitFor(t => t.Contains("\"MICROPHONE\"")), "\"MICROPHONE\"");
+		Tap(WaitFor(t => t.Contains("\"BALLAD\"") && !t.Contains("\"Vocal plate\"")), "\"BALLAD\"");
+		Tap(WaitFor(t => t.Contains("\"Vocal plate\"")), "\"EXIT\"");
+		Tap(WaitFor(t => t.Contains("\"Do you want to save changes?\"")), "\"NO\"");
+		WaitFor(Library);
+	}
+
+	[Fact]
+	public void PlayLastRecPlaysTheRecordingToItsEnd()
+	{
+		string file = Record();
+		try {
+			Tap(WaitFor(t => !t.Contains("\"FILE NAME:\"") && File.Exists(file)), "\"LAST REC\"");
+			WaitFor(t => Regex.IsMatch(t, "\"STOP\"\n[^\n]*\"LAST REC\""));
+			WaitFor(t => Regex.IsMatch(t, "\"PLAY\"\n[^\n]*\"LAST REC\""), 10);
+		}
+		finally {
+			File.Delete(file);
+		}
+		Panel("ESC");
+		WaitFor(Library);
 	}
 }
