@@ -225,38 +225,9 @@ namespace Rennoro
         /// <summary>
         /// Shared skin panels and combobox, created on first use like getSaveBtnPanel.
         /// </summary>
-        public static GUI.GUIPanel getAddBtnBkg()
-        {
-            if (addBtnBg == null)
-            {
-                addBtnBg = new GUI.GUIPanel(gui);
-                addBtnBg.init("addmarker_?.png", 1000, 1200, 0, 52, 52, 3, true, 0);
-                addBtnBg.setVisible(false);
-            }
-            return addBtnBg;
-        }
-
-        public static GUI.GUIPanel getBackBtnBkg()
-        {
-            if (backBtnBg == null)
-            {
-                backBtnBg = new GUI.GUIPanel(gui);
-                backBtnBg.init("library_btn_back_?.png", 1024, 100, 0, 36, 31, 3, true, 0);
-                backBtnBg.setVisible(false);
-            }
-            return backBtnBg;
-        }
-
-        public static GUI.GUIPanel getSlidePlayBtnBkg()
-        {
-            if (slidePlayBtnBg == null)
-            {
-                slidePlayBtnBg = new GUI.GUIPanel(gui);
-                slidePlayBtnBg.init("library_newpl_btn_?.png", 1000, 300, 0, 107, 31, 3, true, 0);
-                slidePlayBtnBg.setVisible(false);
-            }
-            return slidePlayBtnBg;
-        }
+        public static GUI.GUIPanel getAddBtnBkg() { return skinPanel(ref addBtnBg, "addmarker_?.png", 1000, 1200, 52, 52, 3, true); }
+        public static GUI.GUIPanel getBackBtnBkg() { return skinPanel(ref backBtnBg, "library_btn_back_?.png", 1024, 100, 36, 31, 3, true); }
+        public static GUI.GUIPanel getSlidePlayBtnBkg() { return skinPanel(ref slidePlayBtnBg, "library_newpl_btn_?.png", 1000, 300, 107, 31, 3, true); }
 
         public static ComboboxView getCombobox()
         {
@@ -273,29 +244,32 @@ namespace Rennoro
         }
 
         /// <summary>
-        /// Skin panels of the master-keyboard screens, created on first use. The slider, status
-        /// and plus images are those EditMidiForm2 uses for its rows.
+        /// A skin panel: an image source loaded off-screen on first use, then the same panel.
         /// </summary>
-        static GUI.GUIPanel skinPanel(ref GUI.GUIPanel panel, string file, int y, int w, int h, int frames, bool transp)
+        static GUI.GUIPanel skinPanel(ref GUI.GUIPanel panel, string file, int x, int y, int w, int h, int frames, bool transp)
         {
             if (panel == null)
             {
                 panel = new GUI.GUIPanel(gui);
-                panel.init(file, 1000, y, 0, w, h, frames, transp, 0);
+                panel.init(file, x, y, 0, w, h, frames, transp, 0);
                 panel.setVisible(false);
             }
             return panel;
         }
 
-        public static GUI.GUIPanel getSliderCursor184() { return skinPanel(ref sliderCursor184, "edit_slider_small_cursor_?.png", 350, 45, 27, 2, true); }
-        public static GUI.GUIPanel getSliderOver184() { return skinPanel(ref sliderOver184, "edit_slider_small_over_?.png", 350, 184, 8, 2, false); }
-        public static GUI.GUIPanel getSliderCursor350() { return skinPanel(ref sliderCursor350, "edit_adv_slider_cursor_?.png", 300, 45, 27, 2, true); }
-        public static GUI.GUIPanel getSliderOver350() { return skinPanel(ref sliderOver350, "edit_adv_slider_over_?.png", 300, 350, 14, 2, true); }
-        public static GUI.GUIPanel getStatusBtnBkg() { return skinPanel(ref statusBtnBg, "edit_status_btn_?.png", 350, 40, 33, 3, true); }
-        public static GUI.GUIPanel getPlusBtnBkg() { return skinPanel(ref plusBtnBg, "edit_plus_btn_?.png", 350, 35, 33, 3, true); }
-        public static GUI.GUIPanel getMasterPatchBtnBgPanel() { return skinPanel(ref masterPatchBtnBg, "master_patch_btn_?.png", 350, 110, 39, 3, true); }
-        public static GUI.GUIPanel getMasterBtnBgPanel() { return skinPanel(ref masterBtnBg, "master_btn_?.png", 350, 138, 59, 3, true); }
-        public static GUI.GUIPanel getMasterBtnBgPanelSmall() { return skinPanel(ref masterBtnBgSmall, "master_btn_small_?.png", 350, 138, 26, 3, true); }
+        /// <summary>
+        /// Skin panels of the master-keyboard screens. The slider, status and plus images are
+        /// those EditMidiForm2 uses for its rows.
+        /// </summary>
+        public static GUI.GUIPanel getSliderCursor184() { return skinPanel(ref sliderCursor184, "edit_slider_small_cursor_?.png", 1000, 350, 45, 27, 2, true); }
+        public static GUI.GUIPanel getSliderOver184() { return skinPanel(ref sliderOver184, "edit_slider_small_over_?.png", 1000, 350, 184, 8, 2, false); }
+        public static GUI.GUIPanel getSliderCursor350() { return skinPanel(ref sliderCursor350, "edit_adv_slider_cursor_?.png", 1000, 300, 45, 27, 2, true); }
+        public static GUI.GUIPanel getSliderOver350() { return skinPanel(ref sliderOver350, "edit_adv_slider_over_?.png", 1000, 300, 350, 14, 2, true); }
+        public static GUI.GUIPanel getStatusBtnBkg() { return skinPanel(ref statusBtnBg, "edit_status_btn_?.png", 1000, 350, 40, 33, 3, true); }
+        public static GUI.GUIPanel getPlusBtnBkg() { return skinPanel(ref plusBtnBg, "edit_plus_btn_?.png", 1000, 350, 35, 33, 3, true); }
+        public static GUI.GUIPanel getMasterPatchBtnBgPanel() { return skinPanel(ref masterPatchBtnBg, "master_patch_btn_?.png", 1000, 350, 110, 39, 3, true); }
+        public static GUI.GUIPanel getMasterBtnBgPanel() { return skinPanel(ref masterBtnBg, "master_btn_?.png", 1000, 350, 138, 59, 3, true); }
+        public static GUI.GUIPanel getMasterBtnBgPanelSmall() { return skinPanel(ref masterBtnBgSmall, "master_btn_small_?.png", 1000, 350, 138, 26, 3, true); }
 
         /// <summary>
         /// The master-keyboard screens. Nothing in this version creates them, so the show and hide

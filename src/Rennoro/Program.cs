@@ -282,15 +282,15 @@ namespace Rennoro
 		/// Icon strips of the shop's song lists: the library's song icons, as ListCellSearch has
 		/// them, plus the search and downloaded marks.
 		/// </summary>
-		public static GUI.GUIPanel getIconDef() { return skinPanel(ref ListCellSearch.iconsDef, "library_icon_def_?.png", 50, 32, 26, 9, true); }
-		public static GUI.GUIPanel getIconSel() { return skinPanel(ref ListCellSearch.iconsSel, "library_icon_sel_?.png", 80, 32, 26, 9, true); }
-		public static GUI.GUIPanel getIconSearch() { return skinPanel(ref iconSearch, "library_icon_search_?.png", 110, 32, 26, 9, true); }
-		public static GUI.GUIPanel getIconCheck() { return skinPanel(ref iconCheck, "check_icon_?.png", 140, 46, 44, 3, true); }
+		public static GUI.GUIPanel getIconDef() { return skinPanel(ref ListCellSearch.iconsDef, "library_icon_def_?.png", 1000, 50, 32, 26, 9, true); }
+		public static GUI.GUIPanel getIconSel() { return skinPanel(ref ListCellSearch.iconsSel, "library_icon_sel_?.png", 1000, 80, 32, 26, 9, true); }
+		public static GUI.GUIPanel getIconSearch() { return skinPanel(ref iconSearch, "library_icon_search_?.png", 1000, 110, 32, 26, 9, true); }
+		public static GUI.GUIPanel getIconCheck() { return skinPanel(ref iconCheck, "check_icon_?.png", 1000, 140, 46, 44, 3, true); }
 		/// <summary>
 		/// Frames 0 to 4 as NetworkConn.rateSignalByPower rates the signal; the image AccountForm
 		/// shows for the Wi-Fi row.
 		/// </summary>
-		public static GUI.GUIPanel getWifiPowerIcon() { return skinPanel(ref wifiPowerIcon, "wifi_signal_?.png", 190, 46, 44, 6, false); }
-		public static GUI.GUIPanel getSearchWebBtnPanel() { return skinPanel(ref searchWebBtn, "butt_search_?.png", 240, 52, 52, 3, true); }
+		public static GUI.GUIPanel getWifiPowerIcon() { return skinPanel(ref wifiPowerIcon, "wifi_signal_?.png", 1000, 190, 46, 44, 6, false); }
+		public static GUI.GUIPanel getSearchWebBtnPanel() { return skinPanel(ref searchWebBtn, "butt_search_?.png", 1000, 240, 52, 52, 3, true); }
 	}
 }
