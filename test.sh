@@ -12,5 +12,7 @@ total=$(echo "$sum" | sed -E 's/.*Total: ([0-9]+).*/\1/')
 failed=$(echo "$sum" | sed -E 's/.*Failed: ([0-9]+).*/\1/')
 errors=$(echo "$sum" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
 skipped=$(echo "$sum" | sed -E 's/.*Skipped: ([0-9]+).*/\1/')
+# The failures again, next to the count, where a short log shows them.
+grep -A8 "\[FAIL\]" build/test.log | head -80
 echo "$((total - failed - skipped)) passed, $((failed + errors)) failed"
 [ -n "$sum" ] && [ "$rc" = 0 ] && [ "$((failed + errors))" = 0 ]

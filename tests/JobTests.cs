@@ -91,12 +91,12 @@ public class JobTests : IClassFixture<ProgramRun>
 	static void Panel(params string[] keys) { ScreenFile.Panel(keys); }
 
 	static bool Library(string s) { return s.Contains(Idle) && s.Contains("\"FILES\"") && s.Contains("\"Add to Quick\""); }
-	// The play status icon: 1 play, 0 pause, 4 stop.
-	static int Status(string s) { return int.Parse(Regex.Match(s, "frame=(\\d+) alpha=\\d+ img=topbar_status_").Groups[1].Value); }
+	// The play status icon: 1 play, 0 pause, 4 stop; -1 while it is off the screen.
+	static int Status(string s) { Match m = Regex.Match(s, "frame=(\\d+) alpha=\\d+ img=topbar_status_"); return m.Success ? int.Parse(m.Groups[1].Value) : -1; }
 	// The bar of the header's bar.beat label.
 	static int Bar(string s) { Match m = Regex.Match(s, "\"(\\d+)\\.\\d\""); return m.Success ? int.Parse(m.Groups[1].Value) : -1; }
 	// The seconds left of the song in play.
-	static int Left(string s) { return int.Parse(Regex.Match(s, "\"-\\d\\d:(\\d\\d)\"").Groups[1].Value); }
+	static int Left(string s) { Match m = Regex.Match(s, "\"-\\d\\d:(\\d\\d)\""); return m.Success ? int.Parse(m.Groups[1].Value) : -1; }
 	static string Colour(string s, string text) { return Regex.Match(s, "col=(\\w+) \"" + Regex.Escape(text) + "\"").Groups[1].Value; }
 
 	// The library in the songs folder, with Demo, its only song, selected.
