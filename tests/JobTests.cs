@@ -151,10 +151,12 @@ public class JobTests : IClassFixture<ProgramRun>
 	{
 		Play();
 		Panel("STOP");
-		string s = WaitFor(t => Status(t) == 0);
-		string left = Regex.Match(s, "\"-\\d\\d:\\d\\d\"").Value;
+		WaitFor(t => Status(t) == 0);
+		// The time left may be drawn once more from the last position read before the pause.
+		Thread.Sleep(500);
+		string left = Regex.Match(WaitFor(t => true), "\"-\\d\\d:\\d\\d\"").Value;
 		Thread.Sleep(1500);
-		s = WaitFor(t => true);
+		string s = WaitFor(t => true);
 		Assert.Contains(left, s);
 		Assert.Contains("\"Twinkle twinkle\"", s);
 		Panel("STOP");
