@@ -92,11 +92,13 @@ public class JobTests : IClassFixture<ProgramRun>
 
 	static bool Library(string s) { return s.Contains(Idle) && s.Contains("\"FILES\"") && s.Contains("\"Add to Quick\""); }
 	// The play status icon: 1 play, 0 pause, 4 stop; -1 while it is off the screen.
-	static int Status(string s) { Match m = Regex.Match(s, "frame=(\\d+) alpha=\\d+ img=topbar_status_"); return m.Success ? int.Parse(m.Groups[1].Value) : -1; }
+	static int Status(string s) { return Number(s, "frame=(\\d+) alpha=\\d+ img=topbar_status_"); }
 	// The bar of the header's bar.beat label.
-	static int Bar(string s) { Match m = Regex.Match(s, "\"(\\d+)\\.\\d\""); return m.Success ? int.Parse(m.Groups[1].Value) : -1; }
+	static int Bar(string s) { return Number(s, "\"(\\d+)\\.\\d\""); }
 	// The seconds left of the song in play.
-	static int Left(string s) { Match m = Regex.Match(s, "\"-\\d\\d:(\\d\\d)\""); return m.Success ? int.Parse(m.Groups[1].Value) : -1; }
+	static int Left(string s) { return Number(s, "\"-\\d\\d:(\\d\\d)\""); }
+	// The number the pattern's group holds on the screen, -1 while the screen lacks it.
+	static int Number(string s, string pattern) { Match m = Regex.Match(s, pattern); return m.Success ? int.Parse(m.Groups[1].Value) : -1; }
 	static string Colour(string s, string text) { return Regex.Match(s, "col=(\\w+) \"" + Regex.Escape(text) + "\"").Groups[1].Value; }
 
 	// The library in the songs folder, with Demo, its only song, selected.
