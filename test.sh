@@ -1,11 +1,12 @@
 #!/bin/bash
-# Builds the stand-ins, the program and the tests (build.sh), then runs all tests under Mono.
+# Builds the stand-ins, the program and the tests (build.sh), then runs all tests under Mono
+# (arguments go to the xunit runner, e.g. -class JobTests).
 set -e
 cd "$(dirname "$0")"
 ./build.sh tests/Rennoro.Tests.csproj
 set +e
 MONO_IOMAP=all mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
-	tests/bin/Debug/net48/Rennoro.Tests.dll -noappdomain -parallel none | tee build/test.log
+	tests/bin/Debug/net48/Rennoro.Tests.dll -noappdomain -parallel none "$@" | tee build/test.log
 rc=${PIPESTATUS[0]}
 sum=$(grep -E "Total: [0-9]+" build/test.log | tail -1)
 total=$(echo "$sum" | sed -E 's/.*Total: ([0-9]+).*/\1/')
