@@ -106,8 +106,8 @@ namespace Rennoro
         {
 
             cdgFilePath = "";
-            // Reset so the next fetch starts just after index 0.
-            lastGetIndex = 0;
+            // Reset so the next fetch starts at the first packet, index 0.
+            lastGetIndex = -1;
 
             commandList.Clear();
 
