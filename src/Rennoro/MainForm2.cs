@@ -695,6 +695,7 @@ namespace Rennoro
             else if (isOnlyKar)
             {
                 CloseFullScreenKaraoke();
+                isOnlyKar = false;
                 return true;
             }
             return false;
