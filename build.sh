@@ -8,6 +8,7 @@ for c in stubs/*.c; do
 	n=$(basename "$c" .c)
 	gcc -shared -fPIC -O2 -w -o "build/native/lib$n.so" "$c" -lpthread -lm
 done
+gcc -O2 -w -o build/native/Touchc.exe stubs/Touchc/Touchc.c
 dotnet build stubs/GuiProc/GuiProc.csproj -nologo -v q
 dotnet build "${1:-src/Rennoro.csproj}" -nologo -v q
 for d in src/bin/Debug/net48 tests/bin/Debug/net48; do

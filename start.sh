@@ -25,6 +25,10 @@ cp stubs/GuiProc/bin/Debug/net48/GuiProc.exe "$run/sdmemory/system/GuiProc/"
 link() { if [ -L "$2" ] || [ ! -e "$2" ]; then ln -sfn "$1" "$2"; fi; }
 link "$run/sdmemory" /sdmemory
 link "$run/Temp" /Temp
+# The touch calibration tool, which the code starts as \windows\Touchc.exe (names as written).
+[ -f build/native/Touchc.exe ] || ./build.sh
+mkdir -p "$run/windows" && cp build/native/Touchc.exe "$run/windows/"
+link "$run/windows" /windows
 # The code names the USB stick both \hard disk and \Hard Disk; names are case-sensitive here.
 for u in "/hard disk" "/Hard Disk"; do
 	if [ -n "$usb" ]; then link "$usb" "$u"; elif [ -L "$u" ]; then rm "$u"; fi
