@@ -62,9 +62,15 @@ public class ProgramRun : IDisposable
 	readonly bool hadStorage = Directory.Exists("/sdmemory"), hadTemp = Directory.Exists("/Temp");
 	readonly Process p;
 
-	public ProgramRun()
+	public ProgramRun() : this(null)
+	{
+	}
+
+	// lay writes what a test class needs into the run's folder (build/run) before the start.
+	protected ProgramRun(Action<string> lay)
 	{
 		File.Delete(Path.Combine(ScreenFile.Control, "screen.txt"));
+		lay?.Invoke(Path.Combine(ScreenFile.Root, "build/run"));
 		p = Process.Start(new ProcessStartInfo("setsid", "./start.sh songs") { WorkingDirectory = ScreenFile.Root, UseShellExecute = false });
 		ScreenFile.WaitFor(t => t.Contains("\"SETUP\"") && t.Contains("\"FILES\"") && !t.Contains("splash"));
 	}
