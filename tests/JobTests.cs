@@ -66,11 +66,11 @@ public class ProgramRun : IDisposable
 	{
 	}
 
-	// lay writes what a test class needs into the run's folder (build/run) before the start.
-	protected ProgramRun(Action<string> lay)
+	// lay writes what a test class needs into the run's storage (build/run) before the start.
+	protected ProgramRun(Action lay)
 	{
 		File.Delete(Path.Combine(ScreenFile.Control, "screen.txt"));
-		lay?.Invoke(Path.Combine(ScreenFile.Root, "build/run"));
+		lay?.Invoke();
 		p = Process.Start(new ProcessStartInfo("setsid", "./start.sh songs") { WorkingDirectory = ScreenFile.Root, UseShellExecute = false });
 		ScreenFile.WaitFor(t => t.Contains("\"SETUP\"") && t.Contains("\"FILES\"") && !t.Contains("splash"));
 	}

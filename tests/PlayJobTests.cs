@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -19,7 +20,7 @@ public class JobSongsRun : ProgramRun, IDisposable
 	{
 	}
 
-	static void Lay(string run)
+	static void Lay()
 	{
 		Remove();
 		preset = File.Exists(Preset) ? File.ReadAllBytes(Preset) : null;
@@ -39,15 +40,11 @@ public class JobSongsRun : ProgramRun, IDisposable
 	// A one-track song at 120 bpm: its name, the events given, then two notes of 8 bars each.
 	static byte[] Song(string title, params byte[][] head)
 	{
-		byte[][] events = new byte[head.Length + 6][];
-		events[0] = Device.Meta(0, 3, title);
-		head.CopyTo(events, 1);
-		events[head.Length + 1] = Device.Ev(0, 0xC0, 0);
-		events[head.Length + 2] = Device.Ev(0, 0x90, 60, 100);
-		events[head.Length + 3] = Device.Ev(15360, 0x80, 60, 0);
-		events[head.Length + 4] = Device.Ev(0, 0x90, 62, 100);
-		events[head.Length + 5] = Device.Ev(15360, 0x80, 62, 0);
-		return Device.Smf(Device.Track(events));
+		List<byte[]> events = new List<byte[]> { Device.Meta(0, 3, title) };
+		events.AddRange(head);
+		events.AddRange(new[] { Device.Ev(0, 0xC0, 0), Device.Ev(0, 0x90, 60, 100), Device.Ev(15360, 0x80, 60, 0),
+			Device.Ev(0, 0x90, 62, 100), Device.Ev(15360, 0x80, 62, 0) });
+		return Device.Smf(Device.Track(events.ToArray()));
 	}
 
 	// Silent MPEG-1 Layer III frames at 128 kbit/s (417 bytes each) for about the seconds given.
