@@ -62,9 +62,15 @@ public class ProgramRun : IDisposable
 	readonly bool hadStorage = Directory.Exists("/sdmemory"), hadTemp = Directory.Exists("/Temp");
 	readonly Process p;
 
-	public ProgramRun()
+	public ProgramRun() : this(null)
+	{
+	}
+
+	// lay writes what a test class needs into the run's storage (build/run) before the start.
+	protected ProgramRun(Action lay)
 	{
 		File.Delete(Path.Combine(ScreenFile.Control, "screen.txt"));
+		lay?.Invoke();
 		p = Process.Start(new ProcessStartInfo("setsid", "./start.sh songs") { WorkingDirectory = ScreenFile.Root, UseShellExecute = false });
 		ScreenFile.WaitFor(t => t.Contains("\"SETUP\"") && t.Contains("\"FILES\"") && !t.Contains("splash"));
 	}
