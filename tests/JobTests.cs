@@ -62,10 +62,15 @@ public class ProgramRun : IDisposable
 	readonly bool hadStorage = Directory.Exists("/sdmemory"), hadTemp = Directory.Exists("/Temp");
 	readonly Process p;
 
-	public ProgramRun()
+	public ProgramRun() : this("songs")
+	{
+	}
+
+	// start.sh with these arguments, e.g. "songs --usb FOLDER".
+	public ProgramRun(string args)
 	{
 		File.Delete(Path.Combine(ScreenFile.Control, "screen.txt"));
-		p = Process.Start(new ProcessStartInfo("setsid", "./start.sh songs") { WorkingDirectory = ScreenFile.Root, UseShellExecute = false });
+		p = Process.Start(new ProcessStartInfo("setsid", "./start.sh " + args) { WorkingDirectory = ScreenFile.Root, UseShellExecute = false });
 		ScreenFile.WaitFor(t => t.Contains("\"SETUP\"") && t.Contains("\"FILES\"") && !t.Contains("splash"));
 	}
 
