@@ -47,6 +47,8 @@ public class StickRun : IDisposable
 		if (preset != null)
 			File.WriteAllBytes(Preset, preset);
 		Directory.Delete(Stick, true);
+		// The stick's links that start.sh made at the root, left pointing nowhere.
+		Device.Run("find", "/ -maxdepth 1 -lname " + Stick + " -delete");
 	}
 }
 

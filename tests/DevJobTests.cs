@@ -1,0 +1,72 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+// A18: the batch file \Hard Disk\Commands.dat, replayed at boot: a panel key (DJ shows the cue
+// modes) and a library bar button (the playlists), both while the splash still shows.
+public class BatchRun : StickRun
+{
+	public BatchRun() : base("3000,DJ\n500,FILTER_PLIST\n", false)
+	{
+	}
+}
+
+public class BatchJobTests : IClassFixture<BatchRun>
+{
+	[Fact]
+	public void CommandsFileOnTheStickIsReplayedAtBoot()
+	{
+		ScreenFile.WaitFor(t => t.Contains("\"WIZARD\"") && t.Contains("\"New Playlist\""), 20);
+		ScreenFile.Panel("DJ");
+		ScreenFile.Touch(ScreenFile.Centre(ScreenFile.WaitFor(t => !t.Contains("\"WIZARD\""), 20), "\"FILES\""));
+	}
+}
+
+// The development functions, on with the marker \sdmemory\miderioDev (K1, K2).
+public class DevRun : StickRun
+{
+	public DevRun() : base(null, true)
+	{
+	}
+}
+
+public class DevJobTests : IClassFixture<DevRun>
+{
+	readonly string stick;
+
+	public DevJobTests(DevRun run)
+	{
+		stick = run.Stick;
+	}
+
+	static string WaitFor(System.Func<string, bool> shown) { return ScreenFile.WaitFor(shown, 20); }
+
+	// The key logger writes each key as the batch file has it: "delay,KEY".
+	[Fact]
+	public void KeyLoggerWritesTheKeysForTheBatchFile()
+	{
+		string keys = Path.Combine(StickRun.Run, "Temp/Keys.dat");
+		ScreenFile.Panel("ESC");
+		for (int i = 0; i < 100 && !(File.Exists(keys) && Regex.IsMatch(File.ReadAllText(keys), "(?m)^\\d+,ESC$")); i++)
+			Thread.Sleep(100);
+		Assert.Matches("(?m)^\\d+,ESC$", File.ReadAllText(keys));
+	}
+
+	// In Setup, a long ESC with the master and mic 2 pots at 0 and mic 1 up copies the log to the
+	// stick.
+	[Fact]
+	public void LongEscInSetupExportsTheLogToTheStick()
+	{
+		ScreenFile.Panel("pot 21 0", "pot 20 0", "pot 19 100");
+		ScreenFile.Touch(ScreenFile.Centre(WaitFor(t => t.Contains("\"SETUP\"") && !t.Contains("\"EXIT\"")), "\"SETUP\""));
+		WaitFor(t => t.Contains("\"GENERAL\""));
+		ScreenFile.Panel("ESC long");
+		string s = WaitFor(t => t.Contains("\"File LOG transferred!\""));
+		Assert.True(File.Exists(Path.Combine(stick, "Rennoro.log")));
+		ScreenFile.Touch(ScreenFile.Centre(s, "\"OK\""));
+		ScreenFile.Panel("pot 19 0");
+		ScreenFile.Touch(ScreenFile.Centre(WaitFor(t => !t.Contains("File LOG")), "\"EXIT\""));
+		WaitFor(t => t.Contains("\"SETUP\"") && !t.Contains("\"EXIT\""));
+	}
+}
