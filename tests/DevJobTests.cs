@@ -4,7 +4,7 @@ using System.Threading;
 using Xunit;
 
 // A18: the batch file \Hard Disk\Commands.dat, replayed at boot: a panel key (DJ shows the cue
-// modes) and a library bar button (the playlists), both while the splash still shows.
+// modes) and a library bar button (the playlists).
 public class BatchRun : StickRun
 {
 	public BatchRun() : base("3000,DJ\n500,FILTER_PLIST\n", false)
@@ -23,7 +23,8 @@ public class BatchJobTests : IClassFixture<BatchRun>
 	}
 }
 
-// The development functions, on with the marker \sdmemory\miderioDev (K1, K2).
+// The development functions, on with the marker \sdmemory\miderioDev: the log export (K1) and the
+// key logger (K2).
 public class DevRun : StickRun
 {
 	public DevRun() : base(null, true)

@@ -52,10 +52,10 @@ public class StickRun : IDisposable
 	}
 }
 
-// One test a Setup page (I3-I13 but the microphone, bordero and language), and the TV output:
-// a setting changed on the page takes effect in what the screen shows and in Preset.DAT, the
-// preset the next start reads. Each starts and ends on the song library, and leaving Setup with NO
-// puts Preset.DAT back as it was.
+// One test a Setup page (harmonizer, video, system, equalizer, MIDI, playlist and cue, pedal, audio,
+// general info, database) and the TV output: a setting changed on the page takes effect in what
+// the screen shows and in Preset.DAT, the preset the next start reads. Each starts and ends on the
+// song library, and leaving Setup with NO puts Preset.DAT back as it was.
 public class SetupJobTests : IClassFixture<StickRun>
 {
 	readonly string stick;
