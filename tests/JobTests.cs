@@ -62,16 +62,21 @@ public class ProgramRun : IDisposable
 	readonly bool hadStorage = Directory.Exists("/sdmemory"), hadTemp = Directory.Exists("/Temp");
 	readonly Process p;
 
-	public ProgramRun() : this(null)
+	public ProgramRun() : this("songs")
+	{
+	}
+
+	// start.sh with these arguments, e.g. "songs --usb FOLDER".
+	public ProgramRun(string args) : this(args, null)
 	{
 	}
 
 	// lay writes what a test class needs into the run's storage (build/run) before the start.
-	protected ProgramRun(Action lay)
+	protected ProgramRun(string args, Action lay)
 	{
 		File.Delete(Path.Combine(ScreenFile.Control, "screen.txt"));
 		lay?.Invoke();
-		p = Process.Start(new ProcessStartInfo("setsid", "./start.sh songs") { WorkingDirectory = ScreenFile.Root, UseShellExecute = false });
+		p = Process.Start(new ProcessStartInfo("setsid", "./start.sh " + args) { WorkingDirectory = ScreenFile.Root, UseShellExecute = false });
 		ScreenFile.WaitFor(t => t.Contains("\"SETUP\"") && t.Contains("\"FILES\"") && !t.Contains("splash"));
 	}
 

@@ -16,7 +16,7 @@ public class JobSongsRun : ProgramRun, IDisposable
 	static readonly string Preset = Path.Combine(Storage, "system/Rennoro/Preset.DAT");
 	static byte[] preset;
 
-	public JobSongsRun() : base(Lay)
+	public JobSongsRun() : base("songs", Lay)
 	{
 	}
 
