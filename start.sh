@@ -16,8 +16,8 @@ done
 run=$root/build/run
 app=$run/sdmemory/system/Rennoro
 mkdir -p "$app/lang" "$app/uilang" "$run/sdmemory/system/GuiProc" "$run/Temp" "$run/control"
-cp src/Rennoro/lang/ENG.dik "$app/lang/"
-cp src/Rennoro/uilang/UI-ENG.dik "$app/uilang/"
+cp src/Rennoro/lang/ENG.dik src/Rennoro/lang/ITA.dik "$app/lang/"
+cp src/Rennoro/uilang/UI-ENG.dik src/Rennoro/uilang/UI-ITA.dik "$app/uilang/"
 cp stubs/GuiProc/bin/Debug/net48/GuiProc.exe "$run/sdmemory/system/GuiProc/"
 [ -f "$app/SongsDb.sdf" ] || sqlite3 "$app/SongsDb.sdf" < src/Rennoro/SongsDb.sql
 [ -n "$songs" ] && cp -r "$songs" "$run/sdmemory/"

@@ -482,7 +482,7 @@ namespace Rennoro
 		public void ClrInfos()
 		{
 			hideFormatIcon();
-			SetTitle(Program.translate( "Title (select a song)"),"");
+			SetTitle("Title (select a song)","");
 			labCurrentKey.setText("Key");
 			labCurrentBpm.setText("Bpm");
 			labDeltaKey.setText("");
