@@ -33,7 +33,7 @@ link "$run/windows" /windows
 for u in "/hard disk" "/Hard Disk"; do
 	if [ -n "$usb" ]; then link "$usb" "$u"; elif [ -L "$u" ]; then rm "$u"; fi
 done
-export RENNORO_SCREEN=$run/control/screen.txt RENNORO_TOUCH=$run/control/touch.txt RENNORO_PANEL=$run/control/panel.txt
+export RENNORO_SCREEN=$run/control/screen.txt RENNORO_TOUCH=$run/control/touch.txt RENNORO_PANEL=$run/control/panel.txt RENNORO_LEDS=$run/control/leds.txt
 touch "$RENNORO_TOUCH" "$RENNORO_PANEL"
 echo "screen: $RENNORO_SCREEN"
 echo "touch and PC keys: append lines to $RENNORO_TOUCH"

@@ -4,6 +4,7 @@
  *   and a play clock: MIDI ticks from tempo and TPQN, MP3 milliseconds and block requests;
  * - the front panel: date and device-code replies, and after each LED frame the 24-byte frame of
  *   keys, pots and encoder, fed from a control file (env RENNORO_PANEL, default /tmp/rennoro/panel.txt);
+ *   the LEDs the frames light are written to a file (env RENNORO_LEDS, default /tmp/rennoro/leds.txt);
  * - the Wi-Fi module: answers the AT commands as a module that finds no network. */
 #define _GNU_SOURCE
 #include <stdio.h>
@@ -373,7 +374,10 @@ static int pn, hold, rel, enc;
 static long poff;
 static double waitto;
 static time_t rtcoff;
-static char ppath[512];
+static char ppath[512], lpath[512], ltext[256];
+static struct { const char *name; int on, run, span[2]; } leds[] = {   /* bits 0x01 to 0x20 of the LED byte */
+	{ "REC" }, { "ENTER" }, { "GOTO" }, { "HARMONIZER" }, { "SMOOTH" }, { "MMUTE" },
+};
 
 static const struct { const char *name; int row, bits; } keys[] = {
 	{ "BPM_DEC", 0, 0x01 }, { "UP", 0, 0x02 }, { "SEARCH", 0, 0x04 }, { "BAR_SEARCH", 0, 0x04 }, { "ESC", 0, 0x08 },
@@ -429,6 +433,27 @@ static void panelframe(unsigned char *r)
 	enc -= e;
 }
 
+/* Per LED: frames in its state and its last dark and lit spans. Writes the file when a line changes:
+ * "NAME on", "NAME off", or "NAME blink LIT/DARK" (its last spans in frames) while the two spans and
+ * the frames since its last change are all under 50. */
+static void ledframe(unsigned char v)
+{
+	char s[256], n[520], *t = s;
+	FILE *f;
+	int i;
+	for (i = 0; i < 6; i++) {
+		if ((v >> i & 1) != leds[i].on) { leds[i].span[leds[i].on] = leds[i].run; leds[i].on ^= 1; leds[i].run = 0; }
+		leds[i].run++;
+		if (leds[i].run < 50 && leds[i].span[0] && leds[i].span[0] < 50 && leds[i].span[1] && leds[i].span[1] < 50)
+			t += sprintf(t, "%s blink %d/%d\n", leds[i].name, leds[i].span[1], leds[i].span[0]);
+		else t += sprintf(t, "%s %s\n", leds[i].name, leds[i].on ? "on" : "off");
+	}
+	if (!strcmp(s, ltext)) return;
+	strcpy(ltext, s);
+	snprintf(n, sizeof n, "%s.new", lpath);
+	if ((f = fopen(n, "w"))) { fputs(ltext, f); fclose(f); rename(n, lpath); }
+}
+
 static void pbyte(unsigned char b)
 {
 	unsigned char r[24];
@@ -437,7 +462,7 @@ static void pbyte(unsigned char b)
 	need = pin[0] == 0x5A ? 3 : pin[0] == 0xDD ? 2 : pin[0] == 0xCC ? 4 : pin[0] == 0xEE ? 7 : pin[0] == 0xAA ? 11 : 1;
 	if (pn < need) return;
 	pn = 0;
-	if (pin[0] == 0x5A) { panelframe(r); qput(&pq, r, 24); }
+	if (pin[0] == 0x5A) { ledframe(pin[1]); panelframe(r); qput(&pq, r, 24); }
 	else if (pin[0] == 0xDD) {
 		time_t t = time(0) + rtcoff;
 		struct tm tm;
@@ -465,12 +490,14 @@ static void pbyte(unsigned char b)
 
 int open_keyb_com(int baud)
 {
-	const char *p = getenv("RENNORO_PANEL"), *c = getenv("RENNORO_PANEL_CODE");
+	const char *p = getenv("RENNORO_PANEL"), *c = getenv("RENNORO_PANEL_CODE"), *l = getenv("RENNORO_LEDS");
 	FILE *f;
 	int i;
 	(void)baud;
 	LOCK;
 	snprintf(ppath, sizeof ppath, "%s", p && *p ? p : "/tmp/rennoro/panel.txt");
+	snprintf(lpath, sizeof lpath, "%s", l && *l ? l : "/tmp/rennoro/leds.txt");
+	ltext[0] = 0;
 	for (i = 0; i < 7; i++) code[i] = c && strlen(c) == 7 ? c[i] - '0' : 0;
 	poff = 0;
 	if ((f = fopen(ppath, "r"))) { fseek(f, 0, SEEK_END); poff = ftell(f); fclose(f); }   /* only new lines count */
