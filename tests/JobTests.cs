@@ -66,8 +66,8 @@ public class ProgramRun : IDisposable
 	{
 	}
 
-	// start.sh with these arguments, e.g. "songs --usb FOLDER".
-	public ProgramRun(string args) : this(args, null)
+	// start.sh with these arguments, e.g. "songs --usb FOLDER" (internal: a class fixture has one public constructor).
+	internal ProgramRun(string args) : this(args, null)
 	{
 	}
 
