@@ -2716,11 +2716,11 @@ namespace Rennoro
 		{
 			// For a path such as "\sdmemory\Songs" the split gives "", "sdmemory", "Songs", so
 			// index 1 is the drive folder. songs must hold at least one item.
-			string[] dirs = destPath.Split(new Char[]{'\\'});
+			string[] dirs = destPath.Split(new Char[]{'\\', '/'});
 			destDrive = dirs[1];
 			SongInfos si = (SongInfos)songs[0];
 			songDest.Clear();
-			string[] src=si.path.Split(new Char[]{'\\'});
+			string[] src=si.path.Split(new Char[]{'\\', '/'});
 			srcDrive=src[1];
 			foreach(SongInfos s in songs) {
 				SongInfos tmp = s;
