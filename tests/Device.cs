@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.Serialization;
 using System.Text;
 using Rennoro;
 using Xunit;
@@ -22,11 +21,6 @@ public class Device : IDisposable
 		Link("/sdmemory");
 		Link("/Temp");
 		Browser = new MediaBrowser();
-		// Search pauses while the board plays: an idle engine and board stand in for them.
-		if (Program.engine == null) {
-			Program.engine = (Engine)FormatterServices.GetUninitializedObject(typeof(Engine));
-			Program.engine.soundBoard = (SoundBoard)FormatterServices.GetUninitializedObject(typeof(SoundBoard));
-		}
 	}
 
 	void Link(string root)

@@ -1,9 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using Rennoro;
 using Xunit;
 
@@ -27,13 +27,6 @@ public class LibraryEditTests
 		ExtractInterface.ReleaseMemoryInfo();
 		db.Start(false);
 		return db;
-	}
-
-	static SongInfos Find(Database db, string text)
-	{
-		ArrayList found = new ArrayList();
-		db.Cerca(text, ref found, 1000, false, false, false, "");
-		return (SongInfos)Assert.Single(found);
 	}
 
 	// The USB stick for the test: the code names it both \Hard Disk and \hard disk, and Mono finds
@@ -91,38 +84,6 @@ public class LibraryEditTests
 		}
 	}
 
-	// Move to USB (H1, BrowserCopyForm): the file is copied and its source deleted, then the row
-	// leaves the HD db and the song, found at its new path, is written to the stick's db.
-	[Fact]
-	public void SongMovedToUsbLeavesTheHdDbForTheUsbOne()
-	{
-		Action undo;
-		string usb = @"\Hard Disk\" + Usb(out undo), hd = @"\sdmemory\" + Guid.NewGuid().ToString("N");
-		Directory.CreateDirectory(hd);
-		string song = Path.Combine(hd, "A.KAR");
-		File.WriteAllBytes(song, Device.Kar("Blue Moon", "Singer"));
-		Database db = Library(hd);
-		try {
-			File.WriteAllText(@"\Hard Disk\Rennoro3db2.DB", "");
-			db.demerge_db();
-			db.readFile();
-			ArrayList list = new ArrayList { Find(db, "moon") };
-			bool ask = false, over = true;
-			dev.Browser.copyFile(song, Path.Combine(usb, "A.KAR"), ref ask, ref over);
-			File.Delete(song);
-			db.MoveItemCrossDb(list, usb, hd);
-
-			Assert.Equal(0, db.getNMidi());
-			string moved = Path.Combine(usb, "A.KAR");
-			Assert.Equal(moved, Find(db, "moon").path);
-			Assert.Contains(moved, File.ReadAllText(@"\Hard Disk\Rennoro3db2.DB"));
-		} finally {
-			db.Close();
-			Directory.Delete(hd, true);
-			undo();
-		}
-	}
-
 	// USB stick db (A9, I12): a rebuild of the stick writes Rennoro3db2.DB; unplugging demerges
 	// its songs and plugging it in again merges them back from that file, artists included.
 	[Fact]
@@ -139,13 +100,13 @@ public class LibraryEditTests
 			Assert.Equal(1, artists);
 
 			db.demerge_db();
-			ArrayList found = new ArrayList();
-			db.Cerca("moon", ref found, 1000, false, false, false, "");
-			Assert.Empty(found);
+			Assert.Equal(0, ExtractInterface.GetExtSongs());
 			Assert.Equal(0, db.getNArtists());
 
 			db.readFile();
-			Assert.Equal(Path.Combine(@"\hard disk", usb, "A.KAR"), Find(db, "moon").path);
+			SongInfos si = new SongInfos();
+			ExtractInterface.GetInfosItem(ref si, ExtractInterface.GetNumSongs() - 1);
+			Assert.Equal(Path.Combine(@"\hard disk", usb, "A.KAR"), si.path);
 			Assert.Equal(artists, db.getNArtists());
 		} finally {
 			db.Close();
@@ -188,6 +149,83 @@ public class LibraryEditTests
 			Assert.Contains("FILE: X.MID\r\nDATE: " + date + "\r\n\r\n", txt);
 		} finally {
 			db.Close();
+		}
+	}
+}
+
+// The program run as ProgramRun runs it, with a USB stick: a folder holding an empty stick song db,
+// that start.sh links as \Hard Disk. Shared by the end-to-end tests that change Demo; each leaves
+// it as it was.
+public class UsbRun : IDisposable
+{
+	public static readonly string Usb = Path.Combine(ScreenFile.Root, "build/run/usb");
+	public static readonly string Demo = Path.Combine(ScreenFile.Root, "build/run/sdmemory/songs/Demo.KAR");
+	readonly bool hadStorage = Directory.Exists("/sdmemory"), hadTemp = Directory.Exists("/Temp");
+	readonly Process p;
+
+	public UsbRun()
+	{
+		Directory.CreateDirectory(Usb);
+		File.WriteAllText(Path.Combine(Usb, "Rennoro3db2.DB"), "");
+		File.Delete(Path.Combine(ScreenFile.Control, "screen.txt"));
+		p = Process.Start(new ProcessStartInfo("setsid", "./start.sh songs --usb build/run/usb") { WorkingDirectory = ScreenFile.Root, UseShellExecute = false });
+		ScreenFile.WaitFor(t => t.Contains("\"Add to Quick\"") && !t.Contains("splash"));
+	}
+
+	public void Dispose()
+	{
+		Process.Start("kill", "-- -" + p.Id).WaitForExit();
+		p.WaitForExit();
+		foreach (string l in new[] { "/hard disk", "/Hard Disk", hadStorage ? null : "/sdmemory", hadTemp ? null : "/Temp" })
+			if (l != null)
+				File.Delete(l);
+		Directory.Delete(Usb, true);
+	}
+}
+
+[CollectionDefinition("usb")]
+public class UsbCollection : ICollectionFixture<UsbRun>
+{
+}
+
+// Move to USB (H1) through the screen: COPY PASTE, the song selected with ENTER, CUT, the stick
+// chosen, PASTE and YES. The song leaves the HD for the stick, whose db gets it.
+[Collection("usb")]
+public class LibraryMoveTests
+{
+	static string WaitFor(Func<string, bool> shown) { return ScreenFile.WaitFor(shown, 20); }
+	static void Tap(string screen, string item) { ScreenFile.Touch(ScreenFile.Centre(screen, item)); }
+
+	[Fact]
+	public void SongMovedToUsbLeavesTheHdForTheStickAndItsDb()
+	{
+		// The HD db rebuilt first, so that it holds Demo: Setup, DATABASE, HARD DISK, YES, EXIT.
+		Tap(WaitFor(t => t.Contains("\"Add to Quick\"")), "\"SETUP\"");
+		Tap(WaitFor(t => t.Contains("\"DATABASE\"")), "\"DATABASE\"");
+		Tap(WaitFor(t => t.Contains("\"REBUILD DATABASE\"")), "\"HARD DISK\"");
+		Tap(WaitFor(t => t.Contains("\"Rebuild Database HD\"")), "\"YES\"");
+		Tap(WaitFor(t => !t.Contains("\"Rebuild Database HD\"") && !t.Contains("\"Rebuilding database\"")), "\"EXIT\"");
+		Tap(WaitFor(t => t.Contains("\"Add to Quick\"")), "\"FILES\"");
+		string s = WaitFor(t => t.Contains("/sdmemory/songs:") || t.Contains("\"songs\""));
+		if (!s.Contains("/sdmemory/songs:"))
+			ScreenFile.Touch(ScreenFile.At(s, "songs"));
+		Tap(WaitFor(t => t.Contains("/sdmemory/songs:")), "\"COPY\"");
+		WaitFor(t => t.Contains("\"1. SELECT\""));
+		ScreenFile.Panel("ENTER");
+		Tap(WaitFor(t => t.Contains("Current selection: 1 files")), "\"CUT\"");
+		Tap(WaitFor(t => t.Contains("\"2. PASTE\"") && !t.Contains("waiting_")), "img=library_media_usb_");
+		// The header's hint names the PASTE button too.
+		Tap(WaitFor(t => t.Contains("\"<No files>\"")), "col=00FFFFFF \"PASTE\"");
+		Tap(WaitFor(t => t.Contains("\"Are you sure?\"")), "\"YES\"");
+		string moved = Path.Combine(UsbRun.Usb, "Demo.KAR");
+		try {
+			WaitFor(t => t.Contains("\"Add to Quick\"") && File.Exists(moved) && !File.Exists(UsbRun.Demo));
+			Assert.Contains("/Demo.KAR|", File.ReadAllText(Path.Combine(UsbRun.Usb, "Rennoro3db2.DB")));
+		} finally {
+			if (File.Exists(moved))
+				File.Move(moved, UsbRun.Demo);
+			Tap(WaitFor(t => t.Contains("\"Add to Quick\"")), "img=library_media_hd_");
+			WaitFor(t => t.Contains("\"songs\""));
 		}
 	}
 }
