@@ -1,94 +1,87 @@
-using System.Collections;
+using System;
 using System.IO;
-using System.Reflection;
-using System.Runtime.Serialization;
-using Rennoro;
+using System.Text.RegularExpressions;
 using Xunit;
 
-[Collection("device")]
-public class EditorFileTests
+// The lyrics and marker editors (G2, G3) on Demo in the running program, reached with EDIT while
+// it plays: an edit saved into the song keeps the original as .bak, and Demo played again shows it.
+[Collection("usb")]
+public class EditorFileTests : IDisposable
 {
-	readonly Device dev;
+	static string WaitFor(Func<string, bool> shown) { return ScreenFile.WaitFor(shown, 20); }
+	static void Tap(string screen, string item) { ScreenFile.Touch(ScreenFile.Centre(screen, item)); }
+	static int Bar(string s) { Match m = Regex.Match(s, "\"(\\d+)\\.\\d\""); return m.Success ? int.Parse(m.Groups[1].Value) : -1; }
 
-	public EditorFileTests(Device d)
+	// Demo played from the songs folder.
+	static string Play()
 	{
-		dev = d;
+		Tap(WaitFor(t => t.Contains("\"Add to Quick\"")), "\"FILES\"");
+		string s = WaitFor(t => t.Contains("/sdmemory/songs:") || t.Contains("\"songs\""));
+		if (!s.Contains("/sdmemory/songs:"))
+			ScreenFile.Touch(ScreenFile.At(s, "songs"));
+		WaitFor(t => t.Contains("/sdmemory/songs: 1 Midi"));
+		ScreenFile.Panel("PLAY");
+		return WaitFor(t => t.Contains("\"Demo - Rennoro\"") && t.Contains("\"EDIT\"") && Bar(t) >= 1);
 	}
 
-	// An editor form on the loaded song, as the engine holds it, and the song read again after a
-	// save.
-	Engine Loaded(string name, out string path)
+	// The editor's button on the main bar of EDIT, while Demo plays.
+	static void Edit(string editor)
 	{
-		path = Path.Combine(dev.Folder("editor"), name);
-		File.WriteAllBytes(path, Device.Kar("Blue Moon", "The Singer"));
-		Load(path);
-		Engine engine = (Engine)FormatterServices.GetUninitializedObject(typeof(Engine));
-		engine.playPath = path;
-		engine.TextLines = new ArrayList();
-		engine.SylEvents = new ArrayList();
-		engine.Markers = new ArrayList();
-		ExtractInterface.GetTextLinesStruct(ref engine.TextLines);
-		ExtractInterface.GetTextSylStruct(ref engine.SylEvents);
-		ExtractInterface.GetMarkersStruct(ref engine.Markers);
-		return engine;
+		Tap(Play(), "\"EDIT\"");
+		Tap(WaitFor(t => t.Contains("\"RESTORE\"") && t.Contains("\"" + editor + "\"")), "\"" + editor + "\"");
 	}
 
-	static void Load(string path)
+	// Stopped, back on the library.
+	static void Stop()
 	{
-		byte[] song = File.ReadAllBytes(path), buf = new byte[song.Length + 512];
-		song.CopyTo(buf, 0);
-		Assert.True(ExtractInterface.NormalizeSequence(buf, song.Length));
+		ScreenFile.Panel("ESC", "STOP", "wait 500", "STOP");
+		WaitFor(t => t.Contains("\"Title (select a song)\"") && t.Contains("\"Add to Quick\""));
 	}
 
-	static void Save<T>(Engine engine)
+	public void Dispose()
 	{
-		object form = FormatterServices.GetUninitializedObject(typeof(T));
-		typeof(Rennoro.Form).GetField("engine", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, engine);
-		Assert.True((bool)typeof(T).GetMethod("saveMidiStd", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null));
+		Stop();
+		File.Copy(Path.Combine(ScreenFile.Root, "songs/Demo.KAR"), UsbRun.Demo, true);
+		File.Delete(UsbRun.Demo + ".bak");
 	}
 
-	// Lyrics sync editor (G2): a retimed syllable is saved as a lyrics track in the song, the
-	// first save keeps the original as .bak, and the song reads back with the same rows.
+	// REC at bar 4 retimes the row then sung, the second (from 3.4.1); ESC saves it in lyrics format.
 	[Fact]
 	public void RetimedLyricsAreSavedIntoTheSong()
 	{
-		string path;
-		Engine engine = Loaded("LYRICS.KAR", out path);
-		byte[] original = File.ReadAllBytes(path);
-		SYL_EV syl = (SYL_EV)engine.SylEvents[1];
-		syl.Tick = 800;
-		engine.SylEvents[1] = syl;
-		Save<EditTextForm2>(engine);
+		Edit("LYRICS");
+		WaitFor(t => t.Contains("\"3.4.1\"") && Bar(t) == 4);
+		ScreenFile.Panel("REC");
+		WaitFor(t => !t.Contains("\"3.4.1\""));
+		ScreenFile.Panel("ESC");
+		Tap(WaitFor(t => t.Contains("\"SAVE IN LYRICS FORMAT\"")), "\"YES\"");
+		WaitFor(t => !t.Contains("\"SAVE FILE\"") && File.Exists(UsbRun.Demo + ".bak"));
+		Assert.Equal(File.ReadAllBytes(Path.Combine(ScreenFile.Root, "songs/Demo.KAR")), File.ReadAllBytes(UsbRun.Demo + ".bak"));
+		Stop();
 
-		Assert.Equal(original, File.ReadAllBytes(path + ".bak"));
-		Load(path);
-		ArrayList rows = new ArrayList(), syls = new ArrayList();
-		ExtractInterface.GetTextLinesStruct(ref rows);
-		ExtractInterface.GetTextSylStruct(ref syls);
-		Assert.Equal(2, rows.Count);
-		Assert.Equal("Hello world", ((TEXT_EV)rows[0]).Text.Trim());
-		Assert.Equal("Second line end", ((TEXT_EV)rows[1]).Text.Trim());
-		Assert.Equal(800u, ((SYL_EV)syls[1]).Tick);
+		Edit("LYRICS");
+		WaitFor(t => t.Contains("\"2.1.1\"") && t.Contains("\"5.3.1\"") && !t.Contains("\"3.4.1\""));
 	}
 
-	// Marker editor (G3): a marker added while recording is saved with the old one into the
-	// song, which keeps its .bak.
+	// REC at bar 5, where Demo has no marker, adds one named on the keyboard; SAVE writes it.
 	[Fact]
 	public void AddedMarkerIsSavedIntoTheSong()
 	{
-		string path;
-		Engine engine = Loaded("MARKERS.KAR", out path);
-		engine.Markers.Insert(0, new MARKER_EV { Name = "Verse", Tick = 1920 });
-		Save<EditMarkerForm2>(engine);
+		Edit("MARKER");
+		WaitFor(t => t.Contains("\"7\"") && Bar(t) == 5);
+		ScreenFile.Panel("REC");
+		// The names already in the song db come first, "<new>" last.
+		WaitFor(t => t.Contains("\"<new>\""));
+		ScreenFile.Panel("enc +20", "ENTER");
+		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"MARKER:\"")), "Z"));
+		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"Z\"") && t.Contains("\"q\"")), "q"));
+		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"Zq\"")), "OK"));
+		Tap(WaitFor(t => !t.Contains("\"MARKER:\"") && t.Contains("\"5\"")), "\"SAVE\"");
+		Tap(WaitFor(t => t.Contains("\"Do you want to save changes?\"")), "\"YES\"");
+		WaitFor(t => !t.Contains("\"Do you want to save changes?\"") && File.Exists(UsbRun.Demo + ".bak"));
+		Stop();
 
-		Assert.True(File.Exists(path + ".bak"));
-		Load(path);
-		ArrayList marks = new ArrayList();
-		ExtractInterface.GetMarkersStruct(ref marks);
-		Assert.Equal(2, marks.Count);
-		Assert.Equal("Verse", ((MARKER_EV)marks[0]).Name);
-		Assert.Equal(1920, ((MARKER_EV)marks[0]).Tick);
-		Assert.Equal("Chorus", ((MARKER_EV)marks[1]).Name);
-		Assert.Equal(3840, ((MARKER_EV)marks[1]).Tick);
+		Tap(Play(), "img=topbar_btn_marker_");
+		WaitFor(t => t.Contains("\"Verse\"") && t.Contains("\"Zq\"") && t.Contains("\"Chorus\""));
 	}
 }
