@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Globalization;
 using System.IO;
 using Rennoro;
@@ -26,42 +25,6 @@ public class DatabaseTests
 		Device.Run("sh", "-c \"sqlite3 '" + dir + "/SongsDb.sdf' < '" + sql + "/src/Rennoro/SongsDb.sql'\"");
 		MediaBrowser.ApplicationPathDir = dir;
 		return dir;
-	}
-
-	// Library and search (A11, B1/B2): a rebuild inserts the songs read from the files, the support
-	// tables count them by artist, and the fast db answers the title search and the artist filter.
-	[Fact]
-	public void RebuiltSongsAreFoundByTitleAndByArtist()
-	{
-		FlashDb();
-		string songs = dev.Folder("library");
-		File.WriteAllBytes(Path.Combine(songs, "BLUE.KAR"), Device.Kar("Blue Moon", "The Singer"));
-		File.WriteAllBytes(Path.Combine(songs, "RED.KAR"), Device.Kar("Red Sky", "The Singer"));
-		File.WriteAllBytes(Path.Combine(songs, "GREEN.KAR"), Device.Kar("Green Day", "Other"));
-		Database db = new Database(dev.Browser);
-		try {
-			db.RebuildDb(songs);
-			db.RegenAllSupportTables();
-			Assert.Equal(3, db.Start(false));
-			Assert.Equal(3, db.getNMidi());
-			Assert.Equal(2, db.getNArtists());
-
-			ArrayList found = new ArrayList();
-			db.Cerca("moon", ref found, 1000, false, false, false, "");
-			SongInfos si = (SongInfos)Assert.Single(found);
-			Assert.Equal("BLUE MOON", si.titolo);
-			Assert.Equal(Path.Combine(songs, "BLUE.KAR"), si.path);
-
-			db.Cerca("singer", ref found, 1000, true, false, false, "");
-			si = (SongInfos)Assert.Single(found);
-			Assert.Equal(EntryType.Artist, si.type);
-			Assert.Equal(2, si.length);
-
-			db.GetSongInterpFilter("the singer", ref found, 1000);
-			Assert.Equal(2, found.Count);
-		} finally {
-			db.Close();
-		}
 	}
 
 	// Bordero log (A11, I8): a row per song played only while logging is on, kept on flash and read

@@ -1,10 +1,12 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
 using GUI;
+using Rennoro;
 using Xunit;
 
 // The graphics stand-in GuiProc.exe, started once for the class with its own screen and control
@@ -170,5 +172,23 @@ public class GuiTests : IClassFixture<GuiFixture>
 			f.Gui.keyHitEvent -= h;
 			f.Gui.setActiveGUIObj(null);
 		}
+	}
+
+	// Chords view (F2): the view that Chords fills, as ChordsForm makes it, draws each chord with the
+	// song's transposition and, by default, its Italian name.
+	[Fact]
+	public void ChordsViewDrawsTheChordTransposed()
+	{
+		GUIPanel text = new GUIPanel(f.Gui);
+		text.init("chord_text_bg_?.png", 1024, 500, 0, 126, 43, 2, false, 0);
+		GUIChords view = new GUIChords(f.Gui, new GUIListCellChords[] { new ListCellChordsText(f.Gui, text) });
+		view.setCellLength(206);
+		view.init(0xD9DADC, 20, 100, 5, 618, 100, 0);
+		view.draw();
+		Chords chords = new Chords();
+		chords.addChordView(view);
+		chords.LoadChordsList(new ArrayList { new CHORD_EV { Name = "Am7", Tick = 1920 } });
+		chords.setChordTraspose(2);
+		Assert.Contains("\"Sim7\"", Sprite(f.WaitScreen(t => Sprite(t, view.getID()).Contains("Sim7")), view.getID()));
 	}
 }

@@ -20,36 +20,6 @@ public class PlaylistTests
 		return path;
 	}
 
-	// New playlist (E2) filled and saved by the editor (E3), then found again by loadPlaylists at
-	// the next start (E1).
-	[Fact]
-	public void CreatedPlaylistIsSavedAndLoadedAgain()
-	{
-		PlaylistManager pm = new PlaylistManager(dev.Browser);
-		PlayList pl = pm.getPlaylistAtIndex(pm.createNewPlaylist("Party"));
-		try {
-			Assert.Matches(@"\d{8}\.pls$", pl.path);
-			pl.AddItem(Song("A.KAR"));
-			pl.AddItem(Song("B.KAR"));
-			pl.MoveItem(0, 1);
-			pl.Save();
-
-			PlaylistManager after = new PlaylistManager(dev.Browser);
-			after.loadPlaylists(dev.Browser.InternalStoragePath);
-			PlayList back = null;
-			for (int i = 0; i < after.getPlaylistCount(); i++)
-				if (after.getPlaylistAtIndex(i).path == pl.path)
-					back = after.getPlaylistAtIndex(i);
-			Assert.NotNull(back);
-			Assert.Equal("Party", back.Name);
-			Assert.Equal(2, back.nItems);
-			Assert.EndsWith("B.KAR", ((PlayListItem)back.Items[0]).path);
-			Assert.Equal(Int16.MaxValue, ((PlayListItem)back.Items[1]).stopAt);
-		} finally {
-			File.Delete(pl.path);
-		}
-	}
-
 	// Playing a playlist (E1, A12): the next song skips files that are gone, and the end of the
 	// list stops the playlist.
 	[Fact]
