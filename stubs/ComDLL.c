@@ -1,7 +1,12 @@
 /* Stand-in for ComDLL.dll, the device's serial and SPI links (libComDLL.so):
  * - the sound board: command frames '}' '>' len payload LF CR, the replies to G0 G4-G9 GA,
  *   the SPI block handshake (cts_ready/write_single_spi/write_spi_buffer), the blocks kept by type,
- *   and a play clock: MIDI ticks from tempo and TPQN, MP3 milliseconds and block requests;
+ *   and a play clock: MIDI ticks from tempo and TPQN, MP3 milliseconds and block requests, and the
+ *   channels whose notes sound at that clock (the note bytes of G0);
+ * - programming: a CPU image (the song buffer opening with the programming signature) keeps the SPI
+ *   line busy for a while after the loader reset; a DSP image (a song buffer that is neither a song
+ *   nor the CPU image) and each sound-bank block raise the programming flag for a while at the
+ *   reset or the block's command;
  * - the front panel: date and device-code replies, and after each LED frame the 24-byte frame of
  *   keys, pots and encoder, fed from a control file (env RENNORO_PANEL, default /tmp/rennoro/panel.txt);
  * - the Wi-Fi module: answers the AT commands as a module that finds no network. */
@@ -15,6 +20,7 @@
 
 #define RELEASE 130            /* firmware release x100 answered to GA (>= 120: footer check on) */
 #define MP3_AHEAD (2 * 65536)  /* an MP3 channel asks for blocks while less than this is buffered */
+#define CPU_SIGN "0123456789ABCDEF"  /* SoundBoard.FlashNewFujitsu opens the CPU image with it */
 
 static pthread_mutex_t mx = PTHREAD_MUTEX_INITIALIZER;
 #define LOCK pthread_mutex_lock(&mx)
@@ -58,7 +64,7 @@ static unsigned char *blk[32];      /* last payload of each block type; 1 and 2 
 static int blen[32], lastsmf = 1;
 static int spi_st, spi_len, spi_type, setup_ok;
 static int mode, paused, next, nextsmf, smf = 1, grant, cur, ych, loop, target, tsnum, tsden;
-static double tick, bpm, tpqn, total, last, fade_at;
+static double tick, bpm, tpqn, total, last, fade_at, ntick, cts_busy, progr, switch_at, fastfade = 800;
 static int dbpm, key, smftotal;
 static struct { int on, recv, kbps, steps, key; double cons, ms, starve; } ch[2];
 
@@ -70,13 +76,15 @@ static unsigned varlen(unsigned char **t, unsigned char *e)
 }
 
 /* Reads the standard MIDI file at the start of a song buffer: division, first tempo, first time
- * signature and the last tick of any track. Values it cannot find are left as they are. */
-static void smfscan(int s, double *tp, double *bp, double *end)
+ * signature and the last tick of any track. Values it cannot find are left as they are. Returns the
+ * channels (bit n = channel n) with a note sounding at tick hi or started after tick lo. */
+static unsigned smfscan(int s, double *tp, double *bp, double *end, double lo, double hi)
 {
-	unsigned char *p = blk[s], *e = p + blen[s], *h, *q;
+	unsigned char *p = blk[s], *e = p + blen[s], *h, *q, on[16][128] = { { 0 } };
 	double tempo_at = 1e18;
-	int ts = 0;
-	if (!p || !(h = memmem(p, blen[s] < 256 ? blen[s] : 256, "MThd", 4)) || h + 14 > e) return;
+	int ts = 0, c, k;
+	unsigned bits = 0;
+	if (!p || !(h = memmem(p, blen[s] < 256 ? blen[s] : 256, "MThd", 4)) || h + 14 > e) return 0;
 	if (be(h + 12, 2) && !(h[12] & 0x80)) *tp = be(h + 12, 2);
 	for (q = h + 8 + be(h + 4, 4); q + 8 <= e && !memcmp(q, "MTrk", 4); q += 8 + be(q + 4, 4)) {
 		unsigned char *t = q + 8, *te = t + be(q + 4, 4), st = 0;
@@ -99,11 +107,19 @@ static void smfscan(int s, double *tp, double *bp, double *end)
 				t += l;
 				st = 0;
 			} else if (st >= 0x80) {
+				if ((st & 0xE0) == 0x80 && tk <= hi && t + 1 < te) {   /* note on/off up to the clock */
+					on[st & 15][t[0] & 127] = (st & 0xF0) == 0x90 && t[1];
+					if (on[st & 15][t[0] & 127] && tk > lo) bits |= 1u << (st & 15);
+				}
 				t += ((st & 0xE0) == 0xC0) ? 1 : 2;
 			} else break;
 			if (tk > *end) *end = tk;
 		}
 	}
+	for (c = 0; c < 16; c++)
+		for (k = 0; k < 128; k++)
+			if (on[c][k]) bits |= 1u << c;
+	return bits;
 }
 
 /* Song values are latched when a MIDI song starts: TPQN from the MFI block (@10), bpm, delta bpm
@@ -113,7 +129,7 @@ static void songparams(void)
 {
 	double tp = 0, bp = 0, end = 0;
 	tsnum = tsden = 4;
-	smfscan(smf, &tp, &bp, &end);
+	smfscan(smf, &tp, &bp, &end, -1, -1);
 	if (blen[3] >= 12 && u16(blk[3] + 10)) tp = u16(blk[3] + 10);
 	dbpm = key = 0;
 	if (blen[4] >= 12) {
@@ -133,7 +149,7 @@ static double barlen(void) { return tpqn * 4 / tsden * tsnum; }
 static void stop(void)
 {
 	mode = paused = next = 0;
-	fade_at = 0;
+	fade_at = switch_at = 0;
 	ch[0].on = ch[1].on = 0;
 }
 
@@ -160,13 +176,14 @@ static void advance(void)
 	double t = now(), dt = t - last;
 	int c;
 	last = t;
+	if (switch_at && t >= switch_at) next = switch_at = 0;   /* the jump to the next MP3 is done */
 	if (!mode || paused) return;
 	if (fade_at && t >= fade_at) { stop(); return; }
 	if (mode == 1) {
 		tick += dt * (bpm + dbpm) * tpqn / 60000;
 		if (total > 0 && tick >= total) {
 			double tp = 0, bp = 0, end = 0;
-			if (smftotal) { smfscan(smf, &tp, &bp, &end); total = end; }   /* the song buffer may have grown */
+			if (smftotal) { smfscan(smf, &tp, &bp, &end, -1, -1); total = end; }   /* the song buffer may have grown */
 			if (tick >= total) { if (loop) tick = 0; else stop(); }
 		}
 		return;
@@ -249,6 +266,7 @@ static void kcmd(int k)
 		break;
 	case 177:                                  /* next MP3 goes on the other channel */
 		next = 2;
+		switch_at = 0;
 		grant = mode == 2 ? !cur : 0;
 		chreset(grant);
 		break;
@@ -261,10 +279,19 @@ static void kcmd(int k)
 			mode = 2;
 			cur = grant;
 			ch[cur].on = 1;
+			switch_at = now() + fastfade;   /* next stays loaded until the old song has faded */
+			break;
 		}
 		next = 0;
 		break;
-	case 204: stop(); setup_ok = 0; spi_st = 0; break;
+	case 204:
+		/* an image in the song buffer that is neither a song nor the CPU image programs the DSPs */
+		if (blen[lastsmf] >= 16 && memcmp(blk[lastsmf], CPU_SIGN, 16) &&
+		    !memmem(blk[lastsmf], blen[lastsmf] < 256 ? blen[lastsmf] : 256, "MThd", 4)) {
+			progr = now() + 2000;
+			blen[lastsmf] = 0;
+		}
+		stop(); setup_ok = 0; spi_st = 0; break;
 	case 221: spi_st = 0; break;
 	}
 }
@@ -281,6 +308,7 @@ static void sbcmd(const unsigned char *c, int n)
 			for (c0 = 0; c0 < 2; c0++)
 				if (mode && ch[c0].on && ch[c0].recv - ch[c0].cons < MP3_AHEAD) f |= 8 << c0;
 			if (next) f |= 0x100;
+			if (now() < progr) f |= 0x400;
 			r[0] = f; r[1] = f >> 8;
 			if (mode == 1) {
 				unsigned tk = tick, bl = barlen(), bt = tpqn * 4 / tsden, b, bpmr = bpm + 0.5;
@@ -290,6 +318,12 @@ static void sbcmd(const unsigned char *c, int n)
 				r[2] = b; r[3] = b >> 8;
 				r[4] = tk % bl / bt; r[5] = 0;
 				r[6] = tk; r[7] = tk >> 8; r[8] = tk >> 16; r[9] = tk >> 24;
+				if (!paused) {
+					double tp = 0, bp = 0, end = 0;
+					unsigned nb = smfscan(smf, &tp, &bp, &end, ntick <= tick ? ntick : tick, tick);
+					r[10] = nb; r[11] = nb >> 8;
+				}
+				ntick = tick;
 				r[14] = bpmr; r[15] = bpmr >> 8;
 			}
 			for (c0 = 0; c0 < 2; c0++) {
@@ -307,6 +341,8 @@ static void sbcmd(const unsigned char *c, int n)
 		}
 	} else if (n >= 4 && c[0] == 'K') kcmd(num(c + 1, 3));
 	else if (n >= 8 && c[0] == 'T' && c[1] == '0' && (c[2] == '0' || c[2] == '1')) ch[c[2] - '0'].ms = num(c + 3, 5) * 100.0;
+	else if (n >= 8 && c[0] == 'T' && c[1] == '1' && c[2] == '0') fastfade = num(c + 3, 5) * 100.0;
+	else if (n >= 3 && c[0] == 'F' && c[1] == 'S' && memchr("S2N", c[2], 3)) progr = now() + 400;   /* a sound-bank block */
 	else if (n >= 4 && c[0] == 'Y') ych = num(c + 1, 3) == 1;
 	else if (n >= 3 && c[0] == 'J' && c[1] == 'L') loop = c[2] == '1';
 	else if (n >= 5 && c[0] == 'J' && c[1] == 'T') target = num(c + 2, 3);
@@ -338,12 +374,16 @@ int purge_com(void) { LOCK; sbq.n = 0; UNLOCK; return 1; }
 
 /* SPI handshake, cts_ready 0 = ready: START -> busy, 2 header words -> ready, payload, NUL,
  * then either NUL (done) or END -> busy, NUL -> ready. */
-int cts_ready(void) { int r; LOCK; r = spi_st == 1 || spi_st == 2 || spi_st == 6; UNLOCK; return r; }
+int cts_ready(void) { int r; LOCK; r = spi_st == 1 || spi_st == 2 || spi_st == 6 || now() < cts_busy; UNLOCK; return r; }
 
 int write_single_spi(unsigned w)
 {
 	LOCK;
 	if (w == 0x55555555) spi_st = 1;
+	else if (w == 0xBBCCDDEE && blen[lastsmf] >= 16 && !memcmp(blk[lastsmf], CPU_SIGN, 16)) {
+		cts_busy = now() + 3000;               /* the loader programs the CPU image */
+		blen[lastsmf] = 0;
+	}
 	else if (spi_st == 1) { spi_len = w >> 8; spi_st = 2; }
 	else if (spi_st == 2) { spi_type = w >> 16 & 0xFF; spi_st = 3; }
 	else if (spi_st == 4 && !w) spi_st = 5;

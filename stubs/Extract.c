@@ -7,9 +7,12 @@
  *   name; tempo, key, length, markers) and MP3 (ID3v2/ID3v1 tags, length from the bit rate);
  * - Standard MIDI and KAR files: TPQN, tempo, bars and beats, lyrics lines and syllables (FF05 lyrics,
  *   or KAR FF01 text with / and \ breaks), FF06 markers, chords from XF chord events or chord-shaped
- *   text events outside the lyrics, the track table of the MIDI editor (per channel), GS effects;
+ *   text events outside the lyrics, the track table of the MIDI editor (per channel), GS effects,
+ *   and the settings the program saves in the song as its own system-exclusive messages (MidiRW:
+ *   track settings, delta key and bpm, delay and reverb), read back into the editor's table;
  * - MP3: frame header bit rate, data offset, silent lead-in frames, lyrics from ID3 SYLT/USLT and the
- *   plain Lyrics3 block that EditTextForm2.saveMp3Std writes (MP3 ticks are 1/100 s);
+ *   plain Lyrics3 block that EditTextForm2.saveMp3Std writes (MP3 ticks are 1/100 s), the ID3v1
+ *   genre;
  * - chord formatting with transposition, standard (C D E) or Italian (Do Re Mi) names.
  * What only goes to the sound board is filled plainly: the normalized buffer is the MIDI file itself,
  * the MFI record holds TPQN at 10, the stream record the tempo in us at 0 and the bpm at 4, the
@@ -388,6 +391,8 @@ static void analyze(Song *s, int full)
 	int n = s->ev.n, i, nT = 0, lt = -1, ltype = 0, tags = 0, ubpm = 0;
 	char tname[130] = "", kt[2][130] = {"", ""};
 	int prg[16] = {0}, used[16] = {0}, seen[16] = {0}, rev[4] = {64, 4, 64, 2};   /* GS reverb level/macro, chorus level/macro */
+	int dkey = 0, dbpm = 0, own = 0;     /* own: the rev[] values the program's messages set */
+	const u8 *sx[16] = {0};              /* the program's track settings message of each channel */
 	/* first values kept per channel: volume, pan, bank, chorus, reverb, release, cutoff, resonance, decay */
 	static const u8 ccs[9] = {7, 10, 0, 93, 91, 72, 74, 71, 75}, ccoff[9] = {2, 3, 4, 6, 7, 14, 15, 16, 17};
 	static const u8 gsa[4] = {0x33, 0x30, 0x3A, 0x38};   /* GS 40 01 xx: reverb level, macro, chorus level, macro */
@@ -499,9 +504,21 @@ static void analyze(Song *s, int full)
 				if (d[5] != 0x7F && xfnote(d[5], b)) { strcat(c, "/"); strcat(c, b); }
 				add_chord(s, c, e->tick);
 			}
+		} else if (e->st == 0xF0 && e->len >= 8 && !memcmp(d, "\0\x20\x24\0", 4)) {
+			/* MidiRW: 1F track settings, 2F delta bpm, 3F delta key, 4F delay, 5F reverb (type, level);
+			 * a signed value is written as its positive and its negative part */
+			if (d[4] == 0x1F && e->len >= 27) sx[d[5] & 15] = d;
+			else if (d[4] == 0x2F) dbpm = d[5] - d[6];
+			else if (d[4] == 0x3F) dkey = d[5] - d[6];
+			else if (d[4] == 0x4F || d[4] == 0x5F) {
+				int k = d[4] == 0x5F ? 0 : 2;
+				rev[k] = d[6];
+				rev[k + 1] = d[5];
+				own |= 3 << k;
+			}
 		} else if (e->st == 0xF0 && e->len >= 8 && d[0] == 0x41 && d[2] == 0x42 && d[3] == 0x12 && d[4] == 0x40 && d[5] == 1) {
 			const u8 *p = memchr(gsa, d[6], 4);
-			if (p) rev[p - gsa] = d[7] & 127;
+			if (p && !(own >> (p - gsa) & 1)) rev[p - gsa] = d[7] & 127;
 		} else if (e->st >= 0x80 && e->st < 0xF0) {
 			int ch = e->st & 15, ty = e->st & 0xF0;
 			if (ty == 0x90 && d[1]) {
@@ -536,7 +553,20 @@ static void analyze(Song *s, int full)
 		r[1] = used[i] ? prg[i] : 0xFF;
 		r[2] = v[4];
 		r[17] = i == 9;
+		const u8 *x = sx[i];
+		if (!x || r[1] == 0xFF) continue;
+		r[0] = x[6];
+		if (x[22] & 0x80) {                /* an instrument the user chose */
+			r[1] = x[7] | 0x80;
+			r[2] = x[8];
+		}
+		for (int k = 0; k < 4; k++) le16(r + 4 + 2 * k, x[9 + 2 * k] - x[10 + 2 * k]);   /* volume, pan, reverb, chorus */
+		r[12] = x[17];
+		le16(r + 14, x[18] - x[19]);
+		r[16] = x[20];
 	}
+	le16(dbs + 282, dkey);
+	le16(dbs + 284, dbpm);
 	memset(mfi, 0, sizeof mfi);
 	le16(mfi + 8, s->fmt);
 	le16(mfi + 10, s->tpqn);
@@ -549,6 +579,8 @@ static void analyze(Song *s, int full)
 	memset(mstream, 0, sizeof mstream);
 	le32(mstream, s->us0);
 	le16(mstream + 4, s->bpm);
+	le16(mstream + 6, dbpm);
+	le16(mstream + 10, dkey);
 	le16(mstream + 12, s->tpqn);
 }
 
@@ -596,7 +628,9 @@ static int putv(u8 *o, uint32_t v)
 	return n;
 }
 
-/* The song as one format-0 track, without lyrics (mode bit 1 clear) and/or markers (bit 2 clear). */
+/* The song with its tracks as they were, without lyrics (mode bit 1 clear) and/or markers (bit 2
+ * clear). The header says format 0: the callers make it format 1 as they count in the track they
+ * append. */
 int normalizeSequenceNoTxt(const u8 *src, u8 *dst, int len, int mode)
 {
 	Song s;
@@ -604,10 +638,9 @@ int normalizeSequenceNoTxt(const u8 *src, u8 *dst, int len, int mode)
 	int r = parse_smf(&s, src, len), lt = -1, best = 0, f5 = 0;
 	if (r) { loadErr = r; song_free(&s); return -1; }
 	Ev *E = s.ev.p;
-	uint32_t p = 22, last = 0, total = 0;
+	uint32_t p = 14;
 	int *cnt = calloc(s.ntrk + 1, sizeof(int));
 	for (int i = 0; i < s.ev.n; i++) {
-		if (E[i].tick > total) total = E[i].tick;
 		f5 |= E[i].st == 0xFF && E[i].type == 5;
 		if (E[i].st == 0xFF && E[i].type == 1 && E[i].len && E[i].d[0] != '@' && E[i].trk < s.ntrk && ++cnt[E[i].trk] > best) {
 			best = cnt[E[i].trk];
@@ -616,33 +649,41 @@ int normalizeSequenceNoTxt(const u8 *src, u8 *dst, int len, int mode)
 	}
 	free(cnt);
 	if (best < 8 || f5) lt = -1;           /* KAR text lyrics only where there are no FF05 lyrics */
-	memcpy(dst, "MThd\0\0\0\6\0\0\0\1", 12);
+	memcpy(dst, "MThd\0\0\0\6\0\0", 10);
+	dst[10] = s.ntrk >> 8;
+	dst[11] = s.ntrk;
 	dst[12] = s.tpqn >> 8;
 	dst[13] = s.tpqn;
-	memcpy(dst + 14, "MTrk", 4);
-	for (int i = 0; i < s.ev.n && r == 0; i++) {
-		Ev *e = &E[i];
-		if (e->st == 0xFF && (e->type == 0x2F || (!(mode & 2) && e->type == 6) || (!(mode & 1) &&
-			(e->type == 5 || (e->type == 1 && e->trk == lt && e->len && e->d[0] != '@' && !textchord(e->d, e->len, 1))))))
-			continue;
-		if (p + e->len + 16 > (uint32_t)destSize) { r = 2; break; }
-		p += putv(dst + p, e->tick - last);
-		last = e->tick;
-		dst[p++] = e->st;
-		if (e->st == 0xFF) dst[p++] = e->type;
-		if (e->st >= 0xF0) p += putv(dst + p, e->len);
-		memcpy(dst + p, e->d, e->len);
-		p += e->len;
+	for (int t = 0; t < s.ntrk && r == 0; t++) {
+		uint32_t h = p, last = 0, end = 0;
+		memcpy(dst + p, "MTrk", 4);
+		p += 8;
+		for (int i = 0; i < s.ev.n && r == 0; i++) {
+			Ev *e = &E[i];
+			if (e->trk != t) continue;
+			if (e->tick > end) end = e->tick;
+			if (e->st == 0xFF && (e->type == 0x2F || (!(mode & 2) && e->type == 6) || (!(mode & 1) &&
+				(e->type == 5 || (e->type == 1 && e->trk == lt && e->len && e->d[0] != '@' && !textchord(e->d, e->len, 1))))))
+				continue;
+			if (p + e->len + 24 > (uint32_t)destSize) { r = 2; break; }
+			p += putv(dst + p, e->tick - last);
+			last = e->tick;
+			dst[p++] = e->st;
+			if (e->st == 0xFF) dst[p++] = e->type;
+			if (e->st >= 0xF0) p += putv(dst + p, e->len);
+			memcpy(dst + p, e->d, e->len);
+			p += e->len;
+		}
+		p += putv(dst + p, end - last);
+		memcpy(dst + p, "\xFF\x2F\0", 3);
+		p += 3;
+		dst[h + 4] = (p - h - 8) >> 24;
+		dst[h + 5] = (p - h - 8) >> 16;
+		dst[h + 6] = (p - h - 8) >> 8;
+		dst[h + 7] = p - h - 8;
 	}
 	song_free(&s);
-	if (r || p + 8 > (uint32_t)destSize) { loadErr = 2; return -1; }
-	p += putv(dst + p, total - last);
-	memcpy(dst + p, "\xFF\x2F\0", 3);
-	p += 3;
-	dst[18] = (p - 22) >> 24;
-	dst[19] = (p - 22) >> 16;
-	dst[20] = (p - 22) >> 8;
-	dst[21] = p - 22;
+	if (r) { loadErr = 2; return -1; }
 	return p;
 }
 
@@ -908,7 +949,15 @@ int getMp3Text(const u8 *b, int size)
 					}
 					q = z + 1;
 				}
+				int row = cur.text.n;
 				line_add(&cur, (const char *)q, nl - q, t);
+				if (cur.text.n > row && t != 0xFFFFFFFF) {
+					/* the row sung whole; saveMp3Std writes a row 200 ms before its first syllable */
+					SylRec *y = vadd(&cur.syl, sizeof *y);
+					y->off = 0x7F;
+					y->row = row;
+					y->tick = t + 20;
+				}
 				q = nl + 1;
 			}
 		}
@@ -950,6 +999,23 @@ static void put_info(u8 *r, Song *s, int format, uint32_t length)
 	le32(r + 556, format);
 }
 
+/* ID3v1 genres by number (the standard list and its common extension) */
+static const char *GENRES[] = {"Blues", "Classic Rock", "Country", "Dance", "Disco", "Funk", "Grunge",
+	"Hip-Hop", "Jazz", "Metal", "New Age", "Oldies", "Other", "Pop", "R&B", "Rap", "Reggae", "Rock", "Techno",
+	"Industrial", "Alternative", "Ska", "Death Metal", "Pranks", "Soundtrack", "Euro-Techno", "Ambient",
+	"Trip-Hop", "Vocal", "Jazz+Funk", "Fusion", "Trance", "Classical", "Instrumental", "Acid", "House", "Game",
+	"Sound Clip", "Gospel", "Noise", "AlternRock", "Bass", "Soul", "Punk", "Space", "Meditative",
+	"Instrumental Pop", "Instrumental Rock", "Ethnic", "Gothic", "Darkwave", "Techno-Industrial", "Electronic",
+	"Pop-Folk", "Eurodance", "Dream", "Southern Rock", "Comedy", "Cult", "Gangsta", "Top 40", "Christian Rap",
+	"Pop/Funk", "Jungle", "Native American", "Cabaret", "New Wave", "Psychadelic", "Rave", "Showtunes",
+	"Trailer", "Lo-Fi", "Tribal", "Acid Punk", "Acid Jazz", "Polka", "Retro", "Musical", "Rock & Roll",
+	"Hard Rock", "Folk", "Folk-Rock", "National Folk", "Swing", "Fast Fusion", "Bebob", "Latin", "Revival",
+	"Celtic", "Bluegrass", "Avantgarde", "Gothic Rock", "Progressive Rock", "Psychedelic Rock",
+	"Symphonic Rock", "Slow Rock", "Big Band", "Chorus", "Easy Listening", "Acoustic", "Humour", "Speech",
+	"Chanson", "Opera", "Chamber Music", "Sonata", "Symphony", "Booty Bass", "Primus", "Porn Groove",
+	"Satire", "Slow Jam", "Club", "Tango", "Samba", "Folklore", "Ballad", "Power Ballad", "Rhythmic Soul",
+	"Freestyle", "Duet", "Punk Rock", "Drum Solo", "A capella", "Euro-House", "Dance Hall"};
+
 /* tail: the file's last 128 bytes (ID3v1) or NULL; fsize: the file's size. */
 static int info(const u8 *b, int len, const u8 *tail, long fsize, u8 *rec)
 {
@@ -973,6 +1039,8 @@ static int info(const u8 *b, int len, const u8 *tail, long fsize, u8 *rec)
 				for (int n = strlen(d); n && d[n - 1] == ' '; ) d[--n] = 0;
 			}
 		}
+		if (!s.genre[0] && tail && !memcmp(tail, "TAG", 3) && tail[127] < sizeof GENRES / sizeof *GENRES)
+			strcpy(s.genre, GENRES[tail[127]]);
 		put_info(rec, &s, 1, kb > 0 && o >= 0 ? (uint32_t)((fsize - o) * 8 / kb) : 0);
 	} else {
 		loadErr = 1;
