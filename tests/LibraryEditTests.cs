@@ -160,25 +160,21 @@ public class UsbRun : IDisposable
 {
 	public static readonly string Usb = Path.Combine(ScreenFile.Root, "build/run/usb");
 	public static readonly string Demo = Path.Combine(ScreenFile.Root, "build/run/sdmemory/songs/Demo.KAR");
-	readonly bool hadStorage = Directory.Exists("/sdmemory"), hadTemp = Directory.Exists("/Temp");
-	readonly Process p;
+	readonly ProgramRun run;
 
 	public UsbRun()
 	{
 		Directory.CreateDirectory(Usb);
 		File.WriteAllText(Path.Combine(Usb, "Rennoro3db2.DB"), "");
-		File.Delete(Path.Combine(ScreenFile.Control, "screen.txt"));
-		p = Process.Start(new ProcessStartInfo("setsid", "./start.sh songs --usb build/run/usb") { WorkingDirectory = ScreenFile.Root, UseShellExecute = false });
-		ScreenFile.WaitFor(t => t.Contains("\"Add to Quick\"") && !t.Contains("splash"));
+		run = new ProgramRun("songs --usb build/run/usb");
+		ScreenFile.WaitFor(t => t.Contains("\"Add to Quick\""));
 	}
 
 	public void Dispose()
 	{
-		Process.Start("kill", "-- -" + p.Id).WaitForExit();
-		p.WaitForExit();
-		foreach (string l in new[] { "/hard disk", "/Hard Disk", hadStorage ? null : "/sdmemory", hadTemp ? null : "/Temp" })
-			if (l != null)
-				File.Delete(l);
+		run.Dispose();
+		foreach (string l in new[] { "/hard disk", "/Hard Disk" })
+			File.Delete(l);
 		Directory.Delete(Usb, true);
 	}
 }
