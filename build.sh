@@ -6,7 +6,7 @@ cd "$(dirname "$0")"
 mkdir -p build/native
 for c in stubs/*.c; do
 	n=$(basename "$c" .c)
-	gcc -shared -fPIC -O2 -w -o "build/native/lib$n.so" "$c" -lpthread -lm
+	gcc -shared -fPIC -O2 -w -o "build/native/lib$n.so" "$c" -lpthread -lm -ldl
 done
 dotnet build stubs/GuiProc/GuiProc.csproj -nologo -v q
 dotnet build "${1:-src/Rennoro.csproj}" -nologo -v q

@@ -25,10 +25,9 @@ cp stubs/GuiProc/bin/Debug/net48/GuiProc.exe "$run/sdmemory/system/GuiProc/"
 link() { if [ -L "$2" ] || [ ! -e "$2" ]; then ln -sfn "$1" "$2"; fi; }
 link "$run/sdmemory" /sdmemory
 link "$run/Temp" /Temp
-# The code names the USB stick both \hard disk and \Hard Disk; names are case-sensitive here.
-for u in "/hard disk" "/Hard Disk"; do
-	if [ -n "$usb" ]; then link "$usb" "$u"; elif [ -L "$u" ]; then rm "$u"; fi
-done
+# The USB stick is one entry, /hard disk: the mapping below finds it as \Hard Disk too.
+for u in "/hard disk" "/Hard Disk"; do [ -L "$u" ] && rm "$u"; done
+[ -n "$usb" ] && link "$usb" "/hard disk"
 export RENNORO_SCREEN=$run/control/screen.txt RENNORO_TOUCH=$run/control/touch.txt RENNORO_PANEL=$run/control/panel.txt
 touch "$RENNORO_TOUCH" "$RENNORO_PANEL"
 echo "screen: $RENNORO_SCREEN"
@@ -37,5 +36,7 @@ echo "front panel: append lines to $RENNORO_PANEL"
 mono "$run/sdmemory/system/GuiProc/GuiProc.exe" &
 gp=$!
 trap 'kill $gp 2>/dev/null' EXIT
-cd src/bin/Debug/net48
-MONO_IOMAP=all mono Rennoro.exe
+# As on the device, the program runs from the root and finds names in any case (stubs/cefiles.c).
+bin=$root/src/bin/Debug/net48
+cd /
+MONO_IOMAP=all LD_PRELOAD=$bin/libcefiles.so mono "$bin/Rennoro.exe"

@@ -5,8 +5,10 @@ set -e
 cd "$(dirname "$0")"
 ./build.sh tests/Rennoro.Tests.csproj
 set +e
-MONO_IOMAP=all mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
-	tests/bin/Debug/net48/Rennoro.Tests.dll -noappdomain -parallel none "$@" | tee build/test.log
+# The program's file calls as on the device (start.sh): from the root, names in any case.
+bin=$PWD/tests/bin/Debug/net48
+(cd / && MONO_IOMAP=all LD_PRELOAD=$bin/libcefiles.so mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
+	"$bin/Rennoro.Tests.dll" -noappdomain -parallel none "$@") | tee build/test.log
 rc=${PIPESTATUS[0]}
 sum=$(grep -E "Total: [0-9]+" build/test.log | tail -1)
 total=$(echo "$sum" | sed -E 's/.*Total: ([0-9]+).*/\1/')

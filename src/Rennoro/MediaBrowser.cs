@@ -1029,6 +1029,15 @@ namespace Rennoro
         }
 
         /// <summary>
+        /// The files of the folder with the extension, in any case, as the device's storage
+        /// matches "*.MID" (Mono matches patterns case-sensitively).
+        /// </summary>
+        public static string[] GetFiles(string path, string ext)
+        {
+            return Array.FindAll(Directory.GetFiles(path), f => string.Compare(Path.GetExtension(f), "." + ext, true) == 0);
+        }
+
+        /// <summary>
         /// Returns null for hidden or compressed folders and for folders with no match. Matches are
         /// grouped by extension in availableExtensions order, not sorted.
         /// </summary>
@@ -1046,7 +1055,7 @@ namespace Rennoro
                 string[] f1;
                 for (int i = 0; i < availableExtensions.Length; i++)
                 {
-                     f1 = Directory.GetFiles(path, "*." + availableExtensions[i]);
+                     f1 = GetFiles(path, availableExtensions[i]);
                      if (f1.Length > 0) a.Add(f1);
                     nfiles+=f1.Length;
                      System.Threading.Thread.Sleep(5);
@@ -1094,7 +1103,7 @@ namespace Rennoro
                 string[] f1;
                 for (int i = 0; i < availableExtensions.Length; i++)
                 {
-                     f1 = Directory.GetFiles(path, "*." + availableExtensions[i]);
+                     f1 = GetFiles(path, availableExtensions[i]);
                      if (f1.Length > 0) dirContent.Add(f1);
                    
                     fInfosCount += f1.Length;
@@ -1238,7 +1247,7 @@ namespace Rennoro
                 string[] f1;
                 for (int i = 0; i < availableExtensions.Length; i++)
                 {                   
-                    f1 = Directory.GetFiles(path, "*." + availableExtensions[i]);                   
+                    f1 = GetFiles(path, availableExtensions[i]);                   
                     // Extensions are tested with a leading dot because the is...Extensions helpers
                     // drop the first character of the extension.
                     if (isAudioExtensions("." + availableExtensions[i])) numOfAudioFiles += f1.Length;
