@@ -1,7 +1,8 @@
 /* Stands in for the device's file system (FAT on Windows CE), which finds a name in any case and
  * resolves a path without a leading '\' from the root. Preloaded into mono by start.sh and
  * test.sh (LD_PRELOAD, the program run from "/"): the paths Mono hands to libc for the program's
- * own file calls are mapped as the native stand-ins map theirs (cepath.h). */
+ * own file calls (and the pictures System.Drawing opens) are mapped as the native stand-ins map
+ * theirs (cepath.h). */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <fcntl.h>
@@ -35,6 +36,8 @@ PATH1(int, mkdir, mode_t)
 PATH1(int, chmod, mode_t)
 PATH1(int, utime, const struct utimbuf *)
 PATH1(int, utimes, const struct timeval *)
+PATH1(FILE *, fopen, const char *)
+PATH1(FILE *, fopen64, const char *)
 
 int rmdir(const char *p) { char b[4096]; REAL(int, "rmdir", const char *); return real(ce(p, b)); }
 int unlink(const char *p) { char b[4096]; REAL(int, "unlink", const char *); return real(ce(p, b)); }

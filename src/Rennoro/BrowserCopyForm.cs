@@ -628,7 +628,7 @@ namespace Rennoro
                 guiList.toggleMultipleSelectionAllItem();
                 currN = guiList.getMultipleSelectionItems().Length;
 
-                if (activeWin != FUNCTION_AREA.ALL_TYPE_ENTRY)
+                if (activeWin == FUNCTION_AREA.ALL_TYPE_ENTRY)
                 {
                     selectedItems.AddRange(mixedList);
                 }

@@ -1409,8 +1409,9 @@ namespace Rennoro
 				for( int i=0; i<output.Count; i++){
 					// BinarySearch requires paths to be sorted in the same case-insensitive
 					// ordinal order. Otherwise songs already found are not removed and get added
-					// twice.
-					n = toSort.BinarySearch(0, toSort.Count, ((SongInfos)output[i]).path, StringComparer.OrdinalIgnoreCase);
+					// twice. A db path such as "\hard disk/x" is compared in the browser's form
+					// "/hard disk/x".
+					n = toSort.BinarySearch(0, toSort.Count, ((SongInfos)output[i]).path.Replace('\\', '/'), StringComparer.OrdinalIgnoreCase);
 					if(n >= 0 )
 						toSort.RemoveAt(n);
 				}
@@ -2714,13 +2715,13 @@ namespace Rennoro
 		private void getDrives4Copy(ArrayList songs, string destPath, ref string destDrive,
 			ref string srcDrive,ArrayList songDest )
 		{
-			// For a path such as "\sdmemory\Songs" the split gives "", "sdmemory", "Songs", so
-			// index 1 is the drive folder. songs must hold at least one item.
-			string[] dirs = destPath.Split(new Char[]{'\\'});
+			// For a path such as "\sdmemory\Songs" (or "/sdmemory/Songs") the split gives "",
+			// "sdmemory", "Songs", so index 1 is the drive folder. songs must hold at least one item.
+			string[] dirs = destPath.Split(new Char[]{'\\', '/'});
 			destDrive = dirs[1];
 			SongInfos si = (SongInfos)songs[0];
 			songDest.Clear();
-			string[] src=si.path.Split(new Char[]{'\\'});
+			string[] src=si.path.Split(new Char[]{'\\', '/'});
 			srcDrive=src[1];
 			foreach(SongInfos s in songs) {
 				SongInfos tmp = s;

@@ -853,6 +853,7 @@ namespace Rennoro
             scanDrivesOp = true;
 
             string[] s = Directory.GetDirectories(Path.DirectorySeparatorChar.ToString());
+            DriveType chosen = driveList == null ? DriveType.Internal : ((DriveInfos)driveList[selectedDrive]).type;
             
             driveList = null;
             driveList = new System.Collections.ArrayList();
@@ -892,8 +893,8 @@ namespace Rennoro
                     continue; //Non aggiungiamo le unit\E0 sconosciute.
                 }
 
-                /* Add to list */
-                driveList.Add(d2);
+                /* Add to list: the internal storage first, as the device mounts it before a stick */
+                driveList.Insert(d2.type == DriveType.Internal ? 0 : driveList.Count, d2);
             }
 
             // check on-the-fly directory
@@ -918,6 +919,11 @@ namespace Rennoro
 
             
             ConnectedDriveString = "(" + ConnectedDriveString + ")";
+            // SelectedDrive is a position in the list: it follows the drive chosen, and stays in
+            // the list when that drive is gone (the disconnection then selects the internal one).
+            selectedDrive = Math.Min(selectedDrive, driveList.Count - 1);
+            for (int i = 0; i < driveList.Count; i++)
+                if (((DriveInfos)driveList[i]).type == chosen) selectedDrive = i;
 
             scanDrivesOp = false;
 
@@ -1477,12 +1483,12 @@ namespace Rennoro
             
             try
             {
-                string[] f1 = Directory.GetFiles(@"\hard disk", "*.id2");
+                string[] f1 = GetFiles(@"\hard disk", "id2");
                 if (f1.Length>0)
                 {
                     return 2;
                 }
-                f1 = Directory.GetFiles(@"\hard disk", "*.idx");
+                f1 = GetFiles(@"\hard disk", "idx");
                 if (f1.Length > 0)
                 {
                     return 1;
@@ -1502,7 +1508,7 @@ namespace Rennoro
         {
             if (File.Exists(@"\hard disk\playlist\playlist.dat"))
             {
-                string[] f1 = Directory.GetFiles(@"\hard disk\playlist", "*.lfn");
+                string[] f1 = GetFiles(@"\hard disk\playlist", "lfn");
                 if (f1.Length > 0)
                 {
                     return true;                    
@@ -1759,7 +1765,7 @@ namespace Rennoro
             if (Directory.Exists(srcDir))
             {
                 message = "Copy bridges file";
-                string[] f1 = Directory.GetFiles(srcDir, "*.MP3");
+                string[] f1 = GetFiles(srcDir, "MP3");
                 if (Program.progressForm != null && Program.progressForm.isVisible())
                 {
                     Program.progressForm.Value = 0;
@@ -1790,7 +1796,7 @@ namespace Rennoro
                 if (Directory.Exists(srcDir2))
                 {
                     message = "Copy effects file";
-                    string[] f2 = Directory.GetFiles(srcDir2, "*.MP3");
+                    string[] f2 = GetFiles(srcDir2, "MP3");
                     if (Program.progressForm != null && Program.progressForm.isVisible())
                     {
                         Program.progressForm.Value = 0;
