@@ -2,7 +2,8 @@
  * resolves a path without a leading '\' from the root. Preloaded into mono by start.sh and
  * test.sh (LD_PRELOAD, the program run from "/"): the paths Mono hands to libc for the program's
  * own file calls (and the pictures System.Drawing opens) are mapped as the native stand-ins map
- * theirs (cepath.h). */
+ * theirs (cepath.h). Mono then finds the file system case-insensitive (its check at the first
+ * search) and matches patterns such as "*.MID" in any case too. */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <fcntl.h>

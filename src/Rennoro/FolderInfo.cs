@@ -129,12 +129,12 @@ namespace Rennoro
             DirectoryInfo parent = new DirectoryInfo(si.path);
             // GetFiles runs once per extension, so a file is counted once for each pattern it
             // matches; .MID, .KAR and the three MF formats are all summed as MIDI.
-            int n_midi = MediaBrowser.GetFiles(si.path, "MID").Length;
-            n_midi += MediaBrowser.GetFiles(si.path, "KAR").Length;
-            n_midi += MediaBrowser.GetFiles(si.path, "MF3").Length;
-            n_midi += MediaBrowser.GetFiles(si.path, "MF4").Length;
-            n_midi += MediaBrowser.GetFiles(si.path, "MF5").Length;
-            int n_mp3 = MediaBrowser.GetFiles(si.path, "MP3").Length;
+            int n_midi = parent.GetFiles("*.MID").Length;
+            n_midi += parent.GetFiles("*.KAR").Length;
+            n_midi += parent.GetFiles("*.MF3").Length;
+            n_midi += parent.GetFiles("*.MF4").Length;
+            n_midi += parent.GetFiles("*.MF5").Length;
+            int n_mp3 = parent.GetFiles("*.MP3").Length;
             int n_dirs = parent.GetDirectories().Length;
 
             // The labels keep their song-info names but show folder counts: "Format" holds

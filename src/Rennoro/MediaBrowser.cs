@@ -1035,15 +1035,6 @@ namespace Rennoro
         }
 
         /// <summary>
-        /// The files of the folder with the extension, in any case, as the device's storage
-        /// matches "*.MID" (Mono matches patterns case-sensitively).
-        /// </summary>
-        public static string[] GetFiles(string path, string ext)
-        {
-            return Array.FindAll(Directory.GetFiles(path), f => string.Compare(Path.GetExtension(f), "." + ext, true) == 0);
-        }
-
-        /// <summary>
         /// Returns null for hidden or compressed folders and for folders with no match. Matches are
         /// grouped by extension in availableExtensions order, not sorted.
         /// </summary>
@@ -1061,7 +1052,7 @@ namespace Rennoro
                 string[] f1;
                 for (int i = 0; i < availableExtensions.Length; i++)
                 {
-                     f1 = GetFiles(path, availableExtensions[i]);
+                     f1 = Directory.GetFiles(path, "*." + availableExtensions[i]);
                      if (f1.Length > 0) a.Add(f1);
                     nfiles+=f1.Length;
                      System.Threading.Thread.Sleep(5);
@@ -1109,7 +1100,7 @@ namespace Rennoro
                 string[] f1;
                 for (int i = 0; i < availableExtensions.Length; i++)
                 {
-                     f1 = GetFiles(path, availableExtensions[i]);
+                     f1 = Directory.GetFiles(path, "*." + availableExtensions[i]);
                      if (f1.Length > 0) dirContent.Add(f1);
                    
                     fInfosCount += f1.Length;
@@ -1253,7 +1244,7 @@ namespace Rennoro
                 string[] f1;
                 for (int i = 0; i < availableExtensions.Length; i++)
                 {                   
-                    f1 = GetFiles(path, availableExtensions[i]);                   
+                    f1 = Directory.GetFiles(path, "*." + availableExtensions[i]);                   
                     // Extensions are tested with a leading dot because the is...Extensions helpers
                     // drop the first character of the extension.
                     if (isAudioExtensions("." + availableExtensions[i])) numOfAudioFiles += f1.Length;
@@ -1483,12 +1474,12 @@ namespace Rennoro
             
             try
             {
-                string[] f1 = GetFiles(@"\hard disk", "id2");
+                string[] f1 = Directory.GetFiles(@"\hard disk", "*.id2");
                 if (f1.Length>0)
                 {
                     return 2;
                 }
-                f1 = GetFiles(@"\hard disk", "idx");
+                f1 = Directory.GetFiles(@"\hard disk", "*.idx");
                 if (f1.Length > 0)
                 {
                     return 1;
@@ -1508,7 +1499,7 @@ namespace Rennoro
         {
             if (File.Exists(@"\hard disk\playlist\playlist.dat"))
             {
-                string[] f1 = GetFiles(@"\hard disk\playlist", "lfn");
+                string[] f1 = Directory.GetFiles(@"\hard disk\playlist", "*.lfn");
                 if (f1.Length > 0)
                 {
                     return true;                    
@@ -1765,7 +1756,7 @@ namespace Rennoro
             if (Directory.Exists(srcDir))
             {
                 message = "Copy bridges file";
-                string[] f1 = GetFiles(srcDir, "MP3");
+                string[] f1 = Directory.GetFiles(srcDir, "*.MP3");
                 if (Program.progressForm != null && Program.progressForm.isVisible())
                 {
                     Program.progressForm.Value = 0;
@@ -1796,7 +1787,7 @@ namespace Rennoro
                 if (Directory.Exists(srcDir2))
                 {
                     message = "Copy effects file";
-                    string[] f2 = GetFiles(srcDir2, "MP3");
+                    string[] f2 = Directory.GetFiles(srcDir2, "*.MP3");
                     if (Program.progressForm != null && Program.progressForm.isVisible())
                     {
                         Program.progressForm.Value = 0;

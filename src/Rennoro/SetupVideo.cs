@@ -1832,10 +1832,10 @@ namespace Rennoro
 			tempList.Add( new FileInfo("No Image"));
             // Each extension is listed separately, so the list shows all jpg files first, then
             // jpeg, png and bmp.
-            tempList.AddRange(Array.ConvertAll(MediaBrowser.GetFiles(imagesPathHD, "jpg"), f => new FileInfo(f)));
-            tempList.AddRange(Array.ConvertAll(MediaBrowser.GetFiles(imagesPathHD, "jpeg"), f => new FileInfo(f)));
-            tempList.AddRange(Array.ConvertAll(MediaBrowser.GetFiles(imagesPathHD, "png"), f => new FileInfo(f)));
-            tempList.AddRange(Array.ConvertAll(MediaBrowser.GetFiles(imagesPathHD, "bmp"), f => new FileInfo(f)));
+            tempList.AddRange(directory.GetFiles("*.jpg"));
+            tempList.AddRange(directory.GetFiles("*.jpeg"));
+            tempList.AddRange(directory.GetFiles("*.png"));
+            tempList.AddRange(directory.GetFiles("*.bmp"));
 			imageList = tempList.ToArray();
 
 			combobox.clear();
