@@ -53,7 +53,7 @@ PATH2(link)
 	char b[4096]; \
 	va_list v; \
 	va_start(v, flags); \
-	mode_t m = va_arg(v, mode_t); \
+	mode_t m = flags & (O_CREAT | O_TMPFILE) ? va_arg(v, mode_t) : 0; \
 	va_end(v); \
 	REAL(int, #f, const char *, int, mode_t); \
 	return real(ce(p, b), flags, m); \
