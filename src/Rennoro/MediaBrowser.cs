@@ -853,6 +853,7 @@ namespace Rennoro
             scanDrivesOp = true;
 
             string[] s = Directory.GetDirectories(Path.DirectorySeparatorChar.ToString());
+            DriveType chosen = driveList == null ? DriveType.Internal : ((DriveInfos)driveList[selectedDrive]).type;
             
             driveList = null;
             driveList = new System.Collections.ArrayList();
@@ -892,8 +893,8 @@ namespace Rennoro
                     continue; //Non aggiungiamo le unit\E0 sconosciute.
                 }
 
-                /* Add to list */
-                driveList.Add(d2);
+                /* Add to list: the internal storage first, as the device mounts it before a stick */
+                driveList.Insert(d2.type == DriveType.Internal ? 0 : driveList.Count, d2);
             }
 
             // check on-the-fly directory
@@ -918,6 +919,11 @@ namespace Rennoro
 
             
             ConnectedDriveString = "(" + ConnectedDriveString + ")";
+            // SelectedDrive is a position in the list: it follows the drive chosen, and stays in
+            // the list when that drive is gone (the disconnection then selects the internal one).
+            selectedDrive = Math.Min(selectedDrive, driveList.Count - 1);
+            for (int i = 0; i < driveList.Count; i++)
+                if (((DriveInfos)driveList[i]).type == chosen) selectedDrive = i;
 
             scanDrivesOp = false;
 
