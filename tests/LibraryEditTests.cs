@@ -29,24 +29,20 @@ public class LibraryEditTests
 		return db;
 	}
 
-	// The USB stick for the test: the code names it both \Hard Disk and \hard disk, and Mono finds
-	// names only in their exact case, so the missing names are linked to one temporary folder;
-	// undo removes what the test made.
+	// The USB stick for the test: /hard disk, linked to a temporary folder where the machine lacks
+	// it (the preloaded mapping finds it as \Hard Disk too); undo removes what the test made.
 	string Usb(out Action undo)
 	{
 		string name = Guid.NewGuid().ToString("N"), dir = @"\Hard Disk\" + name;
-		List<string> made = new List<string>();
-		foreach (string l in new[] { "/hard disk", "/Hard Disk" })
-			if (!Directory.Exists(l)) {
-				Device.Run("ln", "-s \"" + (l == "/hard disk" ? dev.Folder("usb") : "/hard disk") + "\" \"" + l + "\"");
-				made.Add(l);
-			}
+		bool made = !Directory.Exists("/hard disk");
+		if (made)
+			Device.Run("ln", "-s \"" + dev.Folder("usb") + "\" \"/hard disk\"");
 		Directory.CreateDirectory(dir);
 		undo = () => {
 			Directory.Delete(dir, true);
 			File.Delete(@"\Hard Disk\Rennoro3db2.DB");
-			foreach (string l in made)
-				Device.Run("rm", "\"" + l + "\"");
+			if (made)
+				Device.Run("rm", "\"/hard disk\"");
 		};
 		return name;
 	}
