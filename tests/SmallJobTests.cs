@@ -1,13 +1,11 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Threading;
-using Rennoro;
 using Xunit;
 
-// Touch calibration and full-screen lyrics on the running program, read off its screen; the CD+G
-// packets of a song through CdgReader. Each screen test starts and ends on the song library.
-public class SmallJobTests : IClassFixture<ProgramRun>
+// Touch calibration, full-screen lyrics and CD+G graphics on the running program, read off its
+// screen. Each screen test starts and ends on the song library.
+public class SmallJobTests : IClassFixture<CdgSongRun>
 {
 	static string WaitFor(Func<string, bool> shown, int seconds = 20) { return ScreenFile.WaitFor(shown, seconds); }
 	static bool Library(string s) { return s.Contains("\"Title (select a song)\"") && s.Contains("\"FILES\"") && s.Contains("\"Add to Quick\""); }
@@ -55,31 +53,55 @@ public class SmallJobTests : IClassFixture<ProgramRun>
 		WaitFor(Library);
 	}
 
+	// An MP3 with a .cdg beside it, played from the library: its CD+G view shows every packet from the
+	// first (the memory preset) on.
 	[Fact]
-	public void CdgFirstPacketOfASongIsDrawn()
+	public void CdgOfAnMp3IsDrawnFromItsFirstPacket()
 	{
-		string mp3 = Path.Combine(Path.GetTempPath(), "rennoro_cdg_" + Guid.NewGuid().ToString("N") + ".MP3");
-		string cdg = Path.ChangeExtension(mp3, ".cdg");
-		// Eight packets, each with its number as instruction.
-		byte[] packets = new byte[8 * 24];
+		ScreenFile.Touch(ScreenFile.Centre(WaitFor(Library), "\"FILES\""));
+		string s = WaitFor(t => t.Contains("/sdmemory/songs:") || t.Contains("\"cdg\""));
+		if (s.Contains("/sdmemory/songs:"))
+			ScreenFile.Touch(ScreenFile.Centre(s, "img=library_btn_back_"));
+		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"cdg\"")), "cdg"));
+		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("/sdmemory/cdg:") && t.Contains("\"Cdg.MP3\"")), "Cdg.MP3"));
+		WaitFor(t => t.Contains("col=00FFFFFF \"Cdg.MP3\""));
+		ScreenFile.Panel("PLAY");
+		WaitFor(t => Jobs.Lcd(t).Contains("  cdg packets=8 first=01 02 06 06 06 06 06 06\n"), 8);
+		Jobs.Stop();
+		ScreenFile.Touch(ScreenFile.Centre(WaitFor(Library), "img=library_btn_back_"));
+		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"songs\"")), "songs"));
+		WaitFor(t => t.Contains("/sdmemory/songs:"));
+	}
+}
+
+// The program run with an MP3 and its CD+G graphics (memory preset, border preset, six tile blocks)
+// in the internal storage's folder "cdg", removed again at the end.
+public class CdgSongRun : ProgramRun, IDisposable
+{
+	static readonly string Folder = Path.Combine(ScreenFile.Root, "build/run/sdmemory/cdg");
+
+	public CdgSongRun() : base("songs", Lay)
+	{
+	}
+
+	static void Lay()
+	{
+		Directory.CreateDirectory(Folder);
+		// 10 s of silent 128 kbit/s frames.
+		byte[] mp3 = new byte[160000], cdg = new byte[8 * 24];
+		for (int i = 0; i + 417 <= mp3.Length; i += 417)
+			new byte[] { 0xFF, 0xFB, 0x90 }.CopyTo(mp3, i);
 		for (int i = 0; i < 8; i++) {
-			packets[i * 24] = 0x09;
-			packets[i * 24 + 1] = (byte)i;
+			cdg[i * 24] = 0x09;
+			cdg[i * 24 + 1] = (byte)(i < 2 ? i + 1 : 6);
 		}
-		File.WriteAllBytes(cdg, packets);
-		try {
-			CdgReader reader = new CdgReader(null, null);
-			reader.load(mp3);
-			for (int t = 0; t < 100 && reader.getCommand(7) == null; t++)
-				Thread.Sleep(10);
-			// What updateCdgViews draws at 100 ms into the song: every packet loaded, from the first.
-			var next = (CdgReader.CdgCommand[])typeof(CdgReader).GetMethod("getNextCommands", BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(reader, new object[] { 100 });
-			Assert.Equal(8, next.Length);
-			Assert.Equal(0, next[0].instruction);
-		}
-		finally {
-			File.Delete(cdg);
-		}
+		File.WriteAllBytes(Path.Combine(Folder, "Cdg.MP3"), mp3);
+		File.WriteAllBytes(Path.Combine(Folder, "Cdg.cdg"), cdg);
+	}
+
+	public new void Dispose()
+	{
+		base.Dispose();
+		Directory.Delete(Folder, true);
 	}
 }

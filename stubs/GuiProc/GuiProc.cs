@@ -1,7 +1,8 @@
 // Stand-in for GuiProc.exe, the device's graphics process, without pixels. It maps the GUI_MMF block
 // that GraphicLib shares with it, answers the invoke ring (new sprite ids, CLEAR_ALL, TEXT_EXTENT,
 // RELOAD_IMG), keeps the sprite count above every id it gave, drains the text/rect and CD+G rings and
-// keeps a model of the committed sprites with the texts and pictures last drawn in them.
+// keeps a model of the committed sprites with the texts and pictures last drawn in them, and the CD+G
+// packets drawn in them since they were last filled.
 // For a tester it writes the visible sprites to a screen file whenever they change, and turns lines
 // appended to a control file into events: "touch X Y", "dclick X Y" (LCD screen coordinates, given to
 // the topmost visible sprite there) and "key SCANCODE FLAGS".
@@ -21,7 +22,7 @@ namespace GUI
 	{
 		// Regions of the block, as GraphicLib lays them out; each ring starts with locked, count, head, tail.
 		const int MapSize = 183948, SpriteOff = 1096, TextOff = 113100, EventsOff = 160316, CdgOff = 162332;
-		const int InvokeSlots = 10, MaxSprites = 1000, TextSlots = 200, EventSlots = 100;
+		const int InvokeSlots = 10, MaxSprites = 1000, TextSlots = 200, EventSlots = 100, CdgSlots = 900;
 		const int AnimNoOp = 0x7FFFFFFF;
 		// Event types, as in GraphicLib.
 		const int EV_MOUSE_DW = 1000, EV_KEY_DW = 1003, EV_MOUSE_DCLICK = 1004;
@@ -34,15 +35,15 @@ namespace GUI
 		}
 		class Sprite
 		{
-			public int id, refId = -1, tw, th, x, y, w, h, z, offX, offY, frame, alpha, extX, extY, display;
+			public int id, refId = -1, tw, th, x, y, w, h, z, offX, offY, frame, alpha, extX, extY, display, cdg;
 			public bool shown, visible;
-			public string src;
+			public string src, cdgFirst = ""; // the instruction bytes of the first 8 CD+G packets
 			public List<Item> items = new List<Item>();
 		}
 
 		static IntPtr b;
 		static List<Sprite> sprites = new List<Sprite>();
-		static uint textSeen;
+		static uint textSeen, cdgSeen;
 		static bool dirty = true;
 		static string screenPath, ctlPath, lastScreen;
 		static long ctlPos;
@@ -64,11 +65,12 @@ namespace GUI
 			for (int i = 0; i < Math.Min(Marshal.ReadInt32(b, SpriteOff), MaxSprites); i++)
 				sprites.Add(new Sprite { id = i, src = "?" });
 			textSeen = (uint)Marshal.ReadInt32(b, TextOff + 8);
+			cdgSeen = (uint)Marshal.ReadInt32(b, CdgOff + 8);
 			while (true) {
 				Invokes();
 				Commits();
 				Texts();
-				Marshal.WriteInt32(b, CdgOff + 8, Marshal.ReadInt32(b, CdgOff + 12)); // CD+G: drawn, i.e. dropped
+				Cdgs();
 				Control();
 				if (dirty)
 					WriteScreen();
@@ -208,10 +210,14 @@ namespace GUI
 				Sprite s = Find(t.idSprite);
 				if (s == null)
 					continue;
-				// A filled rectangle covers what overlaps it (a text taken as len*h/2 by h, a picture as a point).
-				if (t.fillRect)
+				// A filled rectangle covers what overlaps it (a text taken as len*h/2 by h, a picture as a point),
+				// and the CD+G picture.
+				if (t.fillRect) {
 					s.items.RemoveAll(i => i.left + (i.text ?? "").Length * i.h / 2 >= t.rectX && i.left < t.rectX + t.rectW
 						&& i.y + i.h >= t.rectY && i.y < t.rectY + t.rectH);
+					s.cdg = 0;
+					s.cdgFirst = "";
+				}
 				string text = t.text;
 				text = text.Substring(0, (text + "\0").IndexOf('\0'));
 				if (text != "")
@@ -223,6 +229,23 @@ namespace GUI
 			}
 			Marshal.WriteInt32(b, TextOff + 8, (int)head);
 			textSeen = tail;
+		}
+
+		// CD+G packets (sprite id, instruction, 16 data bytes in a 24-byte slot), read as the texts are.
+		static void Cdgs()
+		{
+			uint head = (uint)Marshal.ReadInt32(b, CdgOff + 8), tail = (uint)Marshal.ReadInt32(b, CdgOff + 12);
+			for (; head != cdgSeen && head < CdgSlots; head = (head + 1) % CdgSlots) {
+				IntPtr p = b + CdgOff + 16 + (int)head * 24;
+				Sprite s = Find((uint)Marshal.ReadInt32(p));
+				if (s == null)
+					continue;
+				if (s.cdg++ < 8)
+					s.cdgFirst += " " + Marshal.ReadByte(p, 4).ToString("X2");
+				dirty = true;
+			}
+			Marshal.WriteInt32(b, CdgOff + 8, (int)head);
+			cdgSeen = tail;
 		}
 
 		// A text replaces one of its colour at the same place (a highlight keeps the line under it).
@@ -311,6 +334,10 @@ namespace GUI
 					else
 						o.AppendFormat("  pict x={0} y={1} from={2} frame={3} {4}\n", i.x - s.offX, i.y - s.offY, i.pictId, i.pictFr,
 							Find(i.pictId) != null ? Find(i.pictId).src : "?");
+				// A view of another sprite shows its CD+G picture.
+				Sprite c = s.refId >= 0 ? Find(s.refId) : s;
+				if (c != null && c.cdg > 0)
+					o.AppendFormat("  cdg packets={0} first={1}\n", c.cdg, c.cdgFirst.Trim());
 			}
 			string text = o.ToString();
 			if (text == lastScreen)
