@@ -23,8 +23,8 @@ public class BatchJobTests : IClassFixture<BatchRun>
 	}
 }
 
-// The development functions, on with the marker \sdmemory\miderioDev: the log export (K1) and the
-// key logger (K2).
+// The development functions, on with the marker \sdmemory\miderioDev: the log export (K1), the key
+// logger and the clock and device code set from \Hard Disk\Date.txt (K2).
 public class DevRun : StickRun
 {
 	public DevRun() : base(null, true)
@@ -69,5 +69,31 @@ public class DevJobTests : IClassFixture<DevRun>
 		ScreenFile.Panel("pot 19 0");
 		ScreenFile.Touch(ScreenFile.Centre(WaitFor(t => !t.Contains("File LOG")), "\"EXIT\""));
 		WaitFor(t => t.Contains("\"SETUP\"") && !t.Contains("\"EXIT\""));
+	}
+
+	// Out of Setup, a long ESC reads "date;code" from the stick's Date.txt, sets the panel's clock
+	// and code and deletes the file; GENERAL INFO then shows the new code. (The clock is set on the
+	// panel, and SetSystemTime's stand-in sets nothing, so nothing on the screen shows it.)
+	[Fact]
+	public void LongEscSetsTheDeviceCodeFromDateTxt()
+	{
+		string date = Path.Combine(stick, "Date.txt");
+		File.WriteAllText(date, "01/02/2030 10:20:30;7654321\r\n");
+		try {
+			WaitFor(t => t.Contains("\"SETUP\"") && !t.Contains("\"EXIT\""));
+			ScreenFile.Panel("ESC long");
+			// The box waits under the calibration screen until that ends.
+			ScreenFile.Touch(ScreenFile.Centre(WaitFor(t => t.Contains("\"SET DATE CODE\"") && !t.Contains("TouchC800")), "\"OK\""));
+			string s = WaitFor(t => !t.Contains("SET DATE CODE"));
+			Assert.False(File.Exists(date));
+			ScreenFile.Touch(ScreenFile.Centre(s, "\"SETUP\""));
+			ScreenFile.Touch(ScreenFile.Centre(WaitFor(t => t.Contains("\"GENERAL\"")), "\"INFO\""));
+			WaitFor(t => t.Contains("\"code: 7654321\""));
+			ScreenFile.Touch(ScreenFile.Centre(WaitFor(t => true), "\"EXIT\""));
+			WaitFor(t => t.Contains("\"SETUP\"") && !t.Contains("\"EXIT\""));
+		}
+		finally {
+			File.Delete(date);
+		}
 	}
 }

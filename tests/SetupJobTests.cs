@@ -31,8 +31,10 @@ public class StickRun : IDisposable
 		File.Copy(Path.Combine(ScreenFile.Root, "songs/Demo.KAR"), Path.Combine(Stick, "Stick.KAR"), true);
 		if (commands != null)
 			File.WriteAllText(Path.Combine(Stick, "Commands.dat"), commands);
-		if (dev)
+		if (dev) {
+			Directory.CreateDirectory(Path.GetDirectoryName(marker));
 			File.WriteAllText(marker, "");
+		}
 		Environment.SetEnvironmentVariable("RENNORO_PANEL_CODE", "1234567");
 		run = new ProgramRun("songs --usb " + Stick);
 	}
