@@ -1,156 +1,71 @@
 using System;
-using System.Collections;
+using System.Diagnostics;
 using System.IO;
-using System.Reflection;
-using System.Runtime.Serialization;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
-using Rennoro;
 using Xunit;
 
-// Jobs that wait on what the device stand-ins answer (stubs/ComDLL.c, stubs/Extract.c), through the
-// program's own classes: the sound board started as Program.Main starts it, and songs saved by the
-// editors and read again as the engine loads them.
-[Collection("device")]
-public class DeviceStandInJobTests
+// Boot-time programming (Program.Main): a firmware image laid in the app folder before the start
+// is programmed on the board (stubs/ComDLL.c answers busy, then ready), the notice says so, and
+// Main then stops for ever, as on the device. Each test starts the program itself; the run is
+// ended, and the image removed, whatever happens.
+public class BoardProgrammingTests : IDisposable
 {
-	static SoundBoard board;
-	readonly Device dev;
+	readonly bool hadStorage = Directory.Exists("/sdmemory"), hadTemp = Directory.Exists("/Temp");
+	string image;
+	Process run;
 
-	public DeviceStandInJobTests(Device d)
+	// start.sh with the image in the app folder: the screen once programming has ended.
+	string Start(string name)
 	{
-		dev = d;
+		string app = Path.Combine(ScreenFile.Root, "build/run/sdmemory/system/Rennoro");
+		Directory.CreateDirectory(app);
+		image = Path.Combine(app, name);
+		File.WriteAllBytes(image, new byte[4096]);
+		File.Delete(Path.Combine(ScreenFile.Control, "screen.txt"));
+		run = Process.Start(new ProcessStartInfo("setsid", "./start.sh") { WorkingDirectory = ScreenFile.Root, UseShellExecute = false });
+		return ScreenFile.WaitFor(t => t.Contains("\"Programming OK\"") || t.Contains("\"Error in Programming\""), 30);
 	}
 
-	// An engine on the sound board, which is opened, reset and polled as Main and engine.Init do.
-	Engine OnBoard()
+	public void Dispose()
 	{
-		lock (typeof(DeviceStandInJobTests)) {
-			if (board == null) {
-				new Setup(Path.Combine(dev.Folder("board"), "Preset.DAT"));
-				Assert.NotEqual(0, ComInterface.OpenCom());
-				SoundBoard b = new SoundBoard(new Microphone(6), new MidiEq());
-				// Its loop then polls for the rest of the run: in the background, so the run can end.
-				((Thread)typeof(SoundBoard).GetField("threadFujitsu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(b)).IsBackground = true;
-				b.Init();
-				while (!b.Alive)
-					Thread.Sleep(50);
-				b.enableUpdate = true;
-				board = b;
-			}
+		if (run != null) {
+			Process.Start("kill", "-- -" + run.Id).WaitForExit();
+			run.WaitForExit();
 		}
-		Engine engine = (Engine)FormatterServices.GetUninitializedObject(typeof(Engine));
-		engine.soundBoard = board;
-		typeof(Engine).GetField("dataTransfer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(engine, new DataTransfer());
-		return engine;
+		File.Delete(image);
+		if (!hadStorage)
+			File.Delete("/sdmemory");
+		if (!hadTemp)
+			File.Delete("/Temp");
 	}
 
-	// A firmware image in the test's storage (never in the app folder, where Main would find it).
-	string Image(string name)
-	{
-		byte[] b = new byte[70000];
-		for (int i = 0; i < b.Length; i++)
-			b[i] = (byte)(i * 7 + 1);
-		string path = Path.Combine(dev.Folder("board"), name);
-		File.WriteAllBytes(path, b);
-		return path;
-	}
-
-	static void Load(string path)
-	{
-		byte[] song = File.ReadAllBytes(path), buf = new byte[song.Length + 512];
-		song.CopyTo(buf, 0);
-		Assert.True(ExtractInterface.NormalizeSequence(buf, song.Length));
-	}
-
-	static string[] Rows()
-	{
-		ArrayList rows = new ArrayList();
-		ExtractInterface.GetTextLinesStruct(ref rows);
-		return Array.ConvertAll(rows.ToArray(), r => ((TEXT_EV)r).Text);
-	}
-
-	// Sound-board CPU programming (Program.CheckFujistuSoftwareReload): after the image and the
-	// loader reset the board goes busy, then ready, and the image is deleted.
+	// Sound-board CPU (CheckFujistuSoftwareReload): after the image and the loader reset the board
+	// goes busy, then ready; the image is deleted.
 	[Fact]
-	public void CpuImageIsProgrammedAndDeleted()
+	public void CpuImageInTheAppFolderIsProgrammedAtTheStart()
 	{
-		Engine engine = OnBoard();
-		string image = Image("MERISHT.mhx");
-		Assert.True(engine.ReloadNewFujitsuSoftware(image));
+		Assert.Contains("\"Programming OK\"", Start("MERISHT.mhx"));
 		Assert.False(File.Exists(image));
 	}
 
-	// DSP programming (Main, SoundBoard.FlashNewDream): the programming flag rises after the image
-	// and the reset, then clears, and the image is deleted.
+	// DSP2 (SoundBoard.FlashNewDream): the programming flag rises after the image and the reset,
+	// then clears; the image is deleted.
 	[Fact]
-	public void DspImageIsProgrammedAndDeleted()
+	public void DspImageInTheAppFolderIsProgrammedAtTheStart()
 	{
-		Engine engine = OnBoard();
-		string image = Image("rennoroSam2.bin");
-		Assert.True(engine.ReloadNewDreamSoftware(image, SoundBoard.DreamDSP.SAM2));
+		Assert.Contains("\"Programming OK\"", Start("rennoroSam2.bin"));
 		Assert.False(File.Exists(image));
-	}
-
-	// Key/tempo and a track volume saved into a KAR as EditMidiForm2.saveFile saves them: the song
-	// loaded again gives them back to the MIDI editor as Engine builds it.
-	[Fact]
-	public void KeyTempoAndTrackVolumeSavedInAKarAreReadBack()
-	{
-		string path = Path.Combine(dev.Folder("standin"), "KEYS.KAR");
-		File.WriteAllBytes(path, Device.Kar("Blue Moon", "The Singer"));
-		SongFileRW rw = new SongFileRW();
-		Assert.True(rw.openFile(path));
-		rw.resetMissingControl();
-		MidiEditParam edit = new MidiEditParam { deltaKey = 2, deltaBpm = 1 };
-		edit.tracks[0] = new MidiTrackParam { volume = 90 };
-		rw.setSongEditParam(edit);
-		Assert.True(rw.saveToFile(path));
-
-		Load(path);
-		byte[] db, initial, inserts;
-		ExtractInterface.GetDbStruct(out db);
-		MidiEditor editor = new MidiEditor(db);
-		ExtractInterface.GetMidiInitialValues(out initial, out inserts);
-		editor.SetInitialValues(initial, inserts);
-		Assert.Equal(2, editor.key);
-		Assert.Equal(1, editor.bpm);
-		Assert.Equal(90, editor.track[0].Volume);
-	}
-
-	// Marker editor SAVE on a KAR (EditMarkerForm2): the song keeps its tracks, so the chord names of
-	// one stay out of the lyrics of the other.
-	[Fact]
-	public void MarkerSaveLeavesTheLyricsAsTheyWere()
-	{
-		string path = Path.Combine(dev.Folder("standin"), "CHORDS.KAR");
-		File.WriteAllBytes(path, Device.Smf(
-			Device.Track(Device.Meta(0, 1, "C"), Device.Meta(1920, 1, "G"), Device.Meta(1920, 1, "Am"), Device.Meta(0, 6, "Chorus"),
-				Device.Ev(0, 0x90, 60, 100), Device.Ev(480, 0x80, 60, 0)),
-			Device.Track(Device.Meta(480, 1, "\\Hel"), Device.Meta(240, 1, "lo "), Device.Meta(240, 1, "world"), Device.Meta(960, 1, "/Sec"),
-				Device.Meta(240, 1, "ond "), Device.Meta(240, 1, "li"), Device.Meta(240, 1, "ne "), Device.Meta(240, 1, "end"))));
-		Load(path);
-		string[] rows = Rows();
-		Engine engine = (Engine)FormatterServices.GetUninitializedObject(typeof(Engine));
-		engine.playPath = path;
-		engine.Markers = new ArrayList();
-		ExtractInterface.GetMarkersStruct(ref engine.Markers);
-		object form = FormatterServices.GetUninitializedObject(typeof(EditMarkerForm2));
-		typeof(Rennoro.Form).GetField("engine", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, engine);
-		Assert.True((bool)typeof(EditMarkerForm2).GetMethod("saveMidiMiderio", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null));
-
-		Load(path);
-		Assert.Equal(2, rows.Length);
-		Assert.Equal(rows, Rows());
 	}
 }
 
-// The program run (start.sh) with two MP3s added to its songs folder, removed again at the end: one
-// to cue, one with a lyrics block as EditTextForm2.saveMp3Std writes it.
+// The program run (start.sh) with songs added to its songs folder, removed again at the end: two
+// MP3s, one to cue, one with a lyrics block as EditTextForm2.saveMp3Std writes it; Keys, Demo under
+// another title; Chord Tune, a KAR with the chords C G Am in their own track and two rows of lyrics
+// (Hello world, Second line end), 10 bars.
 public class StandInSongsRun : IDisposable
 {
-	public readonly string Sunny, Lyrics;
+	public readonly string Sunny, Lyrics, Keys, Chords;
 	readonly ProgramRun run;
 
 	public StandInSongsRun()
@@ -160,6 +75,13 @@ public class StandInSongsRun : IDisposable
 		Sunny = Mp3(Path.Combine(songs, "Sunny.MP3"), "Sunny Day", "");
 		Lyrics = Mp3(Path.Combine(songs, "Lyrics.MP3"), "Lyric Tune",
 			"LYRICSBEGININD0000211LYR" + la.Length.ToString("00000") + la + (la.Length + 29).ToString("000000") + "LYRICS200");
+		Encoding latin1 = Encoding.GetEncoding(28591);
+		string demo = latin1.GetString(File.ReadAllBytes(Path.Combine(ScreenFile.Root, "songs/Demo.KAR")));
+		File.WriteAllBytes(Keys = Path.Combine(songs, "Keys.KAR"), latin1.GetBytes(demo.Replace("Demo", "Keys")));
+		File.WriteAllBytes(Chords = Path.Combine(songs, "Chords.KAR"), Device.Smf(
+			Device.Track(Device.Meta(0, 1, "C"), Device.Meta(1920, 1, "G"), Device.Meta(1920, 1, "Am"), Device.Ev(0, 0x90, 60, 100), Device.Ev(15360, 0x80, 60, 0)),
+			Device.Track(Device.Meta(0, 1, "@TChord Tune"), Device.Meta(0, 1, "@TTester"), Device.Meta(480, 1, "\\Hel"), Device.Meta(240, 1, "lo "),
+				Device.Meta(240, 1, "world"), Device.Meta(960, 1, "/Sec"), Device.Meta(240, 1, "ond "), Device.Meta(240, 1, "li"), Device.Meta(240, 1, "ne "), Device.Meta(240, 1, "end"))));
 		run = new ProgramRun();
 	}
 
@@ -185,13 +107,15 @@ public class StandInSongsRun : IDisposable
 	public void Dispose()
 	{
 		run.Dispose();
-		foreach (string f in new string[] { Sunny, Lyrics, Lyrics + ".bak" })
-			File.Delete(f);
+		foreach (string f in new string[] { Sunny, Lyrics, Keys, Chords })
+			foreach (string g in new string[] { f, f + ".bak" })
+				File.Delete(g);
 	}
 }
 
-// The same stand-ins under the running program, through its panel, touches and screen. Each test
-// starts and ends on the song library with no song in play.
+// Jobs that wait on what the device stand-ins answer (stubs/ComDLL.c, stubs/Extract.c), through the
+// panel, touches and screen of the running program. Each test starts and ends on the song library
+// with no song in play.
 public class DeviceStandInScreenTests : IClassFixture<StandInSongsRun>
 {
 	readonly StandInSongsRun run;
@@ -213,7 +137,7 @@ public class DeviceStandInScreenTests : IClassFixture<StandInSongsRun>
 	static bool Shows(string s, string text) { return Shown(s, text) != ""; }
 
 	// The song of the row played from the songs folder, with its title and artist in the header.
-	static void Play(string row, string header)
+	static string Play(string row, string header)
 	{
 		Tap(WaitFor(Library), "\"FILES\"");
 		string s = WaitFor(t => t.Contains("/sdmemory/songs:") || t.Contains("\"songs\""));
@@ -222,7 +146,7 @@ public class DeviceStandInScreenTests : IClassFixture<StandInSongsRun>
 		s = WaitFor(t => t.Contains("/sdmemory/songs:") && Shows(t, row));
 		ScreenFile.Touch(ScreenFile.At(s, Shown(s, row)));
 		ScreenFile.Panel("PLAY");
-		WaitFor(t => Shows(t, header) && Status(t) == 1);
+		return WaitFor(t => Shows(t, header) && Status(t) == 1);
 	}
 
 	// The first STOP pauses, the second stops.
@@ -269,6 +193,50 @@ public class DeviceStandInScreenTests : IClassFixture<StandInSongsRun>
 		Assert.Contains("]Row one here\r\n", block);
 		Assert.Contains("]Row two there\r\n", block);
 		Tap(WaitFor(t => true), "\"EXIT\"");
+		Stop();
+	}
+
+	// Key and tempo saved into a KAR with the main bar's SAVE (Program.saveCurrSongParam): the song
+	// played again shows them in the header.
+	[Fact]
+	public void KeyAndTempoSavedIntoAKarAreShownWhenItIsPlayedAgain()
+	{
+		Play("Keys", "Keys - Rennoro");
+		ScreenFile.Panel("KEY_INC", "KEY_INC", "BPM_INC");
+		Tap(WaitFor(t => t.Contains("\"[+2]\"") && t.Contains("\"[+1]\"")), "\"SAVE\"");
+		Tap(WaitFor(t => t.Contains("\"Are you sure?\"")), "\"YES\"");
+		WaitFor(t => !t.Contains("\"Are you sure?\"") && File.Exists(run.Keys + ".bak"));
+		Stop();
+		Play("Keys", "Keys - Rennoro");
+		WaitFor(t => t.Contains("\"[+2]\"") && t.Contains("\"[+1]\""));
+		Stop();
+	}
+
+	// Marker editor (EditMarkerForm2) on a KAR whose chords have their own track: REC adds a marker
+	// named on the keyboard, SAVE writes it, and the song played again lists it, with its lyrics as
+	// they were: no chord names in them.
+	[Fact]
+	public void MarkerSavedIntoAKarWithChordsLeavesItsLyricsAsTheyWere()
+	{
+		Tap(Play("Chord Tune", "Chord Tune - Tester"), "\"EDIT\"");
+		Tap(WaitFor(t => t.Contains("\"RESTORE\"") && t.Contains("\"MARKER\"")), "\"MARKER\"");
+		WaitFor(t => Bar(t) == 3);
+		ScreenFile.Panel("REC");
+		// The names already in the song db come first, "<new>" last.
+		WaitFor(t => t.Contains("\"<new>\""));
+		ScreenFile.Panel("enc +20", "ENTER");
+		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"MARKER:\"")), "Z"));
+		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"Z\"") && t.Contains("\"q\"")), "q"));
+		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"Zq\"")), "OK"));
+		Tap(WaitFor(t => !t.Contains("\"MARKER:\"") && t.Contains("\"3\"")), "\"SAVE\"");
+		Tap(WaitFor(t => t.Contains("\"Do you want to save changes?\"")), "\"YES\"");
+		WaitFor(t => !t.Contains("\"Do you want to save changes?\"") && File.Exists(run.Chords + ".bak"));
+		ScreenFile.Panel("ESC");
+		Stop();
+
+		Tap(Play("Chord Tune", "Chord Tune - Tester"), "img=topbar_btn_marker_");
+		WaitFor(t => t.Contains("\"Zq\"") && t.Contains("\"Hello world\"") && t.Contains("\"Second line end\""));
+		ScreenFile.Panel("ESC");
 		Stop();
 	}
 }

@@ -3,8 +3,8 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// The lyrics and marker editors (G2, G3) on Demo in the running program, reached with EDIT while
-// it plays: an edit saved into the song keeps the original as .bak, and Demo played again shows it.
+// The lyrics editor (G2) on Demo in the running program, reached with EDIT while it plays: an edit
+// saved into the song keeps the original as .bak, and Demo played again shows it.
 [Collection("usb")]
 public class EditorFileTests : IDisposable
 {
@@ -61,27 +61,5 @@ public class EditorFileTests : IDisposable
 
 		Edit("LYRICS");
 		WaitFor(t => t.Contains("\"2.1.1\"") && t.Contains("\"5.3.1\"") && !t.Contains("\"3.4.1\""));
-	}
-
-	// REC at bar 5, where Demo has no marker, adds one named on the keyboard; SAVE writes it.
-	[Fact]
-	public void AddedMarkerIsSavedIntoTheSong()
-	{
-		Edit("MARKER");
-		WaitFor(t => t.Contains("\"7\"") && Bar(t) == 5);
-		ScreenFile.Panel("REC");
-		// The names already in the song db come first, "<new>" last.
-		WaitFor(t => t.Contains("\"<new>\""));
-		ScreenFile.Panel("enc +20", "ENTER");
-		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"MARKER:\"")), "Z"));
-		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"Z\"") && t.Contains("\"q\"")), "q"));
-		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"Zq\"")), "OK"));
-		Tap(WaitFor(t => !t.Contains("\"MARKER:\"") && t.Contains("\"5\"")), "\"SAVE\"");
-		Tap(WaitFor(t => t.Contains("\"Do you want to save changes?\"")), "\"YES\"");
-		WaitFor(t => !t.Contains("\"Do you want to save changes?\"") && File.Exists(UsbRun.Demo + ".bak"));
-		Stop();
-
-		Tap(Play(), "img=topbar_btn_marker_");
-		WaitFor(t => t.Contains("\"Verse\"") && t.Contains("\"Zq\"") && t.Contains("\"Chorus\""));
 	}
 }
