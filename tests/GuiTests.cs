@@ -21,14 +21,18 @@ public class GuiFixture : IDisposable
 	{
 		// GraphicLib takes any running GuiProc.exe and the block has one fixed name: two would share it.
 		List<ToolHelpApi.ProcEntry> procs = null;
-		ToolHelpApi.ProcessEnumerator.Enumerate(ref procs);
-		if (procs.Exists(p => p.ExeName == "GuiProc.exe"))
+		Func<bool> running = () => { ToolHelpApi.ProcessEnumerator.Enumerate(ref procs); return procs.Exists(p => p.ExeName == "GuiProc.exe"); };
+		if (running())
 			throw new InvalidOperationException("another GuiProc.exe is running");
 		Directory.CreateDirectory(dir);
 		string exe = Path.Combine(Path.GetDirectoryName(typeof(GuiFixture).Assembly.Location),
 			"../../../../stubs/GuiProc/bin/Debug/net48/GuiProc.exe");
 		proc = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" \"{2}\"",
 			Path.GetFullPath(exe), Path.Combine(dir, "screen.txt"), Path.Combine(dir, "touch.txt"))) { UseShellExecute = false });
+		// GraphicLib starts its own unless it finds this one in the process list, which the new
+		// process joins under its name only once it has started.
+		for (int i = 0; i < 100 && !running(); i++)
+			Thread.Sleep(50);
 		Gui = new GUIController();
 	}
 
