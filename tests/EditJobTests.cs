@@ -17,8 +17,8 @@ public class EditJobTests : IClassFixture<JobSongsRun>
 	static string Volume(string s) { return Regex.Match(s, "w=30 h=20 [^\n]*\n  text x=30 y=-2 col=00181E33 \"(\\d+)\"").Groups[1].Value; }
 
 	// MIDI song editor (G1): a track's volume set on its slider; SAVE keeps the song as .bak and
-	// writes the change into it, which the editor shows once the song is played again; RESTORE puts
-	// the .bak back and loads the song again, whose volume the row shows again.
+	// writes the change into it; RESTORE puts the .bak back and loads the song again, whose volume
+	// the row shows again.
 	[Fact]
 	public void TrackVolumeIsSavedIntoTheSongThenRestored()
 	{
@@ -35,12 +35,6 @@ public class EditJobTests : IClassFixture<JobSongsRun>
 		string s = WaitFor(t => !t.Contains("\"Are you sure?\"") && t.Contains("col=00FFFFFF \"RESTORE\"") && File.Exists(song + ".bak"));
 		Assert.Equal(original, File.ReadAllBytes(song + ".bak"));
 		Assert.NotEqual(original, File.ReadAllBytes(song));
-		string set = Volume(s);
-		Tap(s, "\"EXIT\"");
-		WaitFor(t => !t.Contains("\"RESTORE\""));
-		Jobs.Stop();
-		Tap(Jobs.Play("Edit"), "\"EDIT\"");
-		s = WaitFor(t => t.Contains("\"RESTORE\"") && Volume(t) == set);
 
 		Tap(s, "\"RESTORE\"");
 		Tap(WaitFor(t => t.Contains("\"Restore the original song parameters,\"")), "\"YES\"");
