@@ -1,8 +1,7 @@
 using System;
-using System.Collections;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
+using System.Text.RegularExpressions;
 using Rennoro;
 using Xunit;
 
@@ -26,59 +25,6 @@ public class StorageJobTests
 			f[i] = 0xFF; f[i + 1] = 0xFB; f[i + 2] = 0x90;
 		}
 		return f;
-	}
-
-	// The song db rebuilt from the songs under root, as Program.RebuildInternalDatabase does.
-	internal static Database Library(Device dev, string root)
-	{
-		new DatabaseTests(dev).FlashDb();
-		Database db = new Database(dev.Browser);
-		db.RebuildDb(root);
-		db.RegenAllSupportTables();
-		ExtractInterface.ReleaseMemoryInfo();
-		db.Start(false);
-		return db;
-	}
-
-	// The folder listed as FILES lists it: scanned, then ordered through the song db by
-	// Program.orderSongInFolder.
-	internal static SongInfos[] Files(Device dev, Database db, string folder)
-	{
-		FieldInfo database = typeof(Program).GetField("database", BindingFlags.NonPublic | BindingFlags.Static);
-		database.SetValue(null, db);
-		Program.mediaBrowser = dev.Browser;
-		try {
-			dev.Browser.setSongsFilter();
-			dev.Browser.modified = true;
-			dev.Browser.ScanActualFolder(folder, false);
-			return dev.Browser.vetActualFolder;
-		} finally {
-			database.SetValue(null, null);
-			Program.mediaBrowser = null;
-		}
-	}
-
-	// Browse, count, index and search (B1, A11): songs named with lower-case extensions.
-	[Fact]
-	public void SongsWithLowerCaseExtensionsAreListedCountedAndFound()
-	{
-		string root = dev.Folder("lower");
-		File.WriteAllBytes(Path.Combine(root, "x.mid"), Device.Kar("Xylo", "Singer"));
-		File.WriteAllBytes(Path.Combine(root, "y.kar"), Device.Kar("Yodel", "Singer"));
-		File.WriteAllBytes(Path.Combine(root, "z.mp3"), Mp3());
-		Database db = Library(dev, root);
-		try {
-			Assert.Equal(3, Files(dev, db, root).Length);
-			Assert.Equal(2, dev.Browser.NumOfMidi);
-			Assert.Equal(1, dev.Browser.NumOfMp3);
-			Assert.Equal(2, db.getNMidi());
-			Assert.Equal(1, db.getNMp3());
-			ArrayList found = new ArrayList();
-			db.Cerca("yodel", ref found, 1000, false, false, false, "");
-			Assert.Equal(Path.Combine(root, "y.kar"), ((SongInfos)Assert.Single(found)).path);
-		} finally {
-			db.Close();
-		}
 	}
 
 	// Effects and bridges (EFX): the paths assigned are stored upper-cased and read back at the
@@ -134,8 +80,57 @@ public class Boot : IDisposable
 	}
 }
 
+// Storage jobs through the running program (start.sh), on storage laid out before it boots.
 public class StorageBootTests
 {
+	static string WaitFor(Func<string, bool> shown) { return ScreenFile.WaitFor(shown, 30); }
+	static void Tap(string screen, string item) { ScreenFile.Touch(ScreenFile.Centre(screen, item)); }
+
+	// Browse, count, index and search (B1, B3, A11): a songs folder named with lower-case extensions
+	// is listed and counted in FILES and in its folder info, and after the database rebuild (Setup,
+	// DATABASE, HARD DISK) a search finds all three. The song db is put back as it was.
+	[Fact]
+	public void SongsWithLowerCaseExtensionsAreListedCountedAndFound()
+	{
+		string name = "lower" + Guid.NewGuid().ToString("N").Substring(0, 8), run = Path.Combine(ScreenFile.Root, "build/run");
+		string lower = Path.Combine(run, "sdmemory", name);
+		string db = Path.Combine(run, "sdmemory/system/Rennoro/SongsDb.sdf");
+		byte[] had = File.Exists(db) ? File.ReadAllBytes(db) : null;
+		Directory.CreateDirectory(lower);
+		File.WriteAllBytes(Path.Combine(lower, "x.mid"), Device.Kar("Zmid", "Singer"));
+		File.WriteAllBytes(Path.Combine(lower, "y.kar"), Device.Kar("Zkar", "Singer"));
+		File.WriteAllBytes(Path.Combine(lower, "z.mp3"), StorageJobTests.Mp3());
+		try {
+			using (new ProgramRun()) {
+				Tap(WaitFor(t => true), "\"FILES\"");
+				ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"" + name + "\"")), name));
+				Tap(WaitFor(t => t.Contains("\"/sdmemory/" + name + ": 2 Midi, 1 MP3 \"") && t.Contains("\"Zmid\"") && t.Contains("\"Zkar\"")
+					&& t.Contains("\"z.mp3\"")), "img=library_info_");
+				// Each count of the folder info is drawn over its label.
+				WaitFor(t => Regex.IsMatch(t, "\"1\"\n.*\n.*\"N. MP3:\"\n.*\n.*\"2\"\n.*\n.*\"N. MIDI:\""));
+				ScreenFile.Panel("ESC");
+				Tap(WaitFor(t => !t.Contains("\"N. MIDI:\"") && t.Contains("\"Add to Quick\"")), "\"SETUP\"");
+				Tap(WaitFor(t => t.Contains("\"DATABASE\"")), "\"DATABASE\"");
+				Tap(WaitFor(t => t.Contains("\"REBUILD DATABASE\"")), "\"HARD DISK\"");
+				Tap(WaitFor(t => t.Contains("\"Rebuild Database HD\"")), "\"YES\"");
+				Tap(WaitFor(t => !t.Contains("\"Rebuild Database HD\"") && !t.Contains("\"Rebuilding database\"")), "\"EXIT\"");
+				WaitFor(t => t.Contains("\"Add to Quick\""));
+				// Z typed on the search keyboard (its keys turn to lower case), then OK: Zmid, Zkar and
+				// z.mp3, which is named by its file.
+				ScreenFile.Panel("SEARCH");
+				ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"SEARCH:\"")), "Z"));
+				ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"z\"")), "OK"));
+				WaitFor(t => t.Contains("\"Z\" Midi: 2, MP3: 1"));
+			}
+		} finally {
+			Directory.Delete(lower, true);
+			if (had != null)
+				File.WriteAllBytes(db, had);
+			else
+				File.Delete(db);
+		}
+	}
+
 	// Boot (A5, the updater): the sound bank in the internal storage's Rennoro folder brings the
 	// question and YES sends it; the updater left in Temp is staged in system\Rennoro.
 	[Fact]

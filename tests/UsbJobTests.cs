@@ -20,12 +20,11 @@ public class UsbJobTests
 
 	// A new stick plugged in, or the stick pulled out, then the drives scanned as the main loop
 	// does when their count changes.
-	string Plug(bool on)
+	void Plug(bool on)
 	{
 		string stick = dev.Folder("stick" + Guid.NewGuid().ToString("N"));
 		Device.Run("sh", on ? "-c \"ln -sfn '" + stick + "' '/hard disk'\"" : "-c \"rm -f '/hard disk'\"");
 		dev.Browser.GetDrivesNames();
-		return stick;
 	}
 
 	[Fact]
@@ -58,36 +57,60 @@ public class UsbJobTests
 			b.SelectedDrive = 0;
 		}
 	}
-
-	// USB db merge: the stick's db rebuilt (Setup, DATABASE, USB MEMORY) and merged when it is
-	// plugged in again; its folder lists each song once.
-	[Fact]
-	public void StickSongsAreListedOnceAfterItsDatabaseIsMerged()
-	{
-		string stick = Plug(true);
-		File.WriteAllBytes(Path.Combine(stick, "A.KAR"), Device.Kar("Blue Moon", "Singer"));
-		File.WriteAllBytes(Path.Combine(stick, "B.KAR"), Device.Kar("Red Sky", "Singer"));
-		Database db = StorageJobTests.Library(dev, dev.Folder("nosongs"));
-		try {
-			db.RebuildFastDb(dev.Browser.ExternalDiskName, @"\hard disk");
-			db.demerge_db();
-			db.readFile();
-			dev.Browser.SelectedDrive = 1;
-			Assert.Equal(2, StorageJobTests.Files(dev, db, dev.Browser.RootPath).Length);
-		} finally {
-			db.Close();
-			Plug(false);
-			dev.Browser.SelectedDrive = 0;
-		}
-	}
 }
 
-// Copy between drives (H1: CopyForm, BrowserCopyForm, Database.CopyItemCrossDb) in the running
-// program, booted with a stick.
+// The stick in the running program, booted with one: its db merged (A9), copy between drives (H1:
+// CopyForm, BrowserCopyForm, Database.CopyItemCrossDb).
 public class UsbCopyTests
 {
 	static string WaitFor(Func<string, bool> shown) { return ScreenFile.WaitFor(shown, 30); }
 	static void Tap(string screen, string item) { ScreenFile.Touch(ScreenFile.Centre(screen, item)); }
+	static bool Library(string s) { return s.Contains("\"SETUP\"") && s.Contains("\"FILES\"") && !s.Contains("splash"); }
+
+	// The stick's db from the library: Setup, DATABASE, USB MEMORY under REBUILD DATABASE, YES, EXIT.
+	static void RebuildUsb(string screen)
+	{
+		Tap(screen, "\"SETUP\"");
+		Tap(WaitFor(t => t.Contains("\"DATABASE\"")), "\"DATABASE\"");
+		string s = WaitFor(t => t.Contains("\"REBUILD DATABASE\""));
+		string x = Regex.Match(s, "x=(\\d+)[^\\n]*\\n  text [^\\n]*\"REBUILD DATABASE\"").Groups[1].Value;
+		Match m = Regex.Match(s, "x=" + x + " y=(\\d+) w=(\\d+) h=(\\d+)[^\\n]*\\n(  [^\\n]*\\n)*?  text [^\\n]*\"USB MEMORY\"");
+		ScreenFile.Touch((int.Parse(x) + int.Parse(m.Groups[2].Value) / 2) + " " + (int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[3].Value) / 2));
+		Tap(WaitFor(t => t.Contains("\"Rebuild Database USB\"")), "\"YES\"");
+		Tap(WaitFor(t => !t.Contains("\"Rebuild Database USB\"") && !t.Contains("\"Rebuilding database\"")), "\"EXIT\"");
+	}
+
+	// USB db merge: the stick's db rebuilt, the stick pulled out with HD chosen (its button greys)
+	// and plugged in again; its db is merged, and its folder lists each song once, all from the db
+	// (the header's info icon, not its warning).
+	[Fact]
+	public void StickSongsAreListedOnceAfterItsDatabaseIsMerged()
+	{
+		string stick = Path.Combine(Path.GetTempPath(), "rennoro_usb_" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(stick);
+		File.WriteAllBytes(Path.Combine(stick, "A.KAR"), Device.Kar("Blue Moon", "Singer"));
+		File.WriteAllBytes(Path.Combine(stick, "B.KAR"), Device.Kar("Red Sky", "Singer"));
+		try {
+			using (Boot b = new Boot("songs --usb " + stick, Library)) {
+				RebuildUsb(b.Screen);
+				Device.Run("rm", "\"/hard disk\"");
+				WaitFor(t => t.Contains("frame=2 img=library_media_usb_"));
+				Device.Run("ln", "-s " + stick + " \"/hard disk\"");
+				// The main loop merges the db in the pass that finds the stick, taking touches through
+				// the progress bar but panel keys only after the pass: the DJ panel shown means the
+				// merge has ended.
+				WaitFor(t => t.Contains("frame=0 img=library_media_usb_"));
+				ScreenFile.Panel("DJ");
+				WaitFor(t => t.Contains("\"WIZARD\""));
+				ScreenFile.Panel("DJ");
+				Tap(WaitFor(t => !t.Contains("\"WIZARD\"")), "img=library_media_usb_");
+				WaitFor(t => t.Contains("\"2 Midi\"") && t.Contains("frame=0 img=library_info_")
+					&& Regex.Matches(t, "\"Blue Moon\"").Count == 1 && Regex.Matches(t, "\"Red Sky\"").Count == 1);
+			}
+		} finally {
+			Directory.Delete(stick, true);
+		}
+	}
 
 	static string Sql(string db, string query)
 	{
@@ -127,16 +150,8 @@ public class UsbCopyTests
 		File.WriteAllBytes(Path.Combine(back, "U1.KAR"), Device.Kar("Usb One", "Singer"));
 		File.WriteAllBytes(Path.Combine(back, "U2.KAR"), Device.Kar("Usb Two", "Singer"));
 		try {
-			using (Boot b = new Boot("songs --usb " + stick, t => t.Contains("\"SETUP\"") && t.Contains("\"FILES\"") && !t.Contains("splash"))) {
-				// The stick's db: Setup, DATABASE, USB MEMORY under REBUILD DATABASE.
-				Tap(b.Screen, "\"SETUP\"");
-				Tap(WaitFor(t => t.Contains("\"DATABASE\"")), "\"DATABASE\"");
-				string s = WaitFor(t => t.Contains("\"REBUILD DATABASE\""));
-				string x = Regex.Match(s, "x=(\\d+)[^\\n]*\\n  text [^\\n]*\"REBUILD DATABASE\"").Groups[1].Value;
-				Match m = Regex.Match(s, "x=" + x + " y=(\\d+) w=(\\d+) h=(\\d+)[^\\n]*\\n(  [^\\n]*\\n)*?  text [^\\n]*\"USB MEMORY\"");
-				ScreenFile.Touch((int.Parse(x) + int.Parse(m.Groups[2].Value) / 2) + " " + (int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[3].Value) / 2));
-				Tap(WaitFor(t => t.Contains("\"Rebuild Database USB\"")), "\"YES\"");
-				Tap(WaitFor(t => !t.Contains("\"Rebuild Database USB\"") && !t.Contains("\"Rebuilding database\"")), "\"EXIT\"");
+			using (Boot b = new Boot("songs --usb " + stick, Library)) {
+				RebuildUsb(b.Screen);
 
 				// HD to the stick's root by Select all.
 				Tap(WaitFor(t => t.Contains("\"FILES\"")), "\"FILES\"");
