@@ -80,9 +80,9 @@ public class UsbCopyTests
 		Tap(WaitFor(t => !t.Contains("\"Rebuild Database USB\"") && !t.Contains("\"Rebuilding database\"")), "\"EXIT\"");
 	}
 
-	// USB db merge: the stick's db rebuilt, the stick pulled out with HD chosen (its button greys)
-	// and plugged in again; its db is merged, and its folder lists each song once, all from the db
-	// (the header's info icon, not its warning).
+	// USB db merge: the stick's db rebuilt, the stick pulled out (its link moved aside) with HD chosen
+	// (its button greys) and plugged in again; its db is merged, and its folder lists each song once,
+	// all from the db (the header's info icon, not its warning).
 	[Fact]
 	public void StickSongsAreListedOnceAfterItsDatabaseIsMerged()
 	{
@@ -93,9 +93,9 @@ public class UsbCopyTests
 		try {
 			using (Boot b = new Boot("songs --usb " + stick, Library)) {
 				RebuildUsb(b.Screen);
-				Device.Run("rm", "\"/hard disk\"");
+				Directory.Move("/hard disk", "/unplugged");
 				WaitFor(t => t.Contains("frame=2 img=library_media_usb_"));
-				Device.Run("ln", "-s " + stick + " \"/hard disk\"");
+				Directory.Move("/unplugged", "/hard disk");
 				// The main loop merges the db in the pass that finds the stick, taking touches through
 				// the progress bar but panel keys only after the pass: the DJ panel shown means the
 				// merge has ended.
