@@ -101,9 +101,9 @@ public class JobTests : IClassFixture<ProgramRun>
 	static void Tap(string screen, string item) { ScreenFile.Touch(ScreenFile.Centre(screen, item)); }
 	static void Panel(params string[] keys) { ScreenFile.Panel(keys); }
 
-	static bool Library(string s) { return s.Contains(Idle) && s.Contains("\"FILES\"") && s.Contains("\"Add to Quick\""); }
+	internal static bool Library(string s) { return s.Contains(Idle) && s.Contains("\"FILES\"") && s.Contains("\"Add to Quick\""); }
 	// The play status icon: 1 play, 0 pause, 4 stop; -1 while it is off the screen.
-	static int Status(string s) { return Number(s, "frame=(\\d+) alpha=\\d+ img=topbar_status_"); }
+	internal static int Status(string s) { return Number(s, "frame=(\\d+) alpha=\\d+ img=topbar_status_"); }
 	// The bar of the header's bar.beat label.
 	static int Bar(string s) { return Number(s, "\"(\\d+)\\.\\d\""); }
 	// The seconds left of the song in play.
@@ -113,7 +113,7 @@ public class JobTests : IClassFixture<ProgramRun>
 	static string Colour(string s, string text) { return Regex.Match(s, "col=(\\w+) \"" + Regex.Escape(text) + "\"").Groups[1].Value; }
 
 	// The library in the songs folder, with Demo, its only song, selected.
-	static void OpenSongs()
+	internal static void OpenSongs()
 	{
 		Tap(WaitFor(Library), "\"FILES\"");
 		string s = WaitFor(t => t.Contains("/sdmemory/songs:") || t.Contains("\"songs\""));
@@ -130,7 +130,7 @@ public class JobTests : IClassFixture<ProgramRun>
 	}
 
 	// The first STOP pauses, the second stops.
-	static void Stop()
+	internal static void Stop()
 	{
 		Panel("STOP");
 		if (!Library(WaitFor(t => Status(t) != 1 || Library(t))))

@@ -9,8 +9,6 @@ using Xunit;
 public class PanelLedJobTests : IClassFixture<ProgramRun>
 {
 	static string WaitFor(Func<string, bool> shown) { return ScreenFile.WaitFor(shown, 20); }
-	static bool Library(string s) { return s.Contains("\"Title (select a song)\"") && s.Contains("\"FILES\"") && s.Contains("\"Add to Quick\""); }
-	static int Status(string s) { Match m = Regex.Match(s, "frame=(\\d+) alpha=\\d+ img=topbar_status_"); return m.Success ? int.Parse(m.Groups[1].Value) : -1; }
 
 	// Waits until leds.txt holds the line, e.g. "MMUTE on", or "MMUTE blink" for any blinking.
 	static void Led(string line)
@@ -32,13 +30,9 @@ public class PanelLedJobTests : IClassFixture<ProgramRun>
 	[Fact]
 	public void MuteSmoothAndHarmonizerKeysSetTheirLeds()
 	{
-		ScreenFile.Touch(ScreenFile.Centre(WaitFor(Library), "\"FILES\""));
-		string s = WaitFor(t => t.Contains("/sdmemory/songs:") || t.Contains("\"songs\""));
-		if (!s.Contains("/sdmemory/songs:"))
-			ScreenFile.Touch(ScreenFile.At(s, "songs"));
-		WaitFor(t => t.Contains("/sdmemory/songs:"));
+		JobTests.OpenSongs();
 		ScreenFile.Panel("PLAY");
-		WaitFor(t => t.Contains("\"Demo - Rennoro\"") && Status(t) == 1);
+		WaitFor(t => t.Contains("\"Demo - Rennoro\"") && JobTests.Status(t) == 1);
 		// Melody mute cycles mute (lit), half mute (bip), play (dark); the panel key, then F3.
 		ScreenFile.Panel("MMUTE");
 		Led("MMUTE on");
@@ -54,9 +48,6 @@ public class PanelLedJobTests : IClassFixture<ProgramRun>
 		Led("HARMONIZER on");
 		Key(12);
 		Led("HARMONIZER off");
-		ScreenFile.Panel("STOP");
-		if (!Library(WaitFor(t => Status(t) != 1 || Library(t))))
-			ScreenFile.Panel("STOP");
-		WaitFor(t => Library(t) && Status(t) == 4);
+		JobTests.Stop();
 	}
 }

@@ -8,33 +8,23 @@ using Xunit;
 public class SmallJobTests : IClassFixture<CdgSongRun>
 {
 	static string WaitFor(Func<string, bool> shown, int seconds = 20) { return ScreenFile.WaitFor(shown, seconds); }
-	static bool Library(string s) { return s.Contains("\"Title (select a song)\"") && s.Contains("\"FILES\"") && s.Contains("\"Add to Quick\""); }
 	// The main bar, hidden while the lyrics take the whole screen.
 	static bool Bar(string s) { return s.Contains("\"SETUP\""); }
-
-	static void OpenSongs()
-	{
-		ScreenFile.Touch(ScreenFile.Centre(WaitFor(Library), "\"FILES\""));
-		string s = WaitFor(t => t.Contains("/sdmemory/songs:") || t.Contains("\"songs\""));
-		if (!s.Contains("/sdmemory/songs:"))
-			ScreenFile.Touch(ScreenFile.At(s, "songs"));
-		WaitFor(t => t.Contains("/sdmemory/songs:"));
-	}
 
 	[Fact]
 	public void LongEscShowsTheCalibrationUntilTheToolEnds()
 	{
-		WaitFor(Library);
+		WaitFor(JobTests.Library);
 		ScreenFile.Panel("ESC long");
 		WaitFor(t => t.Contains("img=TouchC800.png"));
-		WaitFor(t => !t.Contains("img=TouchC800.png") && Library(t), 10);
-		OpenSongs();
+		WaitFor(t => !t.Contains("img=TouchC800.png") && JobTests.Library(t), 10);
+		JobTests.OpenSongs();
 	}
 
 	[Fact]
 	public void TouchOnTheLyricsAfterEscOpensTheFullScreenAgain()
 	{
-		OpenSongs();
+		JobTests.OpenSongs();
 		ScreenFile.Panel("PLAY");
 		string lyrics = ScreenFile.Centre(WaitFor(t => t.Contains("\"Twinkle twinkle\"") && Bar(t)), "\"Twinkle twinkle\"");
 		ScreenFile.Touch(lyrics);
@@ -48,9 +38,9 @@ public class SmallJobTests : IClassFixture<CdgSongRun>
 		// The first STOP pauses, the second stops.
 		ScreenFile.Panel("STOP");
 		Thread.Sleep(1000);
-		if (!Library(WaitFor(t => true)))
+		if (!JobTests.Library(WaitFor(t => true)))
 			ScreenFile.Panel("STOP");
-		WaitFor(Library);
+		WaitFor(JobTests.Library);
 	}
 
 	// An MP3 with a .cdg beside it, played from the library: its CD+G view shows every packet from the
@@ -58,7 +48,7 @@ public class SmallJobTests : IClassFixture<CdgSongRun>
 	[Fact]
 	public void CdgOfAnMp3IsDrawnFromItsFirstPacket()
 	{
-		ScreenFile.Touch(ScreenFile.Centre(WaitFor(Library), "\"FILES\""));
+		ScreenFile.Touch(ScreenFile.Centre(WaitFor(JobTests.Library), "\"FILES\""));
 		string s = WaitFor(t => t.Contains("/sdmemory/songs:") || t.Contains("\"cdg\""));
 		if (s.Contains("/sdmemory/songs:"))
 			ScreenFile.Touch(ScreenFile.Centre(s, "img=library_btn_back_"));
@@ -68,7 +58,7 @@ public class SmallJobTests : IClassFixture<CdgSongRun>
 		ScreenFile.Panel("PLAY");
 		WaitFor(t => Jobs.Lcd(t).Contains("  cdg packets=8 first=01 02 06 06 06 06 06 06\n"), 8);
 		Jobs.Stop();
-		ScreenFile.Touch(ScreenFile.Centre(WaitFor(Library), "img=library_btn_back_"));
+		ScreenFile.Touch(ScreenFile.Centre(WaitFor(JobTests.Library), "img=library_btn_back_"));
 		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("\"songs\"")), "songs"));
 		WaitFor(t => t.Contains("/sdmemory/songs:"));
 	}
