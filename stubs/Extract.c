@@ -457,10 +457,12 @@ static void analyze(Song *s, int full)
 	} while (t < s->total && s->bars.n < 30000);
 
 	if (full) {
-		/* lyrics: the track with the most FF05 lyrics, else the one with most KAR FF01 text */
+		/* lyrics: the track with the most FF05 lyrics, else the one with most KAR FF01 text (chord
+		 * names aside) */
 		int *cnt = calloc(2 * (s->ntrk + 1), sizeof(int)), best = 0;
 		for (i = 0; i < n; i++)
-			if (E[i].st == 0xFF && E[i].len && E[i].trk < s->ntrk && (E[i].type == 5 || (E[i].type == 1 && E[i].d[0] != '@')))
+			if (E[i].st == 0xFF && E[i].len && E[i].trk < s->ntrk && (E[i].type == 5 ||
+				(E[i].type == 1 && E[i].d[0] != '@' && !textchord(E[i].d, E[i].len, 0))))
 				cnt[E[i].trk * 2 + (E[i].type == 5)]++;
 		for (int k = 0; k < s->ntrk; k++) {
 			if (cnt[k * 2 + 1] > best) { best = cnt[k * 2 + 1]; lt = k; ltype = 5; }
@@ -642,7 +644,8 @@ int normalizeSequenceNoTxt(const u8 *src, u8 *dst, int len, int mode)
 	int *cnt = calloc(s.ntrk + 1, sizeof(int));
 	for (int i = 0; i < s.ev.n; i++) {
 		f5 |= E[i].st == 0xFF && E[i].type == 5;
-		if (E[i].st == 0xFF && E[i].type == 1 && E[i].len && E[i].d[0] != '@' && E[i].trk < s.ntrk && ++cnt[E[i].trk] > best) {
+		if (E[i].st == 0xFF && E[i].type == 1 && E[i].len && E[i].d[0] != '@' && E[i].trk < s.ntrk &&
+			!textchord(E[i].d, E[i].len, 0) && ++cnt[E[i].trk] > best) {
 			best = cnt[E[i].trk];
 			lt = E[i].trk;
 		}

@@ -194,16 +194,62 @@ public class JobTests : IClassFixture<ProgramRun>
 		Stop();
 	}
 
+	// Marker list: ENTER on Chorus lands on its bar, 7. The list opens on the last marker passed:
+	// GOTO on Verse lands on bar 3, where MARKER LOOP plays the verse (bars 3 to 6) again from bar 3.
 	[Fact]
-	public void MarkerListJumpsToTheChorus()
+	public void MarkerListJumpsToTheChorusAndLoopsTheVerse()
 	{
 		Play();
 		// A jump asked for while the song is still being sent to the board (bar 1) is dropped.
 		Tap(WaitFor(t => Bar(t) == 2), "img=topbar_btn_marker_");
 		WaitFor(t => t.Contains("\"Intro\"") && t.Contains("\"Verse\"") && t.Contains("\"Chorus\""));
 		Panel("DN", "DN", "ENTER");
-		// Played on from bar 2, the song would need 8 s to get there.
-		WaitFor(t => Bar(t) >= 6 && Status(t) == 1, 5);
+		// Played on from bar 2, the song would need 8 s to get to bar 6.
+		Assert.Equal(7, Bar(WaitFor(t => Bar(t) >= 6 && Status(t) == 1, 5)));
+		Stop();
+		// With less than 7 s left (from bar 7 on) GOTO is not taken.
+		Play();
+		Tap(WaitFor(t => Bar(t) == 5), "img=topbar_btn_marker_");
+		WaitFor(t => t.Contains("\"MARKER LOOP\""));
+		Panel("GOTO");
+		Assert.Equal(3, Bar(WaitFor(t => Bar(t) > 0 && Bar(t) < 5 && Status(t) == 1, 5)));
+		Tap(WaitFor(t => !t.Contains("\"MARKER LOOP\"")), "img=topbar_btn_marker_");
+		Tap(WaitFor(t => t.Contains("\"MARKER LOOP\"")), "\"MARKER LOOP\"");
+		WaitFor(t => Bar(t) == 5, 8);
+		Assert.Equal(3, Bar(WaitFor(t => Bar(t) > 0 && Bar(t) < 5, 6)));
+		// A STOP while the loop jumps is lost: the loop is turned off once it has landed.
+		Tap(WaitFor(t => Bar(t) == 4), "img=topbar_btn_marker_");
+		Tap(WaitFor(t => t.Contains("\"MARKER LOOP\"")), "\"MARKER LOOP\"");
+		WaitFor(t => Bar(t) == 6, 8);
+		Stop();
+	}
+
+	// Full-screen lyrics: the lyrics alone, without the header.
+	static bool FullScreen(string s) { return !s.Contains("img=topbar_bg_") && s.Contains("\"Twinkle twinkle\""); }
+
+	// One touch on the lyrics under the header opens them full screen.
+	static void OpenFullScreen()
+	{
+		ScreenFile.Touch(ScreenFile.At(WaitFor(t => t.Contains("img=topbar_bg_") && t.Contains("\"Twinkle twinkle\"")), "Twinkle twinkle"));
+		WaitFor(FullScreen, 3);
+	}
+
+	// Full-screen lyrics closed by the REC page, or by a STOP, open again at the next touch.
+	[Fact]
+	public void OneTouchOpensTheFullScreenLyricsAfterRecOrStopClosedThem()
+	{
+		Play();
+		OpenFullScreen();
+		Panel("REC");
+		WaitFor(t => t.Contains("\"RECORDING SETUP\""));
+		Panel("ESC");
+		OpenFullScreen();
+		Panel("STOP", "wait 500", "STOP");
+		WaitFor(t => Library(t) && t.Contains("img=topbar_bg_"));
+		Play();
+		OpenFullScreen();
+		Panel("ESC");
+		WaitFor(t => !FullScreen(t));
 		Stop();
 	}
 

@@ -5,8 +5,8 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 // The program started as ProgramRun starts it, with songs written for these tests into the
-// internal storage (the folder "jobs": Demo, Chords with C Am7 F G7 in its first bars, Edit with a
-// track volume of 100, Info, each 32 s), an effect in EFFECTS and a bridge in BRIDGES. They and the
+// internal storage (the folder "jobs": Demo, Chords with C Am7 F G7 in turn a bar each in its first
+// track and fewer lyrics in its second, Edit with a track volume of 100, Info, each 32 s), an effect in EFFECTS and a bridge in BRIDGES. They and the
 // effect and bridge lists are removed again at the end, and the default preset, which the setters
 // of the chords view and the lyrics panel write at once, is put back as it was.
 public class JobSongsRun : ProgramRun, IDisposable
@@ -29,8 +29,13 @@ public class JobSongsRun : ProgramRun, IDisposable
 		Directory.CreateDirectory(Path.Combine(Storage, "EFFECTS"));
 		Directory.CreateDirectory(Path.Combine(Storage, "BRIDGES"));
 		File.Copy(Path.Combine(ScreenFile.Root, "songs/Demo.KAR"), Path.Combine(jobs, "Demo.KAR"));
-		File.WriteAllBytes(Path.Combine(jobs, "Chords.KAR"), Song("Chords", Device.Meta(0, 1, "C"), Device.Meta(1920, 1, "Am7"),
-			Device.Meta(1920, 1, "F"), Device.Meta(1920, 1, "G7")));
+		List<byte[]> chords = new List<byte[]> { Device.Meta(0, 3, "Chords") }, lyrics = new List<byte[]>();
+		for (int i = 0; i < 16; i++)
+			chords.Add(Device.Meta(i == 0 ? 0 : 1920, 1, new[] { "C", "Am7", "F", "G7" }[i % 4]));
+		chords.AddRange(new[] { Device.Ev(0, 0x90, 60, 100), Device.Ev(1920, 0x80, 60, 0) });
+		foreach (string syllable in new[] { "\\Sing ", "a ", "song ", "of ", "the ", "chords ", "/as ", "they ", "go ", "by" })
+			lyrics.Add(Device.Meta(1920, 1, syllable));
+		File.WriteAllBytes(Path.Combine(jobs, "Chords.KAR"), Device.Smf(Device.Track(chords.ToArray()), Device.Track(lyrics.ToArray())));
 		File.WriteAllBytes(Path.Combine(jobs, "Edit.KAR"), Song("Edit", Device.Ev(0, 0xB0, 7, 100)));
 		File.WriteAllBytes(Path.Combine(jobs, "Info.KAR"), Song("Info"));
 		File.WriteAllBytes(Path.Combine(Storage, "EFFECTS/Boom.MP3"), Mp3(1));
@@ -136,7 +141,7 @@ public class PlayJobTests : IClassFixture<JobSongsRun>
 	static void Tap(string screen, string item) { Jobs.Tap(screen, item); }
 
 	// Seek (C4): the first touch on the header's position bar takes the focus, the second sets the
-	// target (the bar label shows it in the selection colour), ENTER jumps there.
+	// target (the bar label shows it in the selection colour), ENTER jumps to that bar.
 	[Fact]
 	public void HeaderBarTouchedTwiceThenEnterJumpsAhead()
 	{
@@ -146,20 +151,22 @@ public class PlayJobTests : IClassFixture<JobSongsRun>
 		ScreenFile.Touch(at);
 		WaitFor(t => t.Contains("col=00FFB600 \""));
 		ScreenFile.Touch(at);
-		WaitFor(t => Regex.IsMatch(t, "col=00FFB600 \"[6-8]\\.1\""));
+		int bar = Jobs.Bar(WaitFor(t => Regex.IsMatch(t, "col=00FFB600 \"[6-8]\\.1\"")));
 		ScreenFile.Panel("ENTER");
 		// Played on from bar 2, the song would need 8 s to get there. The jump ends when the label
 		// leaves the selection colour; a STOP before that is lost.
-		WaitFor(t => Jobs.Bar(t) >= 6 && Jobs.Status(t) == 1 && !t.Contains("col=00FFB600 \""), 4);
+		Assert.Equal(bar, Jobs.Bar(WaitFor(t => Jobs.Bar(t) >= 5 && Jobs.Status(t) == 1 && !t.Contains("col=00FFB600 \""), 4)));
 		Jobs.Stop();
 	}
 
-	// Chords view (F2): the song's chords as text (Italian names), piano and guitar; TV shows a chord
-	// window on the TV, LCD keeps the chord strip on the lyrics view once the chords view is left.
+	// Chords view (F2): the chord texts, more than the lyrics, are not taken for the lyrics; the song's
+	// chords as text (Italian names), piano and guitar; TV shows a chord window on the TV, LCD keeps
+	// the chord strip on the lyrics view once the chords view is left.
 	[Fact]
 	public void ChordsViewShowsTextPianoAndGuitarOnLcdAndTv()
 	{
-		Tap(Jobs.Play("Chords"), "\"CHORDS\"");
+		Jobs.Play("Chords");
+		Tap(WaitFor(t => t.Contains("\"as they go by\"")), "\"CHORDS\"");
 		Tap(WaitFor(t => t.Contains("\"Lam7\"") && t.Contains("\"Fa\"")), "img=chord_btn_piano_");
 		Tap(WaitFor(t => t.Contains("img=chord_piano_frame.png")), "img=chord_btn_guitar_");
 		Tap(WaitFor(t => t.Contains("img=chord_guitar_frame_")), "\"TV\"");

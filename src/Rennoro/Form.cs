@@ -292,12 +292,12 @@ namespace Rennoro
                     {
                         // For MIDI the bar position is converted to a bar number; a negative bar
                         // from getBarBeat is clamped to 0 so the seek never targets before the
-                        // first bar.
+                        // first bar. The board counts bars from 1.
                         int selectedBar = engine.getBarBeat((uint)val).Bar;
                         if (selectedBar < 0)
                             selectedBar = 0;
 
-                        engine.manualSelectedBar = selectedBar;
+                        engine.manualSelectedBar = selectedBar + 1;
                     }
                     engine.MoveFast();
                 }

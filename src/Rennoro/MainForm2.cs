@@ -695,7 +695,6 @@ namespace Rennoro
             else if (isOnlyKar)
             {
                 CloseFullScreenKaraoke();
-                isOnlyKar = false;
                 return true;
             }
             return false;
@@ -1618,6 +1617,7 @@ namespace Rennoro
 
         private void OpenFullScreenKaraoke()
         {   
+            isOnlyKar = true;
             hideTxtPanel();
 
             headerForm.setRealtimeLabelBarBeat(false);
@@ -1664,6 +1664,7 @@ namespace Rennoro
 
         public void CloseFullScreenKaraoke()
         {
+            isOnlyKar = false;
             engine.suspendKaraoke(true);
 
             headerForm.Show();
@@ -1707,10 +1708,6 @@ namespace Rennoro
                 {
                     OpenFullScreenKaraoke();
                 }
-
-                // The flag is flipped only when a toggle happened. Full-screen lyrics can open
-                // only while a song is playing, but they can always be closed.
-                isOnlyKar = !isOnlyKar;
 
             }
 

@@ -77,7 +77,7 @@ namespace Rennoro
                 }
             }
 
-            engine.manualSelectedBar = selBar;
+            engine.manualSelectedBar = selBar + 1;
         }
 
         private Object getMarkerAtIndex(int i)
@@ -279,7 +279,7 @@ namespace Rennoro
                     MARKER_EV mk = markers.GetItem(i);
                     if (mk.Bar <= engineBar)
                     {
-                        initLoopBar = mk.Bar;
+                        initLoopBar = mk.Bar + 1;
                         break;
                     }
                     finalLoopBar = (mk.Bar) + 1;
