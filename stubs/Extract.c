@@ -192,6 +192,12 @@ static int textchord(const u8 *d, int len, int strict)
 	return chordlike(c) && (!strict || ((n == 1 || c[1] == '#' || c[1] == 'b') && strpbrk(c + 1, "0123456789#b/(")));
 }
 
+/* A KAR FF01 text that counts towards choosing the lyrics track: no @ header, no chord name. */
+static int kartext(const Ev *e)
+{
+	return e->st == 0xFF && e->type == 1 && e->len && e->d[0] != '@' && !textchord(e->d, e->len, 0);
+}
+
 int FormatChords(u8 *e, int transpose, int standard)
 {
 	char in[26], out[25];
@@ -461,8 +467,7 @@ static void analyze(Song *s, int full)
 		 * names aside) */
 		int *cnt = calloc(2 * (s->ntrk + 1), sizeof(int)), best = 0;
 		for (i = 0; i < n; i++)
-			if (E[i].st == 0xFF && E[i].len && E[i].trk < s->ntrk && (E[i].type == 5 ||
-				(E[i].type == 1 && E[i].d[0] != '@' && !textchord(E[i].d, E[i].len, 0))))
+			if (E[i].trk < s->ntrk && ((E[i].st == 0xFF && E[i].type == 5 && E[i].len) || kartext(&E[i])))
 				cnt[E[i].trk * 2 + (E[i].type == 5)]++;
 		for (int k = 0; k < s->ntrk; k++) {
 			if (cnt[k * 2 + 1] > best) { best = cnt[k * 2 + 1]; lt = k; ltype = 5; }
@@ -644,8 +649,7 @@ int normalizeSequenceNoTxt(const u8 *src, u8 *dst, int len, int mode)
 	int *cnt = calloc(s.ntrk + 1, sizeof(int));
 	for (int i = 0; i < s.ev.n; i++) {
 		f5 |= E[i].st == 0xFF && E[i].type == 5;
-		if (E[i].st == 0xFF && E[i].type == 1 && E[i].len && E[i].d[0] != '@' && E[i].trk < s.ntrk &&
-			!textchord(E[i].d, E[i].len, 0) && ++cnt[E[i].trk] > best) {
+		if (kartext(&E[i]) && E[i].trk < s.ntrk && ++cnt[E[i].trk] > best) {
 			best = cnt[E[i].trk];
 			lt = E[i].trk;
 		}

@@ -6,9 +6,10 @@ using Xunit;
 
 // The program started as ProgramRun starts it, with songs written for these tests into the
 // internal storage (the folder "jobs": Demo, Chords with C Am7 F G7 in turn a bar each in its first
-// track and fewer lyrics in its second, Edit with a track volume of 100, Info, each 32 s), an effect in EFFECTS and a bridge in BRIDGES. They and the
-// effect and bridge lists are removed again at the end, and the default preset, which the setters
-// of the chords view and the lyrics panel write at once, is put back as it was.
+// track and fewer lyrics in its second, Edit with a track volume of 100, Info, each 32 s), an
+// effect in EFFECTS and a bridge in BRIDGES. They and the effect and bridge lists are removed again
+// at the end, and the default preset, which the setters of the chords view and the lyrics panel
+// write at once, is put back as it was.
 public class JobSongsRun : ProgramRun, IDisposable
 {
 	public static readonly string Storage = Path.Combine(ScreenFile.Root, "build/run/sdmemory");
