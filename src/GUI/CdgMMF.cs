@@ -84,13 +84,11 @@ namespace GUI {
         }
 
         /// <summary>
-        /// Returns the slot at tail and advances tail, wrapping at 900. The caller must check
-        /// isFull first.
+        /// Returns the slot at tail; the caller advances tail, wrapping at 900, once the slot is
+        /// written. The caller must check isFull first.
         /// </summary>
         private CdgInfo getCdgInfo()  {                    
             IntPtr p = (IntPtr) (p_buffer.ToInt32() + (tail*CDG_INFO_SIZE));
-
-            tail = (tail + 1) % CDG_BUFFER_LEN;            
 
             return new CdgInfo(p);
         }
@@ -107,6 +105,9 @@ namespace GUI {
             info.idSprite = idSprite;
             info.instruction = cdgInstruc;
             info.data = cdgData;
+
+            System.Threading.Thread.MemoryBarrier();
+            tail = (tail + 1) % CDG_BUFFER_LEN;
         }
     }
 }
