@@ -66,9 +66,9 @@ namespace GUI
 		}
 		public override void setPos(int x, int y)
 		{
+			int curX = indicator.getPosX() + (x-getPosX());
+			int curY = indicator.getPosY() + (y-getPosY()); 
 			base.setPos(x,y);
-			int curX = indicator.getPosX() + (getPosX()-x);
-			int curY = indicator.getPosY() + (getPosY()-y); 
 			indicator.setPos(curX,curY);
 		}
 		
