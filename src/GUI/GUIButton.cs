@@ -181,6 +181,7 @@ namespace GUI
             if ((state == currentState )&& (!stateParamChanged))
                 return;
             stateParamChanged = false;
+            bool wasDisabled = (currentState == States.DISABLED);
             currentState = state;
             setTextColor(textColorForState[(int)state]);
             if (backColorForState != null)
@@ -191,7 +192,8 @@ namespace GUI
             if (state == States.DISABLED)
             {
                 /* salva lo stato del mouse e toglilo */
-                mouseEventBeforeDisable = mouseDownEventEnabled;
+                if (!wasDisabled)
+                    mouseEventBeforeDisable = mouseDownEventEnabled;
                 disableMouseDownEvent();
             }
             else  /* se era stato abilitato , riabilitatelo */
