@@ -174,11 +174,13 @@ namespace GUI {
         /// </summary>
         public override void setMinValue(int min) {
             base.setMinValue(min);
+            if (this.cursorStart == null) this.startValue = min;
             this.setCursorStartValue(min);
         }
 
         public override void setMaxValue(int max) {
             base.setMaxValue(max);
+            if (this.cursorEnd == null) this.endValue = max;
             this.setCursorEndValue(max);
         }
 
@@ -414,8 +416,10 @@ namespace GUI {
 
             // The segment rectangles are painted over the bar area, so both cursors are forced to
             // redraw afterwards to stay on top.
-            this.cursorEnd.forceDraw();
-            this.cursorStart.forceDraw();
+            if (this.cursorEnd != null)
+                this.cursorEnd.forceDraw();
+            if (this.cursorStart != null)
+                this.cursorStart.forceDraw();
         }
         #endregion
 
