@@ -20,8 +20,8 @@ namespace GUI
         {
                 totImgFrame = 0;
                 indicator = null;
-                // The thread is only created here; it is never started in this file, and
-                // animationLoop ends as soon as visible is false.
+                // This thread is never started: setVisible(true) starts a new one each time the
+                // overlay is shown, and animationLoop ends as soon as visible is false.
                 animationThread = new Thread(animationLoop);
                 animationThread.Name = "GUIAHalfctivityIndicator";
         }
@@ -87,7 +87,14 @@ namespace GUI
         public override void setVisible(bool visible)
         {
             base.setVisible (visible);
+            this.indicator.setVisible (visible);
             this.draw ();
+            if (visible && !animationThread.IsAlive)
+            {
+                animationThread = new Thread(animationLoop);
+                animationThread.Name = "GUIAHalfctivityIndicator";
+                animationThread.Start();
+            }
            
             this.wait.setVisible (visible);
             this.wait.draw (); 
@@ -95,11 +102,12 @@ namespace GUI
 
         public override void setPos(int x, int y)
         {
+            int oldX = this.getPosX();
+            int oldY = this.getPosY();
             base.setPos(x, y);
-            // Note this moves the spinner by old minus new position, the opposite of the frame's
-            // shift.
-            int newx = this.indicator.getPosX() + (this.getPosX() - x);  
-            int newy = this.indicator.getPosY() + (this.getPosY() - y);  
+            // Moves the spinner by the same shift as the frame.
+            int newx = this.indicator.getPosX() + (x - oldX);  
+            int newy = this.indicator.getPosY() + (y - oldY);  
             this.indicator.setPos(newx, newy);
             
             int indCoord;
