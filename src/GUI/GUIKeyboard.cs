@@ -347,7 +347,7 @@ namespace GUI
             }
             else
             {
-                // The 'abc' key is drawn 10 pixels left of the '123' key; click tests subtract the
+                // The 'abc' key is drawn 10 pixels left of the '123' key; click tests add the
                 // same 10.
                 drawSingleKey(numKey.x - 10, numKey.y, numKey.w, numKey.h, keyAlphaText, keyBackColor);
             }
@@ -568,7 +568,7 @@ namespace GUI
                     }
 
                 }
-                else if(checkSpecKey(numKey, (currentPage==0)? x :x-10, y, (currentPage == 0) ? keyNumText : keyAlphaText))
+                else if(checkSpecKey(numKey, (currentPage==0)? x :x+10, y, (currentPage == 0) ? keyNumText : keyAlphaText))
                 {
                     if (currentPage == 0)
                     {
