@@ -140,9 +140,8 @@ namespace GUI
 		}
 		protected virtual int getForegroundX()
 		{
-			// Value 0 gives offset 0 only when minValue is 0; otherwise the foreground starts
-			// before or after the track start.
-			return getCoordByValue(0, 0);
+			// minValue gives offset 0, so the foreground starts at the track start.
+			return getCoordByValue(minValue, 0);
 		}
 		protected virtual int getForegroundY()
 		{
