@@ -407,11 +407,11 @@ namespace GUI
                     DRAWN_ITEM item = drawnItemList[0];
                     while (drwTotLength >= totLen)
                     {
+                        drwTotLength -= item.length;
                         rmvd ++;
                         if (rmvd >= drawnItemList.Count)
                             break;
                         item = drawnItemList[rmvd];
-                        drwTotLength -= item.length;
                     }
                     if (rmvd>0 && rmvd <= drawnItemList.Count) {
                         drw_head = item.scrollPos;
@@ -430,11 +430,11 @@ namespace GUI
                     DRAWN_ITEM item = drawnItemList[index];
                     while (drwTotLength >= totLen)
                     {
+                        drwTotLength -= item.length;
                         rmvd++;                        
                         if ((index - rmvd)<0)
                             break;
                         item = drawnItemList[index - rmvd];
-                        drwTotLength -= item.length;
                     }
                     if (rmvd > 0  && rmvd <= drawnItemList.Count ) { 
                         drw_tail =  item.scrollPos + item.length;
@@ -532,7 +532,7 @@ namespace GUI
 
         public virtual void scrollWithDuration(int step, int duration) {
 
-            stopScrollAnimation = isEndOfList();
+            stopScrollAnimation = step > 0 && isEndOfList();
 
             if (!stopScrollAnimation) {
                 prepareScroll(step, true);
