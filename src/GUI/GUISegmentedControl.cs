@@ -49,6 +49,9 @@ namespace GUI
         //currently selected button
         int                     selected;
 
+        //indexes of the buttons disabled through SetEnableButton
+        Hashtable               disabledButtons = new Hashtable();
+
         GL_Font txtFont = new GL_Font("TitilliumMaps26L-750wt", 16);
         /// <summary>
         /// constructor
@@ -162,6 +165,7 @@ namespace GUI
             { 
                 // Re-enabling restores the selected look only for the current selection, so
                 // enabling a button does not move the selection.
+                disabledButtons.Remove(n);
                 if(this.Selected == n)
                     btn.setState(GUIButton.States.SELECTED);
                 else
@@ -169,6 +173,7 @@ namespace GUI
             }
             else 
             {
+                disabledButtons[n] = true;
                 btn.setState(GUIButton.States.DISABLED);
             }
         }
@@ -218,9 +223,9 @@ namespace GUI
             for (int i = 0; i < nButtons; i++)
             {
                 GUIButton b = (GUIButton)buttonList[i];
-                // Exactly one button ends up SELECTED; an index outside 0..nButtons-1 leaves all
-                // of them in DEFAULT.
-                b.setState(i == n ? GUIButton.States.SELECTED:GUIButton.States.DEFAULT);
+                // Exactly one button ends up SELECTED; an index outside 0..nButtons-1 leaves none
+                // SELECTED. Other buttons go to DEFAULT, except disabled ones, which stay DISABLED.
+                b.setState(i == n ? GUIButton.States.SELECTED : (disabledButtons.ContainsKey(i) ? GUIButton.States.DISABLED : GUIButton.States.DEFAULT));
                 
                 b.draw();
             }
