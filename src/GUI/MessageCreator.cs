@@ -48,10 +48,10 @@ namespace GUI
         }
         public void writeString(String val)
         {
-            // The length prefix is the char count, but the bytes come from the default code page.
-            // The two can differ for non-ASCII text.
-            writeInt(val.Length);
+            // The length prefix is the byte count, and the bytes come from the default code page.
+            // The two agree, even for non-ASCII text.
             byte[] toBytes = System.Text.ASCIIEncoding.Default.GetBytes(val);
+            writeInt(toBytes.Length);
             buffer.AddRange(toBytes);
             cursor += toBytes.Length;
         }
