@@ -291,14 +291,17 @@ namespace GUI
             return tail == head;
         }
         /// <summary>
-        /// The tail moves on before the fields are written, so a reader polling head against tail
-        /// can see the slot before it is filled.
+        /// Returns the record at tail; publish() moves the tail on once the fields are written.
         /// </summary>
         private TextRectInfo getTextRectInfo()
         {
             IntPtr ptr = new IntPtr(((Int32)p_buffer) + (tail * TextRectInfo.size));
-            tail = (tail + 1) % TEXT_RECT_BUFFER_LEN;
             return new TextRectInfo(ptr);
+        }
+        private void publish()
+        {
+            System.Threading.Thread.MemoryBarrier();
+            tail = (tail + 1) % TEXT_RECT_BUFFER_LEN;
         }
         /// <summary>
         /// When the queue is full a request is dropped without notice.
@@ -321,6 +324,7 @@ namespace GUI
             trInfo.fillRect = false;
             // pictID -1 marks that the request has no picture.
             trInfo.pictID = -1;
+            publish();
         }
         public void pushRectRequest(uint idSprite, RectParam rectParam)
         {
@@ -336,6 +340,7 @@ namespace GUI
             trInfo.rectH = rectParam.h;
             trInfo.fillRect = true;
             trInfo.pictID = -1;
+            publish();
         }
         public void pushPictRequest(uint idSprite, PictParam pictParam)
         {
@@ -348,6 +353,7 @@ namespace GUI
             trInfo.pictFr = pictParam.srcFrame;
             trInfo.pictX = pictParam.x;
             trInfo.pictY = pictParam.y;
+            publish();
         }
         public void pushPictRequest(uint idSprite, RectParam rectParam, PictParam pictParam)
         {
@@ -365,6 +371,7 @@ namespace GUI
             trInfo.pictFr = pictParam.srcFrame;
             trInfo.pictX = pictParam.x;
             trInfo.pictY = pictParam.y;
+            publish();
         }
         public void pushTextRectRequest(uint idDest, TextParam textParam, RectParam rectParam)
         {
@@ -388,6 +395,7 @@ namespace GUI
             trInfo.rectH = rectParam.h;
             trInfo.fillRect = true;
             trInfo.pictID = -1;
+            publish();
         }
         public void pushTextRectRequest(uint idDest, TextParam textParam, RectParam rectParam, PictParam pictParam)
         {
@@ -414,6 +422,7 @@ namespace GUI
             trInfo.pictFr = pictParam.srcFrame;
             trInfo.pictX = pictParam.x;
             trInfo.pictY = pictParam.y;
+            publish();
         }
         public void pushTextPictRequest(uint idDest, TextParam textParam, PictParam pictParam)
         {
@@ -435,6 +444,7 @@ namespace GUI
             trInfo.pictFr = pictParam.srcFrame;
             trInfo.pictX = pictParam.x;
             trInfo.pictY = pictParam.y;
+            publish();
         }
     }
 }

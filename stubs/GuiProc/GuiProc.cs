@@ -201,7 +201,7 @@ namespace GUI
 			}
 		}
 
-		// The client moves tail before it fills the record, so a record is read one pass after it appeared.
+		// Records are read up to the tail seen on the previous pass, so a record is read one pass after it appeared.
 		static void Texts()
 		{
 			uint head = (uint)Marshal.ReadInt32(b, TextOff + 8), tail = (uint)Marshal.ReadInt32(b, TextOff + 12);
