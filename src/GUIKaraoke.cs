@@ -60,6 +60,7 @@ using System; using System.Collections.Generic; using System.Text; using System.
 
     private int targetPosY;
     private GUIListCellKaraoke karaokeCell;
+    private readonly object listLock = new object();
 #endregion
 
     #region Set & Get methods
@@ -320,7 +321,6 @@ using System; using System.Collections.Generic; using System.Text; using System.
             
 
             int charwithSpace = 0;
-            int totRow = getLastVisibleIndex();
             
 
 
@@ -338,6 +338,8 @@ using System; using System.Collections.Generic; using System.Text; using System.
                 posRow += minCellLength;
             }
 
+            lock (listLock)
+            {
             if (row < itemsCount)
             {
                 for (int i = 0; i < drawnItemList.Count; i++)
@@ -512,6 +514,8 @@ using System; using System.Collections.Generic; using System.Text; using System.
                 }
             }
 
+            }
+
             // Stored only after the work is done, so the early return above is skipped for the
             // first call on a new position.
             lastRow = row;
@@ -522,6 +526,8 @@ using System; using System.Collections.Generic; using System.Text; using System.
 
         public override void refresh(bool force)
         {
+            lock (listLock)
+            {
             for (int i = 0; i < drawnItemList.Count; i++)
             {
                 DRAWN_ITEM itm = drawnItemList[i];
@@ -555,8 +561,9 @@ using System; using System.Collections.Generic; using System.Text; using System.
 
 
                     }
-                    drawItem(itm);
+                    drawItem(drawnItemList[i]);
                 }
+            }
             }
         }
 
@@ -584,6 +591,8 @@ using System; using System.Collections.Generic; using System.Text; using System.
 
                 // An index of -1 (lastRow after reset) or an empty list only resets the page state
                 // and draws nothing.
+                lock (listLock)
+                {
                 if (itemsCount > 0 && itemIndex != -1)
                 {
                     doAnimation_Stop();
@@ -656,6 +665,7 @@ using System; using System.Collections.Generic; using System.Text; using System.
                     }
                     
 
+                }
                 }
                 return 0;
             }
@@ -742,6 +752,8 @@ using System; using System.Collections.Generic; using System.Text; using System.
                 {
                     Program.tvOutView.fadeKaraokeOutHalf(true);
                     Program.tvOutView.waitFade();
+                    lock (listLock)
+                    {
 
                     int spaceHeight = 0;
                     DRAWN_ITEM dItem = drawnItemList[drawnItemList.Count - 1];
@@ -832,6 +844,7 @@ using System; using System.Collections.Generic; using System.Text; using System.
                     
 
                     
+                    }
                     Program.tvOutView.fadeKaraokeInHalf(true);
 
                     page = 1;
@@ -843,6 +856,8 @@ using System; using System.Collections.Generic; using System.Text; using System.
                     
                     Program.tvOutView.fadeKaraokeOutHalf(false);
                     Program.tvOutView.waitFade();
+                    lock (listLock)
+                    {
 
                     int spaceHeight = 0;
                     DRAWN_ITEM dItem = drawnItemList[drawnItemList.Count - 1];
@@ -928,6 +943,7 @@ using System; using System.Collections.Generic; using System.Text; using System.
 
                     }
 
+                    }
                     Program.tvOutView.fadeKaraokeInHalf(false);
                     page = 0;
 
