@@ -225,7 +225,7 @@ namespace Rennoro
                     Program.activityIndicator.Show();
                     // The device id is the seven rennoroCode entries appended in order. The leading
                     // string literal makes every + a string concatenation.
-                    if(web.GetXmlContentAndWait("/service/login.php", "email=" + emailLabelVal.getText() + "&psw=" + password + "&id_device=" + Program.panel.rennoroCode[0] + Program.panel.rennoroCode[1] + Program.panel.rennoroCode[2] + Program.panel.rennoroCode[3] + Program.panel.rennoroCode[4] + Program.panel.rennoroCode[5] + Program.panel.rennoroCode[6])) {
+                    if(web.GetXmlContentAndWait("/service/login.php", "email=" + Uri.EscapeDataString(emailLabelVal.getText()) + "&psw=" + Uri.EscapeDataString(password) + "&id_device=" + Program.panel.rennoroCode[0] + Program.panel.rennoroCode[1] + Program.panel.rennoroCode[2] + Program.panel.rennoroCode[3] + Program.panel.rennoroCode[4] + Program.panel.rennoroCode[5] + Program.panel.rennoroCode[6])) {
                         System.Xml.XmlDocument xmlOutput = web.xmlOutput;
                         System.Xml.XmlNode root = xmlOutput.DocumentElement.SelectSingleNode("/songservice_message/msg");
                         // Any reply other than "LOGIN OK" is treated as bad credentials.
@@ -241,11 +241,12 @@ namespace Rennoro
                                                xmlOutput.DocumentElement.SelectSingleNode("/songservice_message/user/subscription/id_subscription").InnerText,
                                                xmlOutput.DocumentElement.SelectSingleNode("/songservice_message/user/subscription/date_end").InnerText);
                             // Only euro balances set songnet here. For any other currency, songnet
-                            // keeps its previous value.
+                            // stays at "--".
+                            songnet = "--";
                             if(xmlOutput.DocumentElement.SelectSingleNode("/songservice_message/user/currency").InnerText.Equals("euro")) {
-                                string creditString = xmlOutput.DocumentElement.SelectSingleNode("/songservice_message/user/songnet").InnerText;
+                                string creditString = xmlOutput.DocumentElement.SelectSingleNode("/songservice_message/user/songnet").InnerText.PadLeft(3, '0');
                                 // Drops the last two characters of the server value, so "1250"
-                                // becomes "€12". Any value shorter than two characters throws.
+                                // becomes "€12". Short values are zero-padded first, so "5" becomes "€0".
                                 songnet = "€" + creditString.Substring(0, creditString.Length - 2);
                             }
                             // A subscription counts as active for any value other than "0". If it
@@ -399,6 +400,7 @@ namespace Rennoro
         void pswLab_OnMouseDown(object sender, int x, int y)
         {
             if(!database.isUserLogged()) {
+                editEmail = false;
                 editPsw = true;
                 searchForm.setTitleString("PASSWORD:");
                 // The password always starts empty, since the label shows only asterisks.
