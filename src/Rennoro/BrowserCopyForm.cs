@@ -94,6 +94,8 @@ namespace Rennoro
             backgroundLists.draw();
 
             filterBarForm.Show();
+            filterBarForm.sourceBar.SelectedDrive -= new SourcesBarForm.selectedDriveHandler(mainForm_SelectedDrive);
+            filterBarForm.KeyHit -= new touchEventHandler(filterBarForm_KeyHit);
             filterBarForm.sourceBar.SelectedDrive += new SourcesBarForm.selectedDriveHandler(mainForm_SelectedDrive);
             filterBarForm.KeyHit += new touchEventHandler(filterBarForm_KeyHit);
 

@@ -2197,8 +2197,10 @@ namespace Rennoro {
 				backgroundLists.draw();
 				filterBarForm.Show();
 				// These handlers are attached every time the form is shown and detached in
-				// hideComponents. Show and hide must stay paired or each key press is handled more
-				// than once.
+				// hideComponents. Any earlier subscription is removed first, so showing again
+				// without hiding does not handle a key press more than once.
+				filterBarForm.sourceBar.SelectedDrive -= new SourcesBarForm.selectedDriveHandler(mainForm_SelectedDrive);
+				filterBarForm.KeyHit -= new touchEventHandler(filterBarForm_KeyHit);
 				filterBarForm.sourceBar.SelectedDrive += new SourcesBarForm.selectedDriveHandler(mainForm_SelectedDrive);
 				filterBarForm.KeyHit += new touchEventHandler(filterBarForm_KeyHit);
 				
