@@ -580,10 +580,11 @@ namespace Rennoro {
             }
             else
             {
-            // This only informs the user; execution continues and the image is still assigned
-            // whether or not a song is loaded.
-            if((!Program.engine.isPlaying) && (!Program.engine.isLoaded))
+            // With no song loaded the user is informed and no image is assigned.
+            if((!Program.engine.isPlaying) && (!Program.engine.isLoaded)) {
                 Program.messageBox.ShowModal("Song not loaded","Load a song to associate an image.",MessageBoxForm.Mode.OK,MessageBoxForm.Icon.INFO);
+                return;
+            }
             
             if(Setup.isNotSongConfiguration()) //se non è la prima
             {
@@ -889,7 +890,10 @@ namespace Rennoro {
             }
             else {
                 hideSearchForm();
-                if(isVisible()) showComponents();
+                if(isVisible()) {
+                    hideComponents();
+                    showComponents();
+                }
                 return false;
             }
         }
@@ -1487,6 +1491,7 @@ namespace Rennoro {
         public virtual void Build_ShowMixedList (ListIndex index) {
             this.songListMode = SONGLIST_MODE.NONE;
             this.activeWin = FUNCTION_AREA.ALL_TYPE_ENTRY;
+            guiListMixed.setItemDelegate (new ListItemDelegate (getMixedAtIndex));
             AddItems2MixedList (mixedList.Count);
             guiListMixed.scrollToItem (index.first);
             int cursor = guiListMixed.getLastVisibleIndex ();
