@@ -40,6 +40,8 @@ namespace Rennoro
         List<CdgCommand> commandList;
         int lastGetIndex;
         string cdgFilePath;
+        Thread loaderThread;
+        volatile bool stopLoading;
         Engine engine;
         GUIController gui;
 
@@ -71,7 +73,7 @@ namespace Rennoro
                 MyFileStream inStream = new MyFileStream(cdgFilePath, FileMode.Open, FileAccess.Read);
                 // 24000 bytes is exactly 1000 packets; a final partial chunk still copies 24
                 // bytes, so stale bytes from the previous read fill the tail.
-                while ((readedData = (int)inStream.Read(buffer, 0, buffer.Length)) > 0)
+                while (!stopLoading && (readedData = (int)inStream.Read(buffer, 0, buffer.Length)) > 0)
                 {
 
                     int rd = 0;
@@ -104,6 +106,13 @@ namespace Rennoro
         }
         public void load(string mp3Path)
         {
+            if (loaderThread != null)
+            {
+                stopLoading = true;
+                loaderThread.Join();
+                stopLoading = false;
+                loaderThread = null;
+            }
 
             cdgFilePath = "";
             // Reset so the next fetch starts at the first packet, index 0.
@@ -123,6 +132,7 @@ namespace Rennoro
 
                 cdgFilePath = cdgPath;
                 Thread thread = new Thread(new ThreadStart(readCdgFile_proc));
+                loaderThread = thread;
 
                 thread.Start();
             }
