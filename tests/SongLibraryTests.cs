@@ -39,6 +39,12 @@ public class SongLibraryTests
 		Assert.Equal("C/E", cs.normalizedText);
 		Assert.Equal(4, cs.bassIdx);
 		Assert.Equal("Do/Mi", cs.itaText);
+		// Diminished seventh, F with a suffix that starts with a, a flat or sharp before a number,
+		// a digit after the number.
+		foreach (string[] c in new[] { new[] { "Cdim7", "Cdim7" }, new[] { "Fadd9", "Fadd9" }, new[] { "Cm7b5", "Cm7(b5)" }, new[] { "C7#9", "C7(#9)" }, new[] { "C9sus4", "C9sus4" } }) {
+			Assert.True(parser.parseChord(c[0], out cs), c[0]);
+			Assert.Equal(c[1], cs.normalizedText);
+		}
 		Assert.False(parser.parseChord("Hello", out cs));
 		Assert.Equal(-1, cs.rootIdx);
 		Assert.Equal("Hello", cs.normalizedText);

@@ -562,6 +562,12 @@ namespace Rennoro
                         return;
                     }
                 }
+                else if (command.Equals("dim"))
+                {
+                    setChordNote(noteArray, 6, NATURAL);
+                    setChordNote(noteArray, 7, NONE);
+                    return;
+                }
                 else
                 {
                     setChordNote(noteArray, 7, FLAT);
@@ -728,7 +734,7 @@ namespace Rennoro
                 if (itaChord.Length >= itaNoteLength)
                 {
                     string noteACausalInt = itaChord.Substring(0, itaNoteLength).ToUpper();
-                    if (noteACausalInt == itaNote)// found a note
+                    if (noteACausalInt == itaNote && !(itaNote == "FA" && (itaChord.Substring(1).StartsWith("add", StringComparison.CurrentCultureIgnoreCase) || itaChord.Substring(1).StartsWith("aug", StringComparison.CurrentCultureIgnoreCase))))// found a note
                     {
                         internationalChord = internationalNames[i];
                         if (itaChord.Length > itaNoteLength)
@@ -846,9 +852,10 @@ namespace Rennoro
                 if (range.location == 0)
                 {
                     cmd = "flat";
-                    // A flat or sharp written after a number, as in "5b", applies to that number.
-                    // Written before it, as in "b5", it stays pending until the number arrives.
-                    if (num > 0)
+                    // A flat or sharp written after a number, as in "5b", applies to that number,
+                    // unless a number follows, as in "7b5". Written before a number, as in "b5",
+                    // it stays pending until the number arrives.
+                    if ((num > 0) && ((chordStr.Length <= range.length) || !Char.IsDigit(chordStr[range.length])))
                     {
                         setChordNote(notes, num, cmd);
                         num = 0;
@@ -862,7 +869,7 @@ namespace Rennoro
                 if (range.location == 0)
                 {
                     cmd = "sharp";
-                    if (num > 0)
+                    if ((num > 0) && ((chordStr.Length <= range.length) || !Char.IsDigit(chordStr[range.length])))
                     {
                         setChordNote(notes, num, cmd);
                         num = 0;
@@ -917,13 +924,12 @@ namespace Rennoro
                     continue;
                 }
 
-                range = searchNumber(chordStr);
+                range = searchNumber(chordStr.Substring(0, Math.Min(2, chordStr.Length)));
                 if (range.location == 0)
                 {
                     string str = chordStr.Substring(range.location, range.length);
-                    // searchNumber tests "7", "2", "4", "5", "6", "9" before "11" and "13", so
-                    // "11" and "13" never reach this line. "11" reads as 1 and then 1, which only
-                    // sets the root again. "13" reads as 1 and then 3.
+                    // Only the first two characters are searched, so a later digit, as the 4 of
+                    // "9sus4", is not found before the number at position 0.
                     num = Convert.ToInt32(str);
 
                     setChordNote(notes, num, cmd);
