@@ -113,7 +113,7 @@ namespace Rennoro
 
         /// <summary>
         /// Picks the last chord at or before ticks; if every chord starts at or before ticks,
-        /// nothing changes.
+        /// the last chord is picked.
         /// </summary>
         public void Seek(int ticks)
         {
@@ -131,7 +131,7 @@ namespace Rennoro
                 }
             }
 
-            if (nDx < chordsList.Count)
+            if (chordsList.Count > 0)
             {
                 if (nDx > 0)
                 {
