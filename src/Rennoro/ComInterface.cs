@@ -18,11 +18,22 @@ namespace Rennoro
         static int countRead = 0;
         static int err = 0;
         /// <summary>
-        /// Crude guards, busy for SendPacket and busy1 for ReadBuffer; they are plain flags, not
-        /// locks, so two threads can still pass together.
+        /// Crude guards, busy for SendPacket and busy1 for ReadBuffer; they are plain flags that
+        /// are tested and taken together under flagLock.
         /// </summary>
         static bool busy = false;
         static bool busy1 = false;
+        static readonly object flagLock = new object();
+
+        private static bool TryTake(ref bool flag)
+        {
+            lock (flagLock)
+            {
+                if (flag) return false;
+                flag = true;
+                return true;
+            }
+        }
         // openCom( )
         [DllImport("ComDLL.dll")]
         public static extern int open_com(int baud);
@@ -155,7 +166,7 @@ namespace Rennoro
             int c = 0;
             // Waits up to about 100 x 10 ms for a concurrent read, then gives up and returns false
             // without reading.
-            while (busy1)
+            while (!TryTake(ref busy1))
             {
                 Thread.Sleep(10);
                 c++;
@@ -167,7 +178,6 @@ namespace Rennoro
                     return false;
                 }
             }
-            busy1 = true;
             
             read = read_buffer(buffer, cnt);
             
@@ -199,7 +209,7 @@ namespace Rennoro
             int i = 0;
 
             // Serialize commands
-            while (busy)
+            while (!TryTake(ref busy))
             {
                 Thread.Sleep(20);
                 i++;
@@ -211,7 +221,6 @@ namespace Rennoro
                 }
 
             }
-            busy = true;
             int k = 0;
             byte[] buffer = new byte[100];
             buffer[0] = (byte)(125);					// '}'
