@@ -267,6 +267,7 @@ namespace Rennoro
 			if (chordList.isVisible())
 			{
 				closeWindow();
+				keyboardMode = false;
 				Program.panel.LedEnter = Panel.LED_MODE.OFF;
 			}
 		}
@@ -351,7 +352,7 @@ namespace Rennoro
 
 		private void chordList2_OnMouseDown(object sender, int x, int y)
 		{
-			if (!engine.isPause)
+			if (engine.isPause)
 			{
 				chordList2.setFocus();
 				chordList2.selectItemByCoord(x, y, true);
@@ -665,6 +666,7 @@ namespace Rennoro
 			keyboard.Hide();
 
 			closeWindow();
+			keyboardMode = false;
 		}
 
 		
@@ -1015,6 +1017,7 @@ namespace Rennoro
 				chordList.draw();
 				chordList2.setVisible(false);
 				chordList2.draw();
+				keyboardMode = false;
 
 				engine.DoContinue();
 				
@@ -1121,6 +1124,7 @@ namespace Rennoro
 				{
 					if (!timeChange)
 					{
+						if (chordSync.getSelectedItemIndex() < 0) return;
 						timeChange = true;
 						indexTimeChenge = chordSync.getSelectedItemIndex();
 						slider.setPos(640, chordSync.getYItemByIndex(indexTimeChenge) + y0 + 40);
@@ -1453,6 +1457,8 @@ namespace Rennoro
                 int firstIndex = chordSync.getFirstVisibleIndex();
 				
 				engine.ChordsEvents.RemoveAt(chordSync.getSelectedItemIndex());
+				chiediSalvataggio = true;
+				Program.chords.LoadChordsList(engine.ChordsEvents);
                 chordSync.setItemsCount(engine.ChordsEvents.Count);
 				chordSync.clear();
                 chordSync.refresh(true);
