@@ -412,7 +412,7 @@ namespace Rennoro
 
 		private void markerList_OnMouseDown(Object sender, int x, int y) 
 		{
-			if(!engine.isPause)
+			if(engine.isPause)
 			{
 				markerList.setFocus();
 				markerList.selectItemByCoord(x,y,true);
@@ -976,6 +976,7 @@ namespace Rennoro
             }
 			else if(!timeChange)
 			{
+				if(markerSync.getSelectedItemIndex() < 0) return;
 				timeChange = true;
 				indexTimeChenge = markerSync.getSelectedItemIndex();
 				slider.setPos(630, markerSync.getYItemByIndex(indexTimeChenge)+y0+40);
@@ -1193,6 +1194,7 @@ namespace Rennoro
 				int currListSel = markerSync.getSelectedItemIndex();
 				int currFirstVisible = markerSync.getFirstVisibleIndex();
 				engine.Markers.RemoveAt(markerSync.getSelectedItemIndex());
+				chiediSalvataggio = true;
 				markerSync.setItemsCount(engine.Markers.Count);
 				markerSync.clear();
 				markerSync.refresh(true);
