@@ -508,6 +508,7 @@ namespace Rennoro
             for (int i = 0; i < engine.SylEvents.Count; i++)
             {
                 s = (SYL_EV)engine.SylEvents[i];
+                if (s.Tick == engine.INF_FILTER) continue;
 
                 // shift is in hundredths of a second (encoder steps). A negative shift leaves
                 // events unchanged where it would reach tick 0 or below, so the uint never wraps.
@@ -516,7 +517,7 @@ namespace Rennoro
                     s.Tick += engine.secToTick(shift / 100.0);
 
                 }
-                else if (s.Tick - engine.secToTick(-shift / 100.0) > 0)
+                else if (s.Tick > engine.secToTick(-shift / 100.0))
                 {
                     s.Tick -= engine.secToTick(-shift / 100.0);
                 }
@@ -525,12 +526,13 @@ namespace Rennoro
             for (int i = 0; i < engine.TextLines.Count; i++)
             {
                 t = (TEXT_EV)engine.TextLines[i];
+                if (t.Tick == engine.INF_FILTER) continue;
 
                 if (shift > 0)
                 {
                     t.Tick += engine.secToTick(shift / 100.0);
                 }
-                else if (t.Tick - engine.secToTick(-shift / 100.0) > 0)
+                else if (t.Tick > engine.secToTick(-shift / 100.0))
                 {
                     t.Tick -= engine.secToTick(-shift / 100.0);
                 }
@@ -569,13 +571,14 @@ namespace Rennoro
             for (int i = 0; i < engine.SylEvents.Count; i++)
             {
                 s = (SYL_EV)engine.SylEvents[i];
+                if (s.Tick == engine.INF_FILTER) continue;
 
                 if (millisToShift > 0)
                 {
                     s.Tick += engine.secToTick(millisToShift / 1000.0);
 
                 }
-                else if (s.Tick - engine.secToTick(-millisToShift / 1000.0) > 0)
+                else if (s.Tick > engine.secToTick(-millisToShift / 1000.0))
                 {
                     s.Tick -= engine.secToTick(-millisToShift / 1000.0);
                 }
@@ -584,12 +587,13 @@ namespace Rennoro
             for (int i = 0; i < engine.TextLines.Count; i++)
             {
                 t = (TEXT_EV)engine.TextLines[i];
+                if (t.Tick == engine.INF_FILTER) continue;
 
                 if (millisToShift > 0)
                 {
                     t.Tick += engine.secToTick(millisToShift / 1000.0);
                 }
-                else if (t.Tick - engine.secToTick(-millisToShift / 1000.0) > 0)
+                else if (t.Tick > engine.secToTick(-millisToShift / 1000.0))
                 {
                     t.Tick -= engine.secToTick(-millisToShift / 1000.0);
                 }
@@ -1058,6 +1062,8 @@ namespace Rennoro
                 // base.keyGoToPressed was already called above and returned false. It is called
                 // again here with its result ignored.
                 base.keyGoToPressed();
+                if (selectedNow == -1)
+                    return ret;
                 TEXT_EV t = (TEXT_EV)engine.TextLines[selectedNow];
                 if (t.Tick == engine.INF_FILTER)
                 {
@@ -1326,16 +1332,14 @@ namespace Rennoro
                 if (engine.isPause && !setTimeMode)
                 {
                     engine.TextLines.RemoveAt(karaoke.getSelectedItemIndex());
+                    chiediSalvataggio = true;
 
                     for (int i = engine.SylEvents.Count - 1; i >= 0; i--)
                     {
                         if (((SYL_EV)engine.SylEvents[i]).row == karaoke.getSelectedItemIndex())
-                            engine.SylEvents.RemoveAt(i);
-                        // After a RemoveAt at the last index, i equals Count and reading index i
-                        // would throw. This stops the loop there.
-                        if (i == engine.SylEvents.Count)
                         {
-                            break;
+                            engine.SylEvents.RemoveAt(i);
+                            continue;
                         }
                         // Rows after the deleted one move up by one, so SYL_EV.row keeps pointing
                         // at the same TextLines entry.
