@@ -677,7 +677,7 @@ namespace Rennoro
         //position form time
         public BarPositions getBarBeat(uint tick)
         {
-            int pos = 0;
+            int pos = bufferBarBeat.Length - 1;
             for (int i = 0; i < bufferBarBeat.Length; i++)
             {
                 if (bufferBarBeat[i].Tick > tick)
@@ -773,7 +773,7 @@ namespace Rennoro
                 DebugPrint.WriteLine("Unpause ");
                 if (!isMp3)
                 {
-                    soundBoard.SendCmd(Commands.CMD_PLAY_ACTUAL_MP3);
+                    soundBoard.SendCmd(Commands.CMD_PLAY_ACTUAL_SONG);
                     //when play after a load will send efx
                     //realy play
                     if (isPausedAtBeginning)
@@ -785,7 +785,7 @@ namespace Rennoro
                 }
                 else
                 {
-                    soundBoard.SendCmd(Commands.CMD_PLAY_ACTUAL_SONG);
+                    soundBoard.SendCmd(Commands.CMD_PLAY_ACTUAL_MP3);
                 }
                 Program.stopBridge();
                 isPaused = false;
@@ -1249,8 +1249,9 @@ namespace Rennoro
                     System.IO.File.Delete(path);
 
                 System.Threading.Thread.Sleep(1000);
+                return true;
             }
-            return true;
+            return false;
         }
         private bool playFreescaleMp3(string path)
         {
@@ -1502,6 +1503,9 @@ namespace Rennoro
                     tmpNextSongFormat = NextSongFormat;
                     if (!LoadAndSendNextSong())
                     {
+                        isJumping = SoundBoard.JumpStatus.IDLE;
+                        fastMove = false;
+                        resetNext();
                         return;
                     }
                     Thread.Sleep(20);
@@ -2935,9 +2939,9 @@ namespace Rennoro
         {
             int secw = 0;
             Thread.Sleep(400);
-            try
+            while (true)
             {
-                while (true)
+                try
                 {
                     // Each pass adds 30 ms to the time since the last send, matching this sleep.
                     // The average of those times is what tells the watch loop that an MP3 stream
@@ -2948,6 +2952,7 @@ namespace Rennoro
                     watchDogMP3 = 0;
                     if (soundBoard.isPlaying)
                     {
+                        bool counted = false;
                         if (isMp3 || isNextMp3)
                         {
                             SoundLoopActive = true;
@@ -2957,6 +2962,7 @@ namespace Rennoro
                                     soundBoard.nextMp3.Mp3Control.tElapsedSinceLastSend += 30;
                                 if (soundBoard.currentMp3 != null)
                                     soundBoard.currentMp3.Mp3Control.tElapsedSinceLastSend += 30;
+                                counted = true;
                                 //gestione rallentamento
                                 int ReqBlk = soundBoard.ReqMp3Block;
                                 // While paused, the time is not counted toward the send average,
@@ -3033,25 +3039,28 @@ namespace Rennoro
                             // because there are no MP3 blocks to pace it.
                             recorder.alwaysWrite();
                         }
-                        if (soundBoard.nextMp3 != null)
-                            soundBoard.nextMp3.Mp3Control.tElapsedSinceLastSend += 30;
-                        if (soundBoard.currentMp3 != null)
-                            soundBoard.currentMp3.Mp3Control.tElapsedSinceLastSend += 30;
+                        if (!counted && !isPaused)
+                        {
+                            if (soundBoard.nextMp3 != null)
+                                soundBoard.nextMp3.Mp3Control.tElapsedSinceLastSend += 30;
+                            if (soundBoard.currentMp3 != null)
+                                soundBoard.currentMp3.Mp3Control.tElapsedSinceLastSend += 30;
+                        }
 
                     }
 
                     SoundLoopActive = false;
 
                 }
-            }
-            catch (System.Exception ex)
-            {
-                if ((Program.development))
+                catch (System.Exception ex)
                 {
-                    RennoroDebugNoQueue.WriteLine("EXCEPTION MP3 LOOP");
-                    RennoroDebugNoQueue.WriteLine(ex.GetType().FullName);
-                    RennoroDebugNoQueue.WriteLine(ex.Message);
-                    RennoroDebugNoQueue.WriteLine(ex.StackTrace);
+                    if ((Program.development))
+                    {
+                        RennoroDebugNoQueue.WriteLine("EXCEPTION MP3 LOOP");
+                        RennoroDebugNoQueue.WriteLine(ex.GetType().FullName);
+                        RennoroDebugNoQueue.WriteLine(ex.Message);
+                        RennoroDebugNoQueue.WriteLine(ex.StackTrace);
+                    }
                 }
             }
 
@@ -3714,6 +3723,8 @@ namespace Rennoro
                                 {
                                     updateInterface(InterfaceMessageCode.Error_Goto);
                                     soundBoard.ReqJumpAck = false;
+                                    isJumping = SoundBoard.JumpStatus.IDLE;
+                                    fastMove = false;
                                 }
                                 else if (internalJump && soundBoard.jumpStatus == SoundBoard.JumpStatus.IDLE)
                                 {
