@@ -56,10 +56,11 @@ namespace Rennoro
 
 		/// <summary>
 		/// Buttons 2 to 4 go back to DEFAULT whatever select flag buttonState holds, and button1 is
-		/// not touched here.
+		/// redrawn from buttonState.
 		/// </summary>
 		public void removeCopyButtons()
 		{
+			refresh (KeyCode.FOLDER);
 			button2.setState (GUIButton.States.DEFAULT);
 			button2.draw ();
 			button3.setState (GUIButton.States.DEFAULT);
