@@ -372,15 +372,28 @@ namespace Rennoro
                     int idx = songInfos.path.LastIndexOf(oldTitle);
                     if (idx > 0)
                     {
+                        string oldPath = songInfos.path;
+                        string newPath = null;
                         try
                         {
-                            string newPath = songInfos.path.Substring(0, (idx)) + songInfos.titolo;
+                            newPath = songInfos.path.Substring(0, (idx)) + songInfos.titolo;
                             // The directory is moved before the database record is updated, so a
                             // failed move leaves the stored path unchanged.
                             Directory.Move(songInfos.path, newPath);
                                 Program.saveDirInfo(ref songInfos, newPath);
                         }
-                        catch { ; }
+                        catch
+                        {
+                            // Put the folder back under its old name if it was already moved.
+                            if (newPath != null && Directory.Exists(newPath) && !Directory.Exists(oldPath))
+                            {
+                                try { Directory.Move(newPath, oldPath); }
+                                catch { ; }
+                            }
+                            songInfos.titolo = oldTitle;
+                            editlabel.setText(oldTitle);
+                            editlabel.draw();
+                        }
                     }
                 }
 
