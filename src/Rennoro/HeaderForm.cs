@@ -160,7 +160,7 @@ namespace Rennoro
 				// Finds the last entry whose Tick is at or before the target. bufferBarBeat must
 				// be set and non-empty, or the index below throws. If the first entry already lies
 				// past the target, the index is clamped to 0.
-				int index = 0;
+				int index = bufferBarBeat.Length - 1;
 				for (int i = 0; i < bufferBarBeat.Length; i++) {
 					if (bufferBarBeat [i].Tick > guiMoveSlider.getCurrentValue () * valPx) {
 						index = i - 1;
@@ -384,7 +384,7 @@ namespace Rennoro
 				lastTick = 0;
 
 				//set accurate the barlabel!
-				int index = 0;
+				int index = bufferBarBeat.Length - 1;
 				for (int i = 0; i < bufferBarBeat.Length; i++) {
 					if(bufferBarBeat [i].Tick > guiMoveSlider.getCurrentValue () * valPx) {
 						index = i-1;
@@ -450,7 +450,7 @@ namespace Rennoro
 				else {
 
 					//set accurate the barlabel!
-					int index = 0;
+					int index = bufferBarBeat.Length - 1;
 					for (int i = 0; i < bufferBarBeat.Length; i++) {
 						if(bufferBarBeat [i].Tick > guiMoveSlider.getCurrentValue () * valPx) {
 							index = i-1;
@@ -894,7 +894,7 @@ namespace Rennoro
 			// locked. Unlocking therefore first repaints the label in the normal colour, while
 			// locking draws nothing here.
 			if (Program.engine.isMp3) 
-				setTimeLabText(guiMoveSlider.getCurrentValue(), labTextColor);
+				setTimeLabText(guiMoveSlider.getCurrentValue() * valPx / 1000, labTextColor);
 			else 
 				setBarLabText(lastBar, lastBeat, labTextColor);
 			barLabLocked = lockVal;
