@@ -127,8 +127,9 @@ namespace Rennoro
             userBtn.setVisible(false);
             userBtn.draw();
 
-            // rightPtrBtn is never created in this class, so a null is registered here.
-            Program.help.add(rightPtrBtn, "rightpoint");
+            // rightPtrBtn is never created in this class, so it is registered only when present.
+            if (rightPtrBtn != null)
+                Program.help.add(rightPtrBtn, "rightpoint");
         }
     }
 }
