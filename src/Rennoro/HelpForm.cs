@@ -272,8 +272,8 @@ namespace Rennoro
             
             // Splits the text into display lines of at most 57 characters plus one. A '_' in the
             // text forces a line break; otherwise the cut falls at the last space in the first 58
-            // characters. Each consumed line is removed with Replace, so any earlier identical
-            // text plus separator is removed too.
+            // characters. Each consumed line is cut from the front of the text together with its
+            // separator.
             while (!str.Equals(""))
             {
                 if (str.Length > maxLength)
@@ -283,15 +283,14 @@ namespace Rennoro
                     if (head.IndexOf("_") >= 0)
                     {
                         head = head.Substring(0, Math.Min(head.Length, head.IndexOf("_") == -1 ? 0 : head.IndexOf("_")));
-                        str = str.Replace(head + "_", "");
+                        str = str.Substring(head.Length + 1);
                     }
                     else
                     {
-                        // If the first 58 characters hold no space, the head becomes empty and
-                        // Replace removes every " " in the text, so the next pass sees one
-                        // unbroken run.
-                        head = head.Substring(0, Math.Min(head.Length, head.LastIndexOf(" ") == -1 ? 0 : head.LastIndexOf(" ")));
-                        str = str.Replace(head + " ", "");
+                        // If the first 58 characters hold no space, the line is cut after
+                        // maxLength characters.
+                        head = head.Substring(0, Math.Min(head.Length, head.LastIndexOf(" ") == -1 ? maxLength : head.LastIndexOf(" ")));
+                        str = str.Substring(head.Length + (str[head.Length] == ' ' ? 1 : 0));
                     }
                     vet.Add(head);
                 }
@@ -306,7 +305,7 @@ namespace Rennoro
                         if (tmp.IndexOf("_") >= 0)
                         {
                             tmp = tmp.Substring(0, Math.Min(tmp.Length, tmp.IndexOf("_") == -1 ? 0 : tmp.IndexOf("_")));
-                            str = str.Replace(tmp + "_", "");
+                            str = str.Substring(tmp.Length + 1);
                         }
 
                         vet.Add(tmp);
