@@ -282,7 +282,7 @@ namespace Rennoro {
                 si.titolo = labTitle_val.getText();
                 return true;
             }
-            if (si.interprete != labArtist_val.getText()) {
+            if ((si.interprete ?? "") != labArtist_val.getText()) {
                 si.interprete = labArtist_val.getText();
                 return true;
             }
