@@ -442,6 +442,11 @@ namespace Rennoro
                     isDrumkit = true;
                 }
             }
+            else if (actualFamilyID >= 0 && actualFamilyID < MidiEditor.GSInstrFamilies.Length)
+            {
+                ret = MidiEditor.GetInstrumentByFamilyPos(actualFamilyID, pos);
+                isDrumkit = false;
+            }
             else
             {
                 if (pos >= 0 && pos < MidiEditor.GsNames.Length)
