@@ -58,7 +58,7 @@ namespace Rennoro
     {
       if (this.indexTickPosition >= 0)
       {
-        if (this.indexTickPosition < bufferBarBeat.Length)
+        if (this.indexTickPosition >= bufferBarBeat.Length)
         {
           this.indexTickPosition = 0;
         }
@@ -69,8 +69,10 @@ namespace Rennoro
         }
 
         // The scan picks the last entry whose Tick is not above the given tick; if no later entry
-        // exists the index stays where the scan began.
-        for (int j = this.indexTickPosition; j < this.bufferBarBeat.Length; ++j)
+        // exists the last entry is taken.
+        int from = this.indexTickPosition;
+        this.indexTickPosition = this.bufferBarBeat.Length - 1;
+        for (int j = from; j < this.bufferBarBeat.Length; ++j)
         {
           if (this.bufferBarBeat[j].Tick > tick)
           {
@@ -334,11 +336,8 @@ namespace Rennoro
         if (((SYL_EV)karColor[i]).row == row)
         {
           karColor.RemoveAt(i);
+          continue;
         }
-
-        // After a removal at the last index, i equals Count and there is no entry left to renumber
-        // at this position.
-        if (i == karColor.Count) break;
 
         // Rows after the deleted one move up by one so row numbers stay matched to karTextLines
         // indexes.
@@ -437,7 +436,7 @@ namespace Rennoro
           }
           else
           {
-            karTimeLines.Add("not sync");
+            karTimeLines[sev.row] = "not sync";
           }
         }
         oldrow = sev.row;
