@@ -26,6 +26,9 @@ public class SongLibraryTests
 		Assert.Equal("Verse", markers.NameCurrentMarker);
 		markers.currentBar = 6;
 		Assert.Equal("Chorus", markers.NameCurrentMarker);
+		// With the next song's list shown (none loaded), still the current song's marker.
+		markers.Actual = Markers.SONGMK.NEXT;
+		Assert.Equal("Chorus", markers.NameCurrentMarker);
 	}
 
 	[Fact]

@@ -51,11 +51,13 @@ namespace Rennoro
 		{
 			get
 			{
-				// Counts with the current list even when Actual is NEXT, and returns the last
-				// marker whose bar is at or before currentBar.
+				// Reads the current song's list whatever Actual is (currentBar is a current-song
+				// bar), and returns the last marker whose bar is at or before currentBar.
+				if (actual == SONGMK.NONE)
+					return "";
 				for(int i=CurrentMarkers-1;i>=0;i--)
 				{
-					MARKER_EV mk = GetItem(i);
+					MARKER_EV mk = (MARKER_EV) markersData[i];
 					if (mk == null) 
 						return "";
 					else if(mk.Bar <= currentBar)
