@@ -1665,6 +1665,7 @@ namespace Rennoro
                 engine.ClearActualPatch();
                 engine.SendMasterActualPatch();
                 selected_patch = -1;
+                selected_page = -1;
                 patchBrowser.refreshPatchesList();
                 mainBarForm.ButtonSetState(PanelTouch.virtualKey.KDELETE, GUIButton.States.DISABLED);
                 mainBarForm.ButtonSetState(PanelTouch.virtualKey.KADD2ONTHEFLY, GUIButton.States.DISABLED);
@@ -2215,6 +2216,7 @@ namespace Rennoro
                     showall(false);
                     page2 = (patchBrowser.getPatchInfoCount() - 1) / 16;
                     selected_patch = -1;
+                    selected_page = -1;
                     send_page = 0;
                     showallPatch(true, send_page);
                     MasterBtnInstruments.setState(GUIButton.States.DEFAULT);
