@@ -621,7 +621,9 @@ namespace Rennoro
         {
             for (int i = 0; i < songAvailableExtensions.Length; i++)
             {
-                if (Path.GetExtension(path).Substring(1).ToUpper() == songAvailableExtensions[i])
+                string ext = Path.GetExtension(path);
+                if (ext.Length == 0) return false;
+                if (ext.Substring(1).ToUpper() == songAvailableExtensions[i])
                     return true;
             }
             return false;
@@ -1743,8 +1745,8 @@ namespace Rennoro
 
         /// <summary>
         /// Moves the older bridge and sfx MP3 files into the BRIDGES and EFFECTS folders, replacing
-        /// files of the same name, and then deletes the old folders. Directory.Delete throws if a
-        /// non-MP3 file is left behind, and that exception ends the import in its catch.
+        /// files of the same name, and then deletes the old folders; a folder with anything else
+        /// left in it is kept.
         /// </summary>
         private void mergeBridgeAndEffectsFolders()
         {
@@ -1775,7 +1777,8 @@ namespace Rennoro
                         Program.progressForm.SetMessage(string.Format(Program.translate("File copied:")+" {0} "+Program.translate("of")+" {1}", Program.progressForm.Value, Program.progressForm.Max), message);
                     }
                 }
-                Directory.Delete(srcDir);
+                try { Directory.Delete(srcDir); }
+                catch { ; }
                
             }
             {
@@ -1806,7 +1809,8 @@ namespace Rennoro
                             Program.progressForm.SetMessage(string.Format(Program.translate("File copied:")+" {0} "+Program.translate("of")+" {1}", Program.progressForm.Value, Program.progressForm.Max), message);
                         }
                     }
-                    Directory.Delete(srcDir2);                    
+                    try { Directory.Delete(srcDir2); }
+                    catch { ; }
                 }
             }
         }
@@ -1961,17 +1965,16 @@ namespace Rennoro
                         string destDat = Path.Combine(origDir, Path.GetFileName(dat));
                         if (File.Exists(dat))
                         {
-                            // The sidecar .dat, .bak and .cdg files are copied without overwrite,
-                            // so if one already exists at the destination File.Copy throws and the
-                            // whole import ends in the catch of importRennoroMemory.
-                            File.Copy(dat, destDat);
+                            // The sidecar .dat, .bak and .cdg files replace any existing copies at
+                            // the destination, following the song file itself.
+                            File.Copy(dat, destDat, true);
                         }
 
                         string dat2 = srcFile + ".bak";
                         string destDat2 = Path.Combine(origDir, Path.GetFileName(dat2));
                         if (File.Exists(dat2))
                         {
-                            File.Copy(dat2, destDat2);                            
+                            File.Copy(dat2, destDat2, true);                            
                         }
                         if(Path.GetExtension(srcFile).ToLower() == ".mp3")
                         {
@@ -1982,7 +1985,7 @@ namespace Rennoro
                             string destDat3 = Path.Combine(origDir, Path.GetFileName(dat3));
                             if (File.Exists(dat3))
                             {
-                                File.Copy(dat3, destDat3);
+                                File.Copy(dat3, destDat3, true);
                             }
                         }
 
