@@ -219,8 +219,8 @@ namespace Rennoro
         public string getTitle()
         {
             string str = ASCIIEncoding.ASCII.GetString(m_header.ToArray(), 122, MAX_TITLE_LEN);
-            // Trim also removes the '\0' padding written by the setters.
-            str =  str.Trim();
+            // The '\0' padding written by the setters is removed before trimming.
+            str =  str.TrimEnd('\0').Trim();
             return str;
         }
         public string getEditor()
@@ -234,20 +234,20 @@ namespace Rennoro
         public string getAuthor()
         {
             string str = ASCIIEncoding.ASCII.GetString(m_header.ToArray(), 186, MAX_TITLE_LEN);
-            str = str.Trim();
+            str = str.TrimEnd('\0').Trim();
             return str;
         }
         string getArtist()
         {
             string str = ASCIIEncoding.ASCII.GetString(m_header.ToArray(), 218, MAX_TITLE_LEN);
-            str = str.Trim();
+            str = str.TrimEnd('\0').Trim();
             return str;
         }
 
         public string getGenre()
         {
             string str = ASCIIEncoding.ASCII.GetString(m_header.ToArray(), 250, MAX_TITLE_LEN);
-            str = str.Trim();
+            str = str.TrimEnd('\0').Trim();
             return str;
         }
 
