@@ -502,6 +502,7 @@ namespace Rennoro {
 
             try {
                 bpm = Convert.ToInt32(value, 10);
+                bpm /= 1000;
             } catch {
                 bpm = 0;
             }
