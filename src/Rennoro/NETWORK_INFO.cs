@@ -45,9 +45,8 @@ namespace Rennoro
 		public int CompareTo(Object obj) 
 		{ 
 			NETWORK_INFO pi2= (NETWORK_INFO) obj; 
-			// Subtraction can overflow when one power is int.MinValue, which can turn the order
-			// around.
-			int sub=pi2.power-power; 
+			// Higher power sorts first; CompareTo keeps int.MinValue in order without overflow.
+			int sub=pi2.power.CompareTo(power); 
 			return sub; 
 		} 		
 	}
