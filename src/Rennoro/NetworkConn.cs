@@ -391,6 +391,7 @@ namespace Rennoro {
 					// Stale bytes are discarded so they are not mixed into the reply to the new
 					// command.
 					ClearBuffer();
+					stringReceived = "";
 
 					if (WriteCommand(commandToExecute)) {
 						stringReceived = "";
@@ -442,8 +443,13 @@ namespace Rennoro {
 						}
                                                         
 					    // Copy the remaining blocks
-						for (int i = (RdBlk - STEP) % NUM_BUFFER; i <= (IndxBlk - 1) % NUM_BUFFER; i++) {
-							ComBlk[i].CopyTo(byteReceived, bytes);
+						for (int b = RdBlk - STEP; b < IndxBlk; b++) {
+							int i = b % NUM_BUFFER;
+							if (bytes + ComByteReceived[i] > byteReceived.Length) {
+								FlushReceived(bytes);
+								bytes = 0;
+							}
+							Array.Copy(ComBlk[i], 0, byteReceived, bytes, ComByteReceived[i]);
 							bytes = bytes + ComByteReceived[i];
 							ComByteReceived[i] = 0;
 						}
@@ -506,12 +512,23 @@ namespace Rennoro {
 			}
 		}
 
+		private void FlushReceived(int count) {
+			if (createFile) {
+				if (!stopDownload) downloadFile.Write(byteReceived, 0, count);
+			}
+			else {
+				char[] app = new char[count];
+				for (int i = 0; i < count; i++) app[i] = (char)byteReceived[i];
+				stringReceived += new string(app);
+			}
+		}
+
 		bool WriteCommand(string cmd) {
 			string buffer;
-			byte[] bufferByte = new byte[300];
-			// Each command is prefixed with "AT" and ended with a carriage return; it must fit in
-			// 300 bytes.
+			byte[] bufferByte;
+			// Each command is prefixed with "AT" and ended with a carriage return.
 			buffer = string.Format("AT{0}\r", cmd);
+			bufferByte = new byte[buffer.Length];
 						
 			for (int i = 0; i < buffer.Length; i++)
 				bufferByte[i] = (byte)buffer[i];
@@ -544,16 +561,15 @@ namespace Rennoro {
 			int i;
 
 			// Cerca di release the thread_wifi
-			for (i = 0; i < 100 && commandReady && receiving; i++) {
+			for (i = 0; i < 100 && (commandReady || receiving); i++) {
 				Thread.Sleep(100);
 			}
 
-			if (i >= 1000) {
-				receiving = false;
+			if (i >= 100)
 				return;
-			}
 
-			// Replaces any command still queued and not yet sent; only the last one runs.
+			// Queues the command once the previous one has finished.
+			done = false;
 			commandToExecute = command;
 			commandReady = true;
 
@@ -568,7 +584,8 @@ namespace Rennoro {
 			DebugPrint.WriteLine("***** Ricerca reti associate ***********");
 			LedPen = true;
 
-			// Resetting numTry at 20 keeps the loop polling until one of the branches returns.
+			// Resetting numTry at 20 keeps the loop polling while a join is still counting
+			// towards JOINED_THRESHOLD.
 			for (int numTry = 1; numTry <= 20; numTry++) {
 				ActualNet.Clear();
 				state = GetWiFiNetConnectionState();
@@ -629,7 +646,7 @@ namespace Rennoro {
 					}
 				}
 				Thread.Sleep(250);
-				if (numTry == 20) numTry = 1;
+				if (numTry == 20 && (state == NET_CONNECTION_STATE.JOINED || state == NET_CONNECTION_STATE.PROT_802_11_HANDSHAKE_COMPLETE)) numTry = 1;
 			}
 
 			if (bantAss != ActualNet.Associated) OnNetStatusChanged(1);
