@@ -3,11 +3,11 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
-// A18: the batch file \Hard Disk\Commands.dat, replayed at boot: a panel key (DJ shows the cue
-// modes) and a library bar button (the playlists).
+// A18: the batch file \Hard Disk\Commands.dat, replayed at boot: a line missing its argument is
+// skipped, then a panel key (DJ shows the cue modes) and a library bar button (the playlists).
 public class BatchRun : StickRun
 {
-	public BatchRun() : base("3000,DJ\n500,FILTER_PLIST\n", false)
+	public BatchRun() : base("100,ENCODER\n3000,DJ\n500,FILTER_PLIST\n", false)
 	{
 	}
 }
@@ -90,6 +90,15 @@ public class DevJobTests : IClassFixture<DevRun>
 			ScreenFile.Touch(ScreenFile.Centre(WaitFor(t => t.Contains("\"GENERAL\"")), "\"INFO\""));
 			WaitFor(t => t.Contains("\"code: 7654321\""));
 			ScreenFile.Touch(ScreenFile.Centre(WaitFor(t => true), "\"EXIT\""));
+			WaitFor(t => t.Contains("\"SETUP\"") && !t.Contains("\"EXIT\""));
+			// A line with the date alone sets the clock and is deleted; the program goes on.
+			File.WriteAllText(date, "01/02/2030 10:20:30\r\n");
+			ScreenFile.Panel("ESC long");
+			for (int i = 0; i < 100 && File.Exists(date); i++)
+				Thread.Sleep(100);
+			Assert.False(File.Exists(date));
+			ScreenFile.Touch(ScreenFile.Centre(WaitFor(t => t.Contains("\"SETUP\"") && !t.Contains("TouchC800")), "\"SETUP\""));
+			ScreenFile.Touch(ScreenFile.Centre(WaitFor(t => t.Contains("\"GENERAL\"")), "\"EXIT\""));
 			WaitFor(t => t.Contains("\"SETUP\"") && !t.Contains("\"EXIT\""));
 		}
 		finally {

@@ -489,7 +489,7 @@ namespace Rennoro
 							else if (File.Exists(MediaBrowser.DateTimeFile)) {
 								StreamReader f = new StreamReader(MediaBrowser.DateTimeFile);
 								string s = f.ReadLine();
-								string[] tokens = s.Split(';');
+								string[] tokens = (s + ";").Split(';');
 								f.Close();
 
                                 RennoroDebugNoQueue.WriteLine("SetDate :" + tokens[0]);
@@ -740,6 +740,7 @@ namespace Rennoro
 				}
 
 
+                try {
                 if (c == "ENCODER") {
                     SendCmdEncoder(Convert.ToInt32(tokens[2]));
                 } else if (c == "MOUSE_DOWN") {
@@ -785,6 +786,11 @@ namespace Rennoro
                     Program.gui.graphic.setEvent(evt);
                 }
                 else SendCommand(c);
+                }
+                // A line with missing or non-numeric arguments is skipped.
+                catch (FormatException) { }
+                catch (OverflowException) { }
+                catch (IndexOutOfRangeException) { }
             }
 
             sw.Close();
@@ -1044,7 +1050,7 @@ namespace Rennoro
 
         /// <summary>
         /// A fader counts as changed when it moves more than 2 from the last reported value, which
-        /// filters jitter. A reading below 3 while the stored value is nonzero always reports, so a
+        /// filters jitter. A reading of 0 while the stored value is nonzero always reports, so a
         /// fader pulled to the bottom always reaches zero. forceReadPot makes every fader report
         /// once.
         /// </summary>
@@ -1052,7 +1058,7 @@ namespace Rennoro
         {
             if (forceReadPot)
                 return true;
-            if (pot < 3 && last!=0) 
+            if (last == 0 && pot != 0) 
                 return true;
             else return (Math.Abs(pot - last) > 2);
         }
