@@ -63,6 +63,17 @@ public class PlaylistTests
 			Assert.Equal(0, back.nItems);
 			Assert.False(File.Exists(copy) || File.Exists(copy + ".DAT"));
 
+			// A song added after a deletion gets a file of its own.
+			back.AddItem(src);
+			back.AddItem(src);
+			back.deleteItem(0);
+			back.AddItem(src);
+			string kept = ((PlayListItem)back.Items[1]).path;
+			Assert.NotEqual(((PlayListItem)back.Items[0]).path, kept);
+			back.deleteItem(0);
+			Assert.True(File.Exists(kept));
+			back.deleteItem(0);
+
 			for (int i = 0; i < 100; i++)
 				back.Items.Add(new PlayListItem());
 			Assert.Throws<OutOfMemoryException>(() => back.AddItem(src));

@@ -253,11 +253,9 @@ namespace Rennoro
 
             String src = item.path;
             String dst = MediaBrowser.OnTheFlyDir;
-            // The prefix is the current count, for example "0007_song.mp3" for the eighth item.
-            // After deletions, a new name can equal an existing one and overwrite it, because Copy
-            // uses overwrite=true.
-            dst = Path.Combine(dst, String.Format("{0:0000}_{1}", 
-                Items.Count, Path.GetFileName(src)));
+            // The prefix is the current count, for example "0007_song.mp3" for the eighth item,
+            // raised until no file in the folder already has that name.
+            dst = FreeQuickListPath(src);
             File.Copy(src, dst, true);
             if (File.Exists(src + ".DAT"))
                 File.Copy(src + ".DAT", dst + ".DAT", true);
@@ -285,7 +283,7 @@ namespace Rennoro
 
             src = songpath;
             dst = MediaBrowser.OnTheFlyDir;
-            dst = Path.Combine(dst, String.Format("{0:0000}_{1}", Items.Count, Path.GetFileName(src)));
+            dst = FreeQuickListPath(src);
             File.Copy(src, dst, true);
             if (File.Exists(src + ".DAT"))
                 File.Copy(src + ".DAT", dst + ".DAT", true);
@@ -304,6 +302,18 @@ namespace Rennoro
             mediaBrowser.SetNumSong(
                 mediaBrowser.driveList.Count - 1,
                 Items.Count);
+        }
+        private String FreeQuickListPath(String src)
+        {
+            int n = Items.Count;
+            String dst;
+            do
+            {
+                dst = Path.Combine(MediaBrowser.OnTheFlyDir,
+                    String.Format("{0:0000}_{1}", n, Path.GetFileName(src)));
+                n++;
+            } while (File.Exists(dst));
+            return dst;
         }
         /// <summary>
         /// Removes the song copy and every companion file that AddItem may have copied. Missing
