@@ -116,6 +116,7 @@ namespace Rennoro
             if(saveExp)
             {
                 messageBox.ShowModal("Warning", "The database is empty.\nPlease click Setup->Database->HardDisk", MessageBoxForm.Mode.OK, MessageBoxForm.Icon.WARNING);
+                saveExp = false;
             }
             else
             {
