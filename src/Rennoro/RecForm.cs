@@ -719,8 +719,8 @@ namespace Rennoro
             midi2Mp3Btn.disableMouseDownEvent();
             midi2Mp3Btn.OnMouseDown -= new GUIBase.MouseDownEventHandler(midiBtn_OnMouseDown);
             listMode.OnMouseDown -= new GUIBase.MouseDownEventHandler(modeList_OnMouseDown);
-            // This handler may have been attached several times by loadInfoNoiseGate, and each -=
-            // removes only one copy.
+            // This handler belongs to the bitrate list. Removing it here does nothing when it is
+            // not attached.
             listNoise.OnMouseDown -= new GUIBase.MouseDownEventHandler(modeList_OnMouseDown);
             listNoise.OnMouseDown -= new GUIBase.MouseDownEventHandler(noiseList_OnMouseDown);
             
@@ -780,8 +780,8 @@ namespace Rennoro
             if (noiseGateMode == 0)
             {
                 labNoise_val.setText("");
-                // This handler is attached each time the gate is on and removed each time it is
-                // off. Repeated calls while on attach it more than once.
+                // This handler belongs to the bitrate list and is kept off the strength list
+                // whether the gate is on or off.
                 listNoise.OnMouseDown -= new GUIBase.MouseDownEventHandler(modeList_OnMouseDown);
             }
             else
@@ -789,7 +789,7 @@ namespace Rennoro
                 // noiseGateMode must be in the range 1 to 3 here, since vetNoise holds three
                 // entries.
                 labNoise_val.setText(vetNoise[noiseGateMode - 1]);
-                listNoise.OnMouseDown += new GUIBase.MouseDownEventHandler(modeList_OnMouseDown);
+                listNoise.OnMouseDown -= new GUIBase.MouseDownEventHandler(modeList_OnMouseDown);
             }
             if (isVisible())
                 labNoise_val.draw();
@@ -805,14 +805,7 @@ namespace Rennoro
             // idle, its state is set by setComponentsVisible and setRecButtoState.
             if (isRecording())
             {
-                if (LastFileRecorded != "")
-                {
-                    setupPlayLastRec.setState(GUIButton.States.DEFAULT);
-                }
-                else
-                {
-                    setupPlayLastRec.setState(GUIButton.States.DISABLED);
-                }
+                setupPlayLastRec.setState(GUIButton.States.DISABLED);
             }
             if (isVisible())
             {
@@ -1266,13 +1259,13 @@ namespace Rennoro
         }
 
         /// <summary>
-        /// The on/off state is kept in the noiseGate field, which is separate from noiseGateMode.
+        /// The on/off state is read from Setup.NoiseGate and mirrored in the noiseGate field, which is separate from noiseGateMode.
         /// Turning the gate on reuses the last strength, or Soft (1) if none was set. Turning it
         /// off stores 0 but keeps noiseGateMode in memory.
         /// </summary>
         public void ToggleNoiseGate()
         {
-            if (!noiseGate)
+            if (Setup.NoiseGate == 0)
             {
                 setupNoiseGateOn.setState(GUIButton.States.SELECTED);
                 setupNoiseGateOn.draw();
@@ -1487,7 +1480,10 @@ namespace Rennoro
                     // "0000" pads to four digits, which matches the four "?" in the search
                     // pattern. Past 9999 the names grow to five digits and no longer match, so the
                     // count stops rising.
-                    String newFileName = System.IO.Path.Combine(recPath, String.Format("rec_{0:0000}.MP3", fileList.Length + 1));
+                    int fileIndex = fileList.Length + 1;
+                    String newFileName = System.IO.Path.Combine(recPath, String.Format("rec_{0:0000}.MP3", fileIndex));
+                    while (System.IO.File.Exists(newFileName))
+                        newFileName = System.IO.Path.Combine(recPath, String.Format("rec_{0:0000}.MP3", ++fileIndex));
                     Program.record(newFileName, false);
                     setRecButtoState(GUIButton.States.SELECTED);
                 }
