@@ -245,6 +245,7 @@ namespace Rennoro {
             if (ok) {
                 Program.activityIndicator.Show();
                 // A new search drops any saved drill-down list shown by Back.
+                prevSonglist = null;
                 songList = Program.browserForm.searchOnSongservice(searchForm.getSearchString(), "search");
                 searchString = searchForm.getSearchString();
                 string s = Program.translate("SEARCH: \"{0}\", {1} results");
