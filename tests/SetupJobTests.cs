@@ -194,7 +194,7 @@ public class SetupJobTests : IClassFixture<StickRun>
 		Tap(Page("\"EQUALIZER\"", "\"HIGH\""), "\"HIGH\"");
 		WaitFor(SliderFocused);
 		ScreenFile.Panel("enc +5");
-		WaitFor(t => t.Contains("\"4dB\""));
+		WaitFor(t => t.Contains("\"5dB\""));
 		Saved("MIDI eq Gain[3] = 64;64;79");
 		Discard(before);
 	}

@@ -273,8 +273,8 @@ namespace Rennoro
             // stored as 95.
             sound.Eq.High = (byte)(value / 40d * 127d);
             // The readout is worked out back from the stored byte, not from the slider. For
-            // example, 95 / 127 * 40 - 20 = 9.92, shown as 9dB.
-            labHi_val.setText(string.Concat("", (int)(sound.Eq.High / 127d * 40d - 20d), "dB"));
+            // example, 95 / 127 * 40 - 20 = 9.92, shown as 10dB.
+            labHi_val.setText(string.Concat("", (int)System.Math.Round(sound.Eq.High / 127d * 40d - 20d), "dB"));
             labHi_val.draw();
             // Every cursor step writes to disk and sends the equalizer, so a long slide does many
             // writes.
@@ -295,7 +295,7 @@ namespace Rennoro
         void sliderMe_OnCursorMoving(object sender, int value)
         {
             sound.Eq.Mid = (byte)(value / 40d * 127d);
-            labMe_val.setText(string.Concat("", (int)(sound.Eq.Mid / 127d * 40d - 20d), "dB"));
+            labMe_val.setText(string.Concat("", (int)System.Math.Round(sound.Eq.Mid / 127d * 40d - 20d), "dB"));
             labMe_val.draw();
             sound.SaveToDisk();
             sound.SendEq();
@@ -314,7 +314,7 @@ namespace Rennoro
         void sliderLo_OnCursorMoving(object sender, int value)
         {
             sound.Eq.Low = (byte)(value / 40d * 127d);
-            labLo_val.setText(string.Concat("", (int)(sound.Eq.Low / 127d * 40d - 20d), "dB"));
+            labLo_val.setText(string.Concat("", (int)System.Math.Round(sound.Eq.Low / 127d * 40d - 20d), "dB"));
             labLo_val.draw();
             sound.SaveToDisk();
             sound.SendEq();
@@ -376,23 +376,23 @@ namespace Rennoro
 
             double high = sound.Eq.High / 127d;
             // The byte is turned back into a slider step. For example, 64 / 127 * 40 = 20.16,
-            // shown at step 20. The step from a byte can come out one lower than the one that set
-            // it: step 30 gives 95, and 95 gives step 29.
-            sliderHi.setCurrentValue((int)(high * 40d));
+            // shown at step 20. The step from a byte is rounded back to the one that set it:
+            // step 30 gives 95, and 95 gives step 30.
+            sliderHi.setCurrentValue((int)System.Math.Round(high * 40d));
             sliderHi.draw();
             // This uses the same formula as the cursor handlers, so the readout matches what a
             // slider move shows for the same byte.
-            labHi_val.setText(string.Concat("", (int)(high * 40d - 20d), "dB"));
+            labHi_val.setText(string.Concat("", (int)System.Math.Round(high * 40d - 20d), "dB"));
 
             double mid = sound.Eq.Mid / 127d;
-            sliderMe.setCurrentValue((int)(mid * 40d));
+            sliderMe.setCurrentValue((int)System.Math.Round(mid * 40d));
             sliderMe.draw();
-            labMe_val.setText(string.Concat("", (int)(mid * 40d - 20d), "dB"));
+            labMe_val.setText(string.Concat("", (int)System.Math.Round(mid * 40d - 20d), "dB"));
 
             double low = sound.Eq.Low / 127d;
-            sliderLo.setCurrentValue((int)(low * 40d));
+            sliderLo.setCurrentValue((int)System.Math.Round(low * 40d));
             sliderLo.draw();
-            labLo_val.setText(string.Concat("", (int)(low * 40d - 20d), "dB"));
+            labLo_val.setText(string.Concat("", (int)System.Math.Round(low * 40d - 20d), "dB"));
         }
         #endregion
     }
