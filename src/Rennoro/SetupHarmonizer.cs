@@ -367,10 +367,13 @@ namespace Rennoro
                 listMode.setVisible(false);
                 listMode.draw();
                 //
-                labFocussed.removeFocus();
-                labFocussed.setTextColor(foreColor_field);
-                labFocussed.draw();
-                labFocussed = null;
+                if (labFocussed != null)
+                {
+                    labFocussed.removeFocus();
+                    labFocussed.setTextColor(foreColor_field);
+                    labFocussed.draw();
+                    labFocussed = null;
+                }
 
                 return true;
             }
@@ -491,12 +494,13 @@ namespace Rennoro
         //==========================================================
         public void select()
         {
-            // Unlike the mouse path, confirming from the keys does not call SendNewSetup.
+            // As in the mouse path, confirming from the keys calls SendNewSetup.
             if (listMode.isVisible())
             {
                 int pos = listMode.getSelectedItemIndex();
 
                 Setup.harmMode = (byte)pos;
+                Setup.SendNewSetup();
 
                 LoadInfo();
 
