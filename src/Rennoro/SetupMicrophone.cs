@@ -418,11 +418,14 @@ namespace Rennoro
                     listRev.setVisible(false);
                     listRev.draw();
                     // A list only becomes visible through label_OnMouseDown, which sets
-                    // labFocussed first, so it is non-null here.
-                    labFocussed.removeFocus();
-                    labFocussed.setTextColor(foreColor_field);
-                    labFocussed.draw();
-                    labFocussed=null;
+                    // labFocussed first, but the keyboard handler may have cleared it since.
+                    if (labFocussed != null)
+                    {
+                        labFocussed.removeFocus();
+                        labFocussed.setTextColor(foreColor_field);
+                        labFocussed.draw();
+                        labFocussed=null;
+                    }
                     return true;
                 }
 
