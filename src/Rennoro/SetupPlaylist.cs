@@ -565,6 +565,7 @@ namespace Rennoro
                 comboboxListBg.setVisible(false); comboboxListBg.draw();
                 listFade.setVisible(false); listFade.draw();
                 labFocussed.removeFocus(); labFocussed.setTextColor(foreColor_field); labFocussed.draw();
+                LoadInfo();
                 labFocussed = null;
                 return true;
             }
