@@ -343,14 +343,16 @@ namespace Rennoro
 		{
 			// Esc first closes an open drop-down and unhighlights its field, returning true so the
 			// caller knows the key was used. Otherwise it returns false so the caller can handle
-			// it. This assumes a field is always highlighted while the list is open, which is true
-			// when it is opened from label_OnMouseDown.
+			// it. The highlighted field may already be cleared while the list is open, for example
+			// after the slider takes focus.
 			if (combobox.isVisible()) {
 				combobox.Hide();
-				labFocussed.removeFocus();
-				labFocussed.setTextColor(foreColor_field);
-				labFocussed.draw();
-				labFocussed = null;
+				if (labFocussed != null) {
+					labFocussed.removeFocus();
+					labFocussed.setTextColor(foreColor_field);
+					labFocussed.draw();
+					labFocussed = null;
+				}
 				return true;
 			}
 			return false;
