@@ -1231,7 +1231,7 @@ namespace Rennoro
 			    Setup.tvKaraokeMode = 0;
 			    butScroll.setState(GUIButton.States.SELECTED);
                 butScroll.draw();
-				Program.tvOutView.karaokeTV.setFadeMode(false, true);
+				if (Program.tvOutView != null) Program.tvOutView.karaokeTV.setFadeMode(false, true);
                 labScroll_val.setText("yes");
                 labScroll_val.draw();
 			}
@@ -1240,7 +1240,7 @@ namespace Rennoro
 			    Setup.tvKaraokeMode = 1;
                 butScroll.setState(GUIButton.States.DEFAULT);
                 butScroll.draw();
-				Program.tvOutView.karaokeTV.setFadeMode(true, true);
+				if (Program.tvOutView != null) Program.tvOutView.karaokeTV.setFadeMode(true, true);
                 labScroll_val.setText("no");
                 labScroll_val.draw();
 			}
@@ -1768,6 +1768,8 @@ namespace Rennoro
 					imageTvValLab.setText("no image");
                     imageTvValLab.draw();
 
+					if (tvOutView != null)
+					{
 					tvOutView.backgroundTV.setBackgroundColor((uint) getColorItemBack(Setup.tvBkgCol));
 					tvOutView.panelFade.setBackgroundColor((uint) getColorItemBack(Setup.tvBkgCol));
 				    tvOutView.backgroundTV.draw();
@@ -1777,6 +1779,7 @@ namespace Rennoro
 
 					tvOutView.setupSpriteFont();
 					tvOutView.rewriteKaraokeView();
+					}
 				}   
 	            else
 	            {
