@@ -161,8 +161,17 @@ namespace Rennoro
 				{
 					startT=Environment.TickCount;
 					// Wraps around to the first image after the last one.
-					currentIndex = (currentIndex + 1) % listaImages.Count;
-					Program.browserMediaForm.setImageSlideshow(System.IO.Path.Combine("\\SDMemory\\Images\\",(string)listaImages[currentIndex]), currentIndex);
+					string img = null;
+					int idx = -1;
+					lock(listaImages) {
+						if(listaImages.Count > 0) {
+							idx = (currentIndex + 1) % listaImages.Count;
+							img = (string)listaImages[idx];
+							currentIndex = idx;
+						}
+					}
+					if(img != null)
+						Program.browserMediaForm.setImageSlideshow(System.IO.Path.Combine("\\SDMemory\\Images\\",img), idx);
 				}
 			}
 		}
@@ -182,6 +191,7 @@ namespace Rennoro
 
 			// Removes every copy of the name, and i-- makes sure the item that slides into place
 			// is checked too.
+			lock(listaImages) {
 			for(i = 0;i < listaImages.Count; i++) {
 				if(((string)listaImages[i]).Equals(name))
 				{
@@ -189,12 +199,15 @@ namespace Rennoro
 					i--;
 				}
 			}
+			}
 			salva();
 		}
 
 		public void deleteImage(int i)
         {
-			listaImages.RemoveAt(i);
+			lock(listaImages) {
+				listaImages.RemoveAt(i);
+			}
 			salva();
 		}
 		
@@ -219,6 +232,7 @@ namespace Rennoro
 		public void changeImagePosition(int pos, int mod)
 		{
 			//mod>0 scorre un precedente indietro, mod<0 scorre un successivo in avanti
+			lock(listaImages) {
 			if(mod>0){
 				// Moving forward inserts first, at pos+mod+1, and the removal at pos then shifts
 				// the item to end at pos+mod. Example: pos 1, mod 1 puts it at index 2.
@@ -229,6 +243,7 @@ namespace Rennoro
 				// removed from there.
 				listaImages.Insert(pos+mod,listaImages[pos]);
 				listaImages.RemoveAt(pos+1);
+			}
 			}
 			salva();
 		}
