@@ -76,6 +76,17 @@ public class SongLibraryTests
 		Assert.Equal("New name", midi.getTitle());
 		Assert.Equal("Singer", midi.getArtist());
 		Assert.Equal("Pop", midi.getGenre());
+
+		// A shorter title rewrites the file to its new length: its chunks end where it ends.
+		si.titolo = "New";
+		Assert.True(rw.openFile(path));
+		rw.setSongInfo(si);
+		Assert.True(rw.saveToFile(path));
+		byte[] data = File.ReadAllBytes(path);
+		int end = 0;
+		while (end < data.Length)
+			end += 8 + (data[end + 4] << 24 | data[end + 5] << 16 | data[end + 6] << 8 | data[end + 7]);
+		Assert.Equal(data.Length, end);
 	}
 
 	// Key/tempo save on an MP3 (C2): the deltas go into the tag, the engine reads them back when it

@@ -243,13 +243,14 @@ namespace Rennoro
             }
             else
             {
-                // MIDI and MFX are written in place. OpenOrCreate does not truncate, so bytes past
-                // the new data are left as they were.
+                // MIDI and MFX are written in place. OpenOrCreate does not truncate, so MIDI is cut
+                // to the new length; for MFX bytes past the new data are left as they were.
                 MyFileStream ofile = new MyFileStream(fileName,System.IO.FileMode.OpenOrCreate);
                 if (fileFormat == 0)
                 {
                     byte[] midiBytes = midiRW.stream();
                     ofile.Write(midiBytes, 0, midiBytes.Length);
+                    ofile.SetLength(midiBytes.Length);
                     ofile.Close();
                     return true;
                 }
