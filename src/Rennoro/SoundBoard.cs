@@ -1820,7 +1820,7 @@ namespace Rennoro {
 			DebugPrint.WriteLine("Program Fujitsu: Start Sending data...");
 			int nRead = file.Read(data, 16, (int)fi.Length);
 			file.Close();
-			dataTransfer.SendSongBuffer(data, nRead, 0);
+			dataTransfer.SendSongBuffer(data, nRead + 16, 0);
 			Thread.Sleep(100);
 			DebugPrint.WriteLine("Program Fujitsu: Data sent");
 			return true;
