@@ -423,7 +423,9 @@ namespace Rennoro {
 
             SendBuf[0] = (byte)'J';
             SendBuf[1] = (byte)'E';
-            Byte2Ascii(ref SendBuf, 2, (byte)val);
+            SendBuf[2] = (byte)((val / 100) + 48);
+            SendBuf[3] = (byte)((val / 10 % 10) + 48);
+            SendBuf[4] = (byte)((val % 10) + 48);
 
             ComInterface.SendPacket(SendBuf);
             DebugPrint.WriteLine("End bar set to={0}", val);
@@ -439,7 +441,9 @@ namespace Rennoro {
 
             SendBuf[0] = (byte)'J';
             SendBuf[1] = (byte)'T';
-            Byte2Ascii(ref SendBuf, 2, (byte)val);
+            SendBuf[2] = (byte)((val / 100) + 48);
+            SendBuf[3] = (byte)((val / 10 % 10) + 48);
+            SendBuf[4] = (byte)((val % 10) + 48);
 
             ComInterface.SendPacket(SendBuf);
             DebugPrint.WriteLine("Target bar set to={0}", val);
