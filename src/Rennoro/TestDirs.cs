@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace Rennoro
 {
@@ -22,19 +23,19 @@ namespace Rennoro
         private static extern void CountDirAndFileExtFilteredInPathWithFileLimit([MarshalAs(UnmanagedType.LPWStr)]string path, [MarshalAs(UnmanagedType.LPWStr)]string extList, ref int cntDirs, ref int cntFiles, int nFileLimitInFolder);
 
         [DllImport("TestDirs.dll", CharSet = CharSet.Unicode)]
-        private static extern int GetFullDirContents([MarshalAs(UnmanagedType.LPWStr)]string path, [MarshalAs(UnmanagedType.LPWStr)]string content, int maxLenght);
+        private static extern int GetFullDirContents([MarshalAs(UnmanagedType.LPWStr)]string path, [MarshalAs(UnmanagedType.LPWStr)]StringBuilder content, int maxLenght);
 
         [DllImport("TestDirs.dll", CharSet = CharSet.Unicode)]
-        private static extern int GetFullDirContentsOrdered([MarshalAs(UnmanagedType.LPWStr)]string path, [MarshalAs(UnmanagedType.LPWStr)]string content, int maxLenght);
+        private static extern int GetFullDirContentsOrdered([MarshalAs(UnmanagedType.LPWStr)]string path, [MarshalAs(UnmanagedType.LPWStr)]StringBuilder content, int maxLenght);
 
         [DllImport("TestDirs.dll", CharSet = CharSet.Unicode)]
-        private static extern int GetOnlyDirs([MarshalAs(UnmanagedType.LPWStr)]string path, [MarshalAs(UnmanagedType.LPWStr)]string content, int maxLenght);
+        private static extern int GetOnlyDirs([MarshalAs(UnmanagedType.LPWStr)]string path, [MarshalAs(UnmanagedType.LPWStr)]StringBuilder content, int maxLenght);
 
         [DllImport("TestDirs.dll", CharSet = CharSet.Unicode)]
-        private static extern int GetOnlyFiles([MarshalAs(UnmanagedType.LPWStr)]string path, [MarshalAs(UnmanagedType.LPWStr)]string content, int maxLenght);
+        private static extern int GetOnlyFiles([MarshalAs(UnmanagedType.LPWStr)]string path, [MarshalAs(UnmanagedType.LPWStr)]StringBuilder content, int maxLenght);
 
         [DllImport("TestDirs.dll", CharSet = CharSet.Unicode)]
-        private static extern int GetOnlyFilesExtFiltered([MarshalAs(UnmanagedType.LPWStr)]string path, [MarshalAs(UnmanagedType.LPWStr)]string extList, [MarshalAs(UnmanagedType.LPWStr)]string content, int maxLenght);
+        private static extern int GetOnlyFilesExtFiltered([MarshalAs(UnmanagedType.LPWStr)]string path, [MarshalAs(UnmanagedType.LPWStr)]string extList, [MarshalAs(UnmanagedType.LPWStr)]StringBuilder content, int maxLenght);
 
         [DllImport("TestDirs.dll", CharSet = CharSet.Unicode)]
         private static extern int isDirExists([MarshalAs(UnmanagedType.LPWStr)]string path);
@@ -156,8 +157,9 @@ namespace Rennoro
                 // The buffer gets 260 characters per entry. A folder with 0 entries gives a
                 // 0-length buffer, and a native result of 0 gives an empty array.
                 int len = PATH_LENGHT * cnt;
-                string path = new string('\x0', len);
-                int res = TestDirs.GetFullDirContents(dirPath, path, len);
+                StringBuilder buffer = new StringBuilder(len);
+                int res = TestDirs.GetFullDirContents(dirPath, buffer, len);
+                string path = buffer.ToString();
 
                 if (res == 0)
                 {
@@ -190,8 +192,9 @@ namespace Rennoro
                 const int PATH_LENGHT = 260;
 
                 int len = PATH_LENGHT * cnt;
-                string path = new string('\x0', len);
-                int res = TestDirs.GetFullDirContentsOrdered(dirPath, path, len);
+                StringBuilder buffer = new StringBuilder(len);
+                int res = TestDirs.GetFullDirContentsOrdered(dirPath, buffer, len);
+                string path = buffer.ToString();
 
                 if (res == 0)
                 {
@@ -218,8 +221,9 @@ namespace Rennoro
             const int PATH_LENGHT = 260;
             int cnt = TestDirs.CountDirsInFolder(dirPath);
             int len = PATH_LENGHT * cnt;
-            string path = new string('\x0', len);
-            int res = TestDirs.GetOnlyDirs(dirPath, path, len);
+            StringBuilder buffer = new StringBuilder(len);
+            int res = TestDirs.GetOnlyDirs(dirPath, buffer, len);
+            string path = buffer.ToString();
 
             if (res == 0)
             {
@@ -236,8 +240,9 @@ namespace Rennoro
             const int PATH_LENGHT = 260;
             int cnt = TestDirs.CountFilesInFolder(dirPath);
             int len = PATH_LENGHT * cnt;
-            string path = new string('\x0', len);
-            int res = TestDirs.GetOnlyFiles(dirPath, path, len);
+            StringBuilder buffer = new StringBuilder(len);
+            int res = TestDirs.GetOnlyFiles(dirPath, buffer, len);
+            string path = buffer.ToString();
 
             if (res == 0)
             {
@@ -256,8 +261,9 @@ namespace Rennoro
             // is at least as large as the filtered list needs.
             int cnt = TestDirs.CountFilesInFolder(dirPath);
             int len = PATH_LENGHT * cnt;
-            string path = new string('\x0', len);
-            int res = TestDirs.GetOnlyFilesExtFiltered(dirPath, ext + ",", path, len);
+            StringBuilder buffer = new StringBuilder(len);
+            int res = TestDirs.GetOnlyFilesExtFiltered(dirPath, ext + ",", buffer, len);
+            string path = buffer.ToString();
 
             if (res == 0)
             {
