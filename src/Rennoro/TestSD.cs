@@ -151,8 +151,8 @@ namespace Rennoro
 
             }
 
-            // fullDisc is not looked at here; a full card gives res 0 and goes on to the read-back
-            // check.
+            // A full card gives res 0 with fullDisc set; the partial file is still read back, then
+            // 0x03 tells the caller to stop without an error.
             int res = writeTestFile(dummy, out fullDisc);
             if (res != 0)
             {
@@ -165,7 +165,7 @@ namespace Rennoro
                 return 0x02; // cannot read file
             }
 
-            return 0x00;
+            return fullDisc ? 0x03 : 0x00; // 0x03: card full
         }
 
         /// <summary>
