@@ -108,6 +108,10 @@ namespace Rennoro
 		
 		private void b4_OnMouseDown(object sender, int x, int y)
 		{
+			if (Program.tvOutView == null)
+			{
+				return;
+			}
 			// The new mode is read back from the TV view after setting it, so the button state
 			// follows what the view accepted.
 			bool newMode = ! Program.tvOutView.karaokeTV.isFadeMode();
@@ -382,7 +386,7 @@ namespace Rennoro
             b3.setState(GUIButton.States.DEFAULT); b3.setVisible(true);  b3.draw();
 
             // Scroll is shown selected when fade mode is off, matching b4_OnMouseDown.
-            b4.setVisible(true); if (!Program.tvOutView.karaokeTV.isFadeMode()) { b4.setState(GUIButton.States.SELECTED); } b4.draw();
+            b4.setVisible(true); if (Program.tvOutView != null && !Program.tvOutView.karaokeTV.isFadeMode()) { b4.setState(GUIButton.States.SELECTED); } b4.draw();
 
             back.setVisible(true); back.draw();
 
