@@ -183,11 +183,25 @@ namespace Rennoro
                 }
                 else if (type == DOWNLOAD_TYPE.HTTP)
                 {
-                    funcResult = ParseHtml();
+                    try
+                    {
+                        funcResult = ParseHtml();
+                    }
+                    catch (Exception)
+                    {
+                        funcResult = false;
+                    }
                 }
                 else if (type == DOWNLOAD_TYPE.XML)
                 {
-                    funcResult = ParseXml();
+                    try
+                    {
+                        funcResult = ParseXml();
+                    }
+                    catch (Exception)
+                    {
+                        funcResult = false;
+                    }
                 }
                 tm.print("--> Download :End");
                 tm = null;
@@ -338,7 +352,7 @@ namespace Rennoro
                 DebugPrint.WriteLine("ERROR download: Error parsing HTML");
                 return false;
             }
-            int j2 = j - i;
+            int j2 = Math.Min(j, allLines.Length - 1) - i;
             htmlOutput = new string[j2];
             // Copies the j - i lines that follow the separator. For example, with i = 3 and j =
             // 10, lines 4 to 10 are copied.
