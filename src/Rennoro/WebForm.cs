@@ -742,12 +742,12 @@ namespace Rennoro
         }
 
         /// <summary>
-        /// This shows the progress page but does not hide downloadForm. It also does nothing at all
-        /// when downloadForm is already visible.
+        /// This shows the progress page and hides downloadForm. It does nothing at all
+        /// when the progress page is already visible.
         /// </summary>
         public void openDownloading()
         {
-            if (!downloadForm.isVisible())
+            if (!downloadingForm.isVisible())
             {
                 mainBarForm.ButtonSetState(virtualKey.KLIBRARY, GUIButton.States.DEFAULT);
                 mainBarForm.ButtonSetState(virtualKey.KMEDIA, GUIButton.States.SELECTED);
@@ -760,6 +760,7 @@ namespace Rennoro
                 newsForm.Hide();
                 searchWebForm.Hide();
                 wifiSetup.Hide();
+                downloadForm.Hide();
 
                 downloadingForm.Show();
             }
