@@ -408,8 +408,10 @@ namespace Rennoro
           XmlDocument xmlDoc = web.xmlOutput;
 
           XmlNodeList xnodeTable = xmlDoc.DocumentElement.SelectNodes("/songservice_message/list");
-          // Expects at least one list element under songservice_message; with none, indexing [0]
-          // throws.
+          // Expects at least one list element under songservice_message; with none, the empty list
+          // is returned.
+          if (xnodeTable.Count == 0)
+            return l;
           XmlNodeList xnodeList = xnodeTable[0].ChildNodes;
           XmlNodeList xChilds;
 
