@@ -218,7 +218,7 @@ namespace Rennoro
         public void SendMp3VolValue(byte val)
         {
             byte[] buf = new byte[5];
-            MakeVal(ref buf, 'P', (int)0, val);
+            MakeVal(ref buf, 'P', (int)PotLevelCmd.Mp3MasterVolume, val);
             ComInterface.SendPacket(buf);
 
         }
@@ -226,7 +226,7 @@ namespace Rennoro
         public void SendMidiVolValue(byte val)
         {
             byte[] buf = new byte[5];
-            MakeVal(ref buf, 'P', (int)1, val);
+            MakeVal(ref buf, 'P', (int)PotLevelCmd.MidiMasterVolume, val);
             ComInterface.SendPacket(buf);
 
         }
@@ -239,11 +239,11 @@ namespace Rennoro
             byte[] buf = new byte[5];
             if (mic == 1)
             {
-                MakeVal(ref buf, 'P', (int)2, val);
+                MakeVal(ref buf, 'P', (int)PotLevelCmd.Mic1BlockVolume, val);
             }
             else
             {
-                MakeVal(ref buf, 'P', (int)9, val);
+                MakeVal(ref buf, 'P', (int)PotLevelCmd.Mic2BlockVolume, val);
             }
             ComInterface.SendPacket(buf);
 
@@ -274,7 +274,7 @@ namespace Rennoro
         public void SendClickVolume(byte val)
         {
             byte[] buf = new byte[5];
-            MakeVal(ref buf, 'P', (int)14, val);
+            MakeVal(ref buf, 'P', (int)PotLevelCmd.ClickVolume, val);
             ComInterface.SendPacket(buf);
         }
 
@@ -294,11 +294,11 @@ namespace Rennoro
             byte[] buf = new byte[5];
             if (chan == 1)
             {
-                MakeVal(ref buf, 'P', (int)18, val);
+                MakeVal(ref buf, 'P', (int)PotLevelCmd.Line_1MainOutLevel, val);
             }
             else
             {
-                MakeVal(ref buf, 'P', (int)19, val);
+                MakeVal(ref buf, 'P', (int)PotLevelCmd.Line_2MainOutLevel, val);
             }
             ComInterface.SendPacket(buf);
 
@@ -307,7 +307,7 @@ namespace Rennoro
         public void SendMainOutHostLevel(byte val)
         {
             byte[] buf = new byte[5];
-            MakeVal(ref buf, 'P', (int)17, val);
+            MakeVal(ref buf, 'P', (int)PotLevelCmd.HostMainOutLevel, val);
             ComInterface.SendPacket(buf);
 
         }
@@ -315,7 +315,7 @@ namespace Rennoro
         public void SendMasterLevel(byte val)
         {
             byte[] buf = new byte[5];
-            MakeVal(ref buf, 'P', (int)20, val);
+            MakeVal(ref buf, 'P', (int)PotLevelCmd.OutMasterVol, val);
             ComInterface.SendPacket(buf);
 
         }
@@ -323,7 +323,7 @@ namespace Rennoro
         public void SendMasterLevelUsingSend(byte val)
         {
             byte[] buf = new byte[5];
-            MakeVal(ref buf, 'P', (int)5, val);
+            MakeVal(ref buf, 'P', (int)PotLevelCmd.SwMasterVolume, val);
             ComInterface.SendPacket(buf);
         }
 
@@ -384,7 +384,7 @@ namespace Rennoro
         public void SendAuxOutLevel(byte val)
         {
             byte[] buf = new byte[5];
-            MakeVal(ref buf, 'P', (int)29, val);
+            MakeVal(ref buf, 'P', (int)PotLevelCmd.AuxOutLevel, val);
             ComInterface.SendPacket(buf);
         }
 
@@ -393,11 +393,11 @@ namespace Rennoro
             byte[] buf = new byte[5];
             if (mic == 1)
             {
-                MakeVal(ref buf, 'P', (int)3, val);
+                MakeVal(ref buf, 'P', (int)PotLevelCmd.Mic1BlockReverb, val);
             }
             else
             {
-                MakeVal(ref buf, 'P', (int)10, val);
+                MakeVal(ref buf, 'P', (int)PotLevelCmd.Mic2BlockReverb, val);
             }
             ComInterface.SendPacket(buf);
 
@@ -407,11 +407,11 @@ namespace Rennoro
             byte[] buf = new byte[5];
             if (mic == 1)
             {
-                MakeVal(ref buf, 'P', (int)4, val);
+                MakeVal(ref buf, 'P', (int)PotLevelCmd.Mic1BlockDelay, val);
             }
             else
             {
-                MakeVal(ref buf, 'P', (int)11, val);
+                MakeVal(ref buf, 'P', (int)PotLevelCmd.Mic2BlockDelay, val);
             }
             ComInterface.SendPacket(buf);
         }
@@ -516,7 +516,7 @@ namespace Rennoro
         public void SendMasterVolValue(byte val)
         {
             byte[] buf = new byte[5];
-            MakeVal(ref buf, 'P', (int)17, val);
+            MakeVal(ref buf, 'P', (int)PotLevelCmd.HostMainOutLevel, val);
             ComInterface.SendPacket(buf);
 
         }
@@ -524,7 +524,7 @@ namespace Rennoro
         public void SendHarmVolValue(byte val)
         {
             byte[] buf = new byte[5];
-            MakeVal(ref buf, 'P', (int)6, val);
+            MakeVal(ref buf, 'P', (int)PotLevelCmd.HarmVolume, val);
             ComInterface.SendPacket(buf);
 
         }
@@ -532,7 +532,7 @@ namespace Rennoro
         public void SendPercHarmValue(byte val)
         {
             byte[] buf = new byte[5];
-            MakeVal(ref buf, 'P', (int)7, val);
+            MakeVal(ref buf, 'P', (int)PotLevelCmd.PercHarm, val);
             ComInterface.SendPacket(buf);
 
 
@@ -541,7 +541,7 @@ namespace Rennoro
         public void SendDryWetValue(byte val)
         {
             byte[] buf = new byte[5];
-            MakeVal(ref buf, 'P', (int)8, val);
+            MakeVal(ref buf, 'P', (int)PotLevelCmd.DryWetValue, val);
             ComInterface.SendPacket(buf);
 
         }
