@@ -2610,18 +2610,18 @@ namespace Rennoro {
 				int count_midi = 0;
 				foreach(SongInfos s in songList)
 				{
-					// Format 0 is counted as MP3, and every other value as Midi.
+					// Format 0 is Midi, and every other value is counted as MP3.
 					if(s.format == 0)
-					{
-						count_mp3++;
-					}
-					else
 					{
 						count_midi++;
 					}
+					else
+					{
+						count_mp3++;
+					}
 				}
 
-				return this.formatSongInFolder(count_midi, count_mp3);
+				return this.formatSongInFolder(count_mp3, count_midi);
 			}
 
 			protected void SetHeaderListWithPath(string s)
