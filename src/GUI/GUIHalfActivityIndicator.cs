@@ -23,7 +23,7 @@ namespace GUI
                 // This thread is never started: setVisible(true) starts a new one each time the
                 // overlay is shown, and animationLoop ends as soon as visible is false.
                 animationThread = new Thread(animationLoop);
-                animationThread.Name = "GUIAHalfctivityIndicator";
+                animationThread.Name = "GUIHalfActivityIndicator";
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace GUI
             if (visible && !animationThread.IsAlive)
             {
                 animationThread = new Thread(animationLoop);
-                animationThread.Name = "GUIAHalfctivityIndicator";
+                animationThread.Name = "GUIHalfActivityIndicator";
                 animationThread.Start();
             }
            
