@@ -27,7 +27,7 @@ public class DatabaseTests
 		return dir;
 	}
 
-	// Bordero log (A11, I8): a row per song played only while logging is on, kept on flash and read
+	// Bordero log: a row per song played only while logging is on, kept on flash and read
 	// back after the next start.
 	[Fact]
 	public void BorderoRowsAreLoggedWhenEnabledAndKept()

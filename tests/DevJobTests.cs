@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
-// A18: the batch file \Hard Disk\Commands.dat, replayed at boot: a line missing its argument is
+// The batch file \Hard Disk\Commands.dat, replayed at boot: a line missing its argument is
 // skipped, then a panel key (DJ shows the cue modes) and a library bar button (the playlists).
 public class BatchRun : StickRun
 {
@@ -23,8 +23,8 @@ public class BatchJobTests : IClassFixture<BatchRun>
 	}
 }
 
-// The development functions, on with the marker \sdmemory\miderioDev: the log export (K1), the key
-// logger and the clock and device code set from \Hard Disk\Date.txt (K2).
+// The development functions, on with the marker \sdmemory\miderioDev: the log export, the key
+// logger and the clock and device code set from \Hard Disk\Date.txt.
 public class DevRun : StickRun
 {
 	public DevRun() : base(null, true)

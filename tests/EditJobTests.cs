@@ -16,7 +16,7 @@ public class EditJobTests : IClassFixture<JobSongsRun>
 	// The volume of the first track row of the MIDI editor.
 	static string Volume(string s) { return Regex.Match(s, "w=30 h=20 [^\n]*\n  text x=30 y=-2 col=00181E33 \"(\\d+)\"").Groups[1].Value; }
 
-	// MIDI song editor (G1): a track's volume set on its slider; SAVE keeps the song as .bak and
+	// MIDI song editor: a track's volume set on its slider; SAVE keeps the song as .bak and
 	// writes the change into it; RESTORE puts the .bak back and loads the song again, whose volume
 	// the row shows again.
 	[Fact]
@@ -48,7 +48,7 @@ public class EditJobTests : IClassFixture<JobSongsRun>
 		Jobs.Stop();
 	}
 
-	// Song info (B3): a touch at the start of a song's row opens its info; the title typed on the
+	// Song info: a touch at the start of a song's row opens its info; the title typed on the
 	// keyboard is written into the song file and shown in the list.
 	[Fact]
 	public void TitleTypedInTheSongInfoIsWrittenIntoTheSong()
@@ -65,7 +65,7 @@ public class EditJobTests : IClassFixture<JobSongsRun>
 		WaitFor(t => Jobs.Library(t) && !t.Contains("\"Info of song Info\"") && t.Contains("\"InfoZq\""));
 	}
 
-	// Quick list (E4): "Add to Quick" copies the selected song into the quick list, which the QUICK
+	// Quick list: "Add to Quick" copies the selected song into the quick list, which the QUICK
 	// LIST filter shows; DEL there takes it out again, its copy too.
 	[Fact]
 	public void SongAddedToTheQuickListIsShownThenDeleted()

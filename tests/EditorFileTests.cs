@@ -3,7 +3,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// The lyrics editor (G2) on Demo in the running program, reached with EDIT while it plays: an edit
+// The lyrics editor on Demo in the running program, reached with EDIT while it plays: an edit
 // saved into the song keeps the original as .bak, and Demo played again shows it.
 [Collection("usb")]
 public class EditorFileTests : IDisposable

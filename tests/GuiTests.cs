@@ -178,7 +178,7 @@ public class GuiTests : IClassFixture<GuiFixture>
 		}
 	}
 
-	// Chords view (F2): the view that Chords fills, as ChordsForm makes it, draws each chord with the
+	// Chords view: the view that Chords fills, as ChordsForm makes it, draws each chord with the
 	// song's transposition and, by default, its Italian name.
 	[Fact]
 	public void ChordsViewDrawsTheChordTransposed()

@@ -47,7 +47,7 @@ public class LibraryEditTests
 		return name;
 	}
 
-	// Delete (B4): a song goes with its preset, backup and CD+G and leaves the db, on flash too; a
+	// Delete: a song goes with its preset, backup and CD+G and leaves the db, on flash too; a
 	// folder goes with all its songs.
 	[Fact]
 	public void DeletedSongAndFolderLeaveTheDiskAndTheDb()
@@ -80,7 +80,7 @@ public class LibraryEditTests
 		}
 	}
 
-	// USB stick db (A9, I12): a rebuild of the stick writes Rennoro3db2.DB; unplugging demerges
+	// USB stick db: a rebuild of the stick writes Rennoro3db2.DB; unplugging demerges
 	// its songs and plugging it in again merges them back from that file, artists included.
 	[Fact]
 	public void UsbDatabaseIsWrittenThenDemergedAndMerged()
@@ -110,7 +110,7 @@ public class LibraryEditTests
 		}
 	}
 
-	// Song list export (I12, SetupMemory): CSV with quoted fields, doubled quotes, and TXT.
+	// Song list export (SetupMemory): CSV with quoted fields, doubled quotes, and TXT.
 	[Fact]
 	public void SongListIsExportedAsCsvAndText()
 	{
@@ -125,7 +125,7 @@ public class LibraryEditTests
 		}
 	}
 
-	// Bordero export (I8, SetupBordero): a row without a title is listed by its file name.
+	// Bordero export (SetupBordero): a row without a title is listed by its file name.
 	[Fact]
 	public void BorderoIsExportedAsCsvAndText()
 	{
@@ -180,7 +180,7 @@ public class UsbCollection : ICollectionFixture<UsbRun>
 {
 }
 
-// Move to USB (H1) through the screen: COPY PASTE, the song selected with ENTER, CUT, the stick
+// Move to USB through the screen: COPY PASTE, the song selected with ENTER, CUT, the stick
 // chosen, PASTE and YES. The song leaves the HD for the stick, whose db gets it.
 [Collection("usb")]
 public class LibraryMoveTests

@@ -4,7 +4,7 @@ using Xunit;
 
 public class Mp3TagTests
 {
-	// Song info edit (B3) and key/tempo save (C2) rewrite the ID3 tag of an MP3.
+	// Song info edit and key/tempo save rewrite the ID3 tag of an MP3.
 	[Fact]
 	public void TagFramesAreWrittenReplacedAndReadBack()
 	{

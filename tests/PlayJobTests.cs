@@ -141,7 +141,7 @@ public class PlayJobTests : IClassFixture<JobSongsRun>
 	static string WaitFor(Func<string, bool> shown, int seconds = 20) { return Jobs.WaitFor(shown, seconds); }
 	static void Tap(string screen, string item) { Jobs.Tap(screen, item); }
 
-	// Seek (C4): the first touch on the header's position bar takes the focus, the second sets the
+	// Seek: the first touch on the header's position bar takes the focus, the second sets the
 	// target (the bar label shows it in the selection colour), ENTER jumps to that bar.
 	[Fact]
 	public void HeaderBarTouchedTwiceThenEnterJumpsAhead()
@@ -160,7 +160,7 @@ public class PlayJobTests : IClassFixture<JobSongsRun>
 		Jobs.Stop();
 	}
 
-	// Chords view (F2): the chord texts, more than the lyrics, are not taken for the lyrics; the song's
+	// Chords view: the chord texts, more than the lyrics, are not taken for the lyrics; the song's
 	// chords as text (Italian names), piano and guitar; TV shows a chord window on the TV, LCD keeps
 	// the chord strip on the lyrics view once the chords view is left.
 	[Fact]
@@ -180,7 +180,7 @@ public class PlayJobTests : IClassFixture<JobSongsRun>
 	// The value shown beside the quick panel's buttons.
 	static string Value(string s) { return Regex.Match(s, "col=00111111 \"([^\"]+)\"\nLCD sprite=[^\n]*img=panel_value.png").Groups[1].Value; }
 
-	// Lyrics quick panel (B7): "T" on the lyrics view opens Preset, Size, Sync and Scroll; Size one
+	// Lyrics quick panel: "T" on the lyrics view opens Preset, Size, Sync and Scroll; Size one
 	// step larger with the encoder and ENTER breaks the long rows of the LCD lyrics in two.
 	[Fact]
 	public void LyricsPanelSizeStepBreaksTheLongRows()
@@ -196,7 +196,7 @@ public class PlayJobTests : IClassFixture<JobSongsRun>
 		Jobs.Stop();
 	}
 
-	// Sound effects and bridges (F3): EDIT on a slot lists its folder; ENTER gives the file to the
+	// Sound effects and bridges: EDIT on a slot lists its folder; ENTER gives the file to the
 	// slot, which takes its name and is kept in the slot list. A bridge given so plays at once; a
 	// second touch fades it out, the bridge buttons held off until the engine ends it.
 	[Fact]

@@ -20,7 +20,7 @@ public class PlaylistTests
 		return path;
 	}
 
-	// Playing a playlist (E1, A12): the next song skips files that are gone, and the end of the
+	// Playing a playlist: the next song skips files that are gone, and the end of the
 	// list stops the playlist.
 	[Fact]
 	public void PlayingSkipsMissingSongsAndStopsAtTheEnd()
@@ -40,7 +40,7 @@ public class PlaylistTests
 		Assert.Equal(-1, pm.getPlayingSongIndex());
 	}
 
-	// Quick list (E4): a song and its preset are copied into the QuickList folder, listed in
+	// Quick list: a song and its preset are copied into the QuickList folder, listed in
 	// Content.pls, removed with their files, and the list takes at most 100 songs.
 	[Fact]
 	public void QuickListCopiesSongsAndHoldsAtMostAHundred()

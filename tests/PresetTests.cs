@@ -12,7 +12,7 @@ public class PresetTests
 		dev = d;
 	}
 
-	// Presets (A7, I1): Preset.DAT is made with factory values at the first start; a song's own
+	// Presets: Preset.DAT is made with factory values at the first start; a song's own
 	// <song>.DAT, a copy of the default saved per song, overrides it while the song is loaded, and a
 	// stop brings the default back.
 	[Fact]

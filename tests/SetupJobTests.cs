@@ -300,7 +300,7 @@ public class SetupJobTests : IClassFixture<StickRun>
 	// The TV part of the screen, after the LCD's.
 	static string Tv(string s) { return s.Contains("\nTV ") ? s.Substring(s.IndexOf("\nTV ")) : ""; }
 
-	// A15: while a song plays, the TV view shows its lyrics in its own rows, sung as the song goes.
+	// While a song plays, the TV view shows its lyrics in its own rows, sung as the song goes.
 	[Fact]
 	public void TvShowsTheLyricsOfTheSongInPlay()
 	{

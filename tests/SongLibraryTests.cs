@@ -13,7 +13,7 @@ public class SongLibraryTests
 		dev = d;
 	}
 
-	// Marker jumps (D4): the header names the last marker reached.
+	// Marker jumps: the header names the last marker reached.
 	[Fact]
 	public void HeaderNamesTheLastMarkerReached()
 	{
@@ -53,7 +53,7 @@ public class SongLibraryTests
 		Assert.Equal("Hello", cs.normalizedText);
 	}
 
-	// Song info edit (B3, Program.saveSongInfo): SongFileRW rewrites the tags of a MIDI file, and the
+	// Song info edit (Program.saveSongInfo): SongFileRW rewrites the tags of a MIDI file, and the
 	// library reads the new title from it.
 	[Fact]
 	public void MidiSongInfoIsRewrittenAndReadBack()
@@ -89,7 +89,7 @@ public class SongLibraryTests
 		Assert.Equal(data.Length, end);
 	}
 
-	// Key/tempo save on an MP3 (C2): the deltas go into the tag, the engine reads them back when it
+	// Key/tempo save on an MP3: the deltas go into the tag, the engine reads them back when it
 	// loads the song, and the audio is kept.
 	[Fact]
 	public void Mp3KeyAndTempoAreSavedInTheTag()

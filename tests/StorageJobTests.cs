@@ -86,7 +86,7 @@ public class StorageBootTests
 	static string WaitFor(Func<string, bool> shown) { return ScreenFile.WaitFor(shown, 30); }
 	static void Tap(string screen, string item) { ScreenFile.Touch(ScreenFile.Centre(screen, item)); }
 
-	// Browse, count, index and search (B1, B3, A11): a songs folder named with lower-case extensions
+	// Browse, count, index and search: a songs folder named with lower-case extensions
 	// is listed and counted in FILES and in its folder info, and after the database rebuild (Setup,
 	// DATABASE, HARD DISK) a search finds all three. The song db is put back as it was.
 	[Fact]
@@ -131,7 +131,7 @@ public class StorageBootTests
 		}
 	}
 
-	// Boot (A5, the updater): the sound bank in the internal storage's Rennoro folder brings the
+	// Boot (the updater): the sound bank in the internal storage's Rennoro folder brings the
 	// question and YES sends it; the updater left in Temp is staged in system\Rennoro.
 	[Fact]
 	public void BootAsksForTheSoundBankAndStagesTheUpdater()

@@ -7,7 +7,7 @@ using Rennoro;
 using Xunit;
 using DriveType = Rennoro.DriveType;
 
-// The USB stick (A9, B1): one drive, /hard disk, found under both names the code uses.
+// The USB stick: one drive, /hard disk, found under both names the code uses.
 [Collection("device")]
 public class UsbJobTests
 {
@@ -59,8 +59,8 @@ public class UsbJobTests
 	}
 }
 
-// The stick in the running program, booted with one: its db merged (A9), copy between drives (H1:
-// CopyForm, BrowserCopyForm, Database.CopyItemCrossDb).
+// The stick in the running program, booted with one: its db merged, copy between drives
+// (CopyForm, BrowserCopyForm, Database.CopyItemCrossDb).
 public class UsbCopyTests
 {
 	static string WaitFor(Func<string, bool> shown) { return ScreenFile.WaitFor(shown, 30); }
