@@ -25,7 +25,7 @@ namespace Rennoro
         static bool busy1 = false;
         static readonly object flagLock = new object();
 
-        private static bool TryTake(ref bool flag)
+        internal static bool TryTake(ref bool flag)
         {
             lock (flagLock)
             {

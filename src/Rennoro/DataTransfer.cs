@@ -37,21 +37,9 @@ namespace Rennoro
         }
         /// <summary>
         /// Static, so it is shared by every DataTransfer instance. It is tested and set together
-        /// under busyLock, so only one thread can take it at a time.
+        /// by ComInterface.TryTake, so only one thread can take it at a time.
         /// </summary>
         static bool busy = false;
-        private static readonly object busyLock = new Object();
-
-        private static bool TryTakeBusy()
-        {
-            lock (busyLock)
-            {
-                if (busy)
-                    return false;
-                busy = true;
-                return true;
-            }
-        }
         private object thisLock = new Object();
 
         /// <summary>
@@ -253,7 +241,7 @@ namespace Rennoro
             // Waits up to about 51 polls of 20 ms for another transfer to finish, then gives up
             // with false. That failure counts as a failed attempt for the retry loop in
             // SendMemoryBlock.
-            while (!TryTakeBusy())
+            while (!ComInterface.TryTake(ref busy))
             {
                 System.Threading.Thread.Sleep(20);
                 if (++droppedBytes > 50)
