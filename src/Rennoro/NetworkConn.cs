@@ -462,16 +462,9 @@ namespace Rennoro {
 						}
 						else {
 							// Update the file and send the EndOfDownload event to the view
-							if (createFile) {
-								downloadFile.Write(byteReceived, 0, bytes);
+							FlushReceived(bytes);
+							if (createFile)
 								downloadFile.Close();
-							}
-							else {
-								char[] app = new char[bytes];
-								for (int i = 0; i < bytes && i < byteReceived.Length; i++)
-									app[i] = (char)byteReceived[i];
-								stringReceived += new string(app);
-							}
 							if (eh != null && createFile == true) eh(this, new emptyEventArgs());
 						}
 					} // if (WriteCommand(commandToExecute))
