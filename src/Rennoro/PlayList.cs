@@ -252,10 +252,9 @@ namespace Rennoro
                     + Items.Count + " items in Quicklist");
 
             String src = item.path;
-            String dst = MediaBrowser.OnTheFlyDir;
             // The prefix is the current count, for example "0007_song.mp3" for the eighth item,
             // raised until no file in the folder already has that name.
-            dst = FreeQuickListPath(src);
+            String dst = FreeQuickListPath(src);
             File.Copy(src, dst, true);
             if (File.Exists(src + ".DAT"))
                 File.Copy(src + ".DAT", dst + ".DAT", true);
@@ -282,7 +281,6 @@ namespace Rennoro
                     + Items.Count + " items in Quicklist");
 
             src = songpath;
-            dst = MediaBrowser.OnTheFlyDir;
             dst = FreeQuickListPath(src);
             File.Copy(src, dst, true);
             if (File.Exists(src + ".DAT"))
