@@ -719,9 +719,6 @@ namespace Rennoro
             midi2Mp3Btn.disableMouseDownEvent();
             midi2Mp3Btn.OnMouseDown -= new GUIBase.MouseDownEventHandler(midiBtn_OnMouseDown);
             listMode.OnMouseDown -= new GUIBase.MouseDownEventHandler(modeList_OnMouseDown);
-            // This handler belongs to the bitrate list. Removing it here does nothing when it is
-            // not attached.
-            listNoise.OnMouseDown -= new GUIBase.MouseDownEventHandler(modeList_OnMouseDown);
             listNoise.OnMouseDown -= new GUIBase.MouseDownEventHandler(noiseList_OnMouseDown);
             
             // UpdateInterface is not detached here, so the EndGoto wait in StartStopRec still
@@ -780,16 +777,12 @@ namespace Rennoro
             if (noiseGateMode == 0)
             {
                 labNoise_val.setText("");
-                // This handler belongs to the bitrate list and is kept off the strength list
-                // whether the gate is on or off.
-                listNoise.OnMouseDown -= new GUIBase.MouseDownEventHandler(modeList_OnMouseDown);
             }
             else
             {
                 // noiseGateMode must be in the range 1 to 3 here, since vetNoise holds three
                 // entries.
                 labNoise_val.setText(vetNoise[noiseGateMode - 1]);
-                listNoise.OnMouseDown -= new GUIBase.MouseDownEventHandler(modeList_OnMouseDown);
             }
             if (isVisible())
                 labNoise_val.draw();
