@@ -247,8 +247,8 @@ namespace Rennoro
 	            new GS_INSTRUMENT_NAME( 32, 0, 0, "Acoustic Live Bass",		-1, -1),
 	            new GS_INSTRUMENT_NAME( 32, 1, 0, "Acoustic Bass",			-1, -1),
 	            new GS_INSTRUMENT_NAME( 32, 2, 0, "Acoustic Bass Release",	-1, -1),
-	            new GS_INSTRUMENT_NAME( 33, 0, 13, "Dist El.Bass (i)",		-1, 49),//NSW
 	            new GS_INSTRUMENT_NAME( 33, 0, 0, "Electric Bass",			-1, -1),
+	            new GS_INSTRUMENT_NAME( 33, 0, 13, "Dist El.Bass (i)",		-1, 49),//NSW
 	            new GS_INSTRUMENT_NAME( 33, 1, 0, "Fingered Bass 1",		-1, -1),
 	            new GS_INSTRUMENT_NAME( 33, 2, 0, "Fingered Okybass",		-1, -1),
 	            new GS_INSTRUMENT_NAME( 33, 8, 0, "Fingered Bass 2",		-1, -1),
