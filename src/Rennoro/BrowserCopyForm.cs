@@ -1055,12 +1055,12 @@ namespace Rennoro
                                         
                                     
                                     //CORE FUNCTION
-                                    mediaBrowser.copyFile(si.path, pathFile, ref askAgain, ref overwrite);
+                                    bool copied = mediaBrowser.copyFile(si.path, pathFile, ref askAgain, ref overwrite);
 
                                     #region SPOSTA FILE SORGENTE
 
                                     //se la copia viene fatta cancellare il file originale
-                                    if (move)
+                                    if (move && copied)
                                         deleteFile(si.path);
                                     #endregion
 
@@ -1128,11 +1128,14 @@ namespace Rennoro
                 }
                 catch
                 {
-                    // Any exception thrown by the copy loop lands here. Execution then falls
-                    // through to the database step and the method still returns true, so the view
-                    // moves to the destination as for a success.
+                    // Any exception thrown by the copy loop lands here. The database step is
+                    // skipped, as it would list every entry, but true is still returned, so the
+                    // view moves to the destination.
                     messageBox.ShowModal("Error", "Unable to copy all files!\n" +
                                   "Please check the free memory\n on disk and try again", MessageBoxForm.Mode.OK, MessageBoxForm.Icon.ERROR);
+                    if (progressForm != null)
+                        progressForm.Hide();
+                    return true;
                 }
 
                 //FASE AGGIORNAMENTO DATABASE!

@@ -1937,12 +1937,12 @@ namespace Rennoro
         /// Only files with a song extension are copied, so text, images and playlists on the source
         /// disk are skipped. askAgain and overwrite are shared by reference across the whole
         /// recursive copy, so once the user clears "ask again" the last answer applies to every
-        /// later clash.
+        /// later clash. Returns false when the file is skipped or the user declines the overwrite.
         /// </summary>
-        public void copyFile(string srcFile, string destFile, ref bool askAgain, ref bool overwrite)
+        public bool copyFile(string srcFile, string destFile, ref bool askAgain, ref bool overwrite)
         {
            
-                        if (isAvailableSongExtensions(srcFile) == false) return;
+                        if (isAvailableSongExtensions(srcFile) == false) return false;
                         if (File.Exists(destFile))
                         {
                             if (askAgain)
@@ -1953,7 +1953,7 @@ namespace Rennoro
                                 askAgain = Program.messageBox.askAgain;
                                 overwrite = Program.messageBox.result;
                             }
-                            if (overwrite == false) return;                                                   
+                            if (overwrite == false) return false;                                                   
                         }                       
                         // The overwrite flag is always true here because a clash the user declined
                         // has already returned above.
@@ -1988,6 +1988,7 @@ namespace Rennoro
                                 File.Copy(dat3, destDat3, true);
                             }
                         }
+                        return true;
 
         }
 
