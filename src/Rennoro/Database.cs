@@ -695,10 +695,10 @@ namespace Rennoro
 			int ngenreitsts = 0;
 			SongInfos si = new SongInfos();
 
-			// The working copies have only one spare slot. Each new name found in the loop is
-			// appended into that space.
-			SongInfos[] fastartist = new SongInfos[fastartistDB.Length+1];
-			SongInfos[] fastgenres = new SongInfos[fastgenresDB.Length+1];
+			// The working copies have a spare slot for each external song. Each new name found in
+			// the loop is appended into that space.
+			SongInfos[] fastartist = new SongInfos[fastartistDB.Length+ExtractInterface.GetExtSongs()];
+			SongInfos[] fastgenres = new SongInfos[fastgenresDB.Length+ExtractInterface.GetExtSongs()];
 			fastartistDB.CopyTo(fastartist,0);
 			fastgenresDB.CopyTo(fastgenres,0);
 
@@ -721,6 +721,7 @@ namespace Rennoro
 					if(fastgenres[j].genere == null){
 						fastgenres[j].genere = si.genere;
 						fastgenres[j].length = 1;
+						fastgenres[j].type = EntryType.Genre;
 						fastgenres[j].path = String.Format(" {0} Songs", fastgenres[j].length);
 						ngenreitsts++;
 					}
@@ -738,6 +739,7 @@ namespace Rennoro
 					if(fastartist[j].interprete == null){
 						fastartist[j].interprete = si.interprete;
 						fastartist[j].length = 1;
+						fastartist[j].type = EntryType.Artist;
 						fastartist[j].path = String.Format(" {0} Songs", fastartist[j].length);
 						narthitsts++;
 					}
@@ -1080,7 +1082,7 @@ namespace Rennoro
 			if(	found > 0 ) {
 				k=start;
 				// Results come in pages. The first call (start == 0) returns up to 1000 items and
-				// sets start to 1000. Each later call resumes at start and returns about 20 more.
+				// sets start to 1000. Each later call resumes at start and returns up to 20 more.
 				// With all set, every match is returned.
 				for(; k < found && (k*4) < bytes.Length-10; k++ ) {
 					int pos = System.BitConverter.ToInt32(bytes,k*4);
@@ -1090,13 +1092,13 @@ namespace Rennoro
 						if( k < 999 || all )
 							continue;
 						else {
-							start = 1000;
+							k = 1000;
 							break;
 						}
 					}
 					else {
 						if( (k - start) >= 19 && !all ) {
-							start = k;
+							k++;
 							break;
 						}
 					}
@@ -2261,6 +2263,9 @@ namespace Rennoro
 					// database.
 					if(progressForm.abort){
 						demerge_db();
+						MyFileStream.LogActive = true;
+						progressForm.Hide();
+						isBuilding = false;
 						return;
 					}
 					progressForm.Value= recPos;
@@ -2342,7 +2347,7 @@ namespace Rennoro
 					key = newinfo.path+"";
 					newinfo.path  = newinfo.path.Replace(si.path, newDir);
 					SqlCeCommand cmdInsert = conn.CreateCommand();
-					cmdInsert.CommandText = "UPDATE songs SET filename='"+newinfo.path.Replace("'","''")+"%' WHERE filename='"+key.Replace("'","''")+"%'";
+					cmdInsert.CommandText = "UPDATE songs SET filename='"+newinfo.path.Replace("'","''")+"' WHERE filename='"+key.Replace("'","''")+"'";
 					try{
 						cmdInsert.ExecuteNonQuery();
 					}catch{
@@ -2675,10 +2680,16 @@ namespace Rennoro
 				if(file == null)
 					file = "";
 				SqlCeCommand cmdInsert = conn.CreateCommand();			
-				// The time is stored as UTC text built from the current culture's format.
-				cmdInsert.CommandText = "INSERT INTO bordero( titolo, autore, nomefile, data ) VALUES( @titolo, @autore, @filename, '"+DateTime.UtcNow+"')";
+				// The time is stored as UTC, passed as a date value rather than culture-formatted text.
+				cmdInsert.CommandText = "INSERT INTO bordero( titolo, autore, nomefile, data ) VALUES( @titolo, @autore, @filename, @data)";
 			
 				SqlCeParameter cmdParam = cmdInsert.CreateParameter();
+				cmdParam.ParameterName = "@data";
+				cmdParam.Value = DateTime.UtcNow;
+
+				cmdInsert.Parameters.AddRange( new SqlCeParameter[]{cmdParam} );
+			
+				cmdParam = cmdInsert.CreateParameter();
 				cmdParam.ParameterName = "@titolo";
 				cmdParam.Value = formatField(titolo,255);
 

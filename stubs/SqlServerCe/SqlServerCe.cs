@@ -1,12 +1,10 @@
 // Stand-in for System.Data.SqlServerCe (SQL Server CE), the song database of Rennoro/Database.cs,
 // handed on to SQLite through Mono.Data.Sqlite. Only the members Database.cs calls. The schema is
 // src/Rennoro/SongsDb.sql. Translated for SQLite: the CE path in Data Source, INFORMATION_SCHEMA.INDEXES,
-// DROP INDEX table.index, a date literal in the current culture's format, and 64-bit integers
-// (COUNT, SUM) read back as Int32 as in SQL CE.
+// DROP INDEX table.index, and 64-bit integers (COUNT, SUM) read back as Int32 as in SQL CE.
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Globalization;
 using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
@@ -83,7 +81,6 @@ namespace System.Data.SqlServerCe
 
 		private static readonly Regex infoIndexes = new Regex(@"\bINFORMATION_SCHEMA\.INDEXES\b", RegexOptions.IgnoreCase);
 		private static readonly Regex dropIndex = new Regex(@"^\s*DROP\s+INDEX\s+\w+\.", RegexOptions.IgnoreCase);
-		private static readonly Regex literal = new Regex(@"'((?:[^']|'')*)'");
 
 		private static string Translate(string sql)
 		{
@@ -92,14 +89,6 @@ namespace System.Data.SqlServerCe
 				+ " FROM sqlite_master m, pragma_index_info(m.name) i WHERE m.type='index')");
 			// SQL CE names an index with its table (DROP INDEX songs.paths); SQLite by itself.
 			sql = dropIndex.Replace(sql, "DROP INDEX ");
-			// SQL CE turns a date literal in the current culture's format into a DATETIME; SQLite would
-			// keep the text, which neither sorts by date nor reads back as one.
-			if (sql.TrimStart().StartsWith("INSERT", StringComparison.OrdinalIgnoreCase))
-				sql = literal.Replace(sql, m => {
-					DateTime d;
-					return DateTime.TryParseExact(m.Groups[1].Value, "G", CultureInfo.CurrentCulture, DateTimeStyles.None, out d)
-						? "'" + d.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'" : m.Value;
-				});
 			return sql;
 		}
 	}
