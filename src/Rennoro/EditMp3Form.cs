@@ -82,11 +82,13 @@ namespace Rennoro
                     DebugPrint.WriteLine("SAVE -> pause");
                     engine.DoStop();
                     DebugPrint.WriteLine("SAVE -> stop");
-                    // Waits until playback has released the file; this loops with no limit if the
-                    // file stays unopenable, including when it does not exist.
+                    // Waits until playback has released the file, up to 10 s; a file still held
+                    // then, or missing, ends the save with the error below.
+                    int tries = 0;
                     while (IsFileLocked(engine.playPath))
                     {
                         DebugPrint.WriteLine("SAVE -> file locked");
+                        if (++tries > 100 || !File.Exists(engine.playPath)) throw new IOException("file locked");
                         Thread.Sleep(100);
                     }
                     DebugPrint.WriteLine("SAVE -> " + path);
@@ -145,8 +147,10 @@ namespace Rennoro
                         engine.DoPause();
                         Thread.Sleep(200);
                         engine.DoStop();
+                        int tries = 0;
                         while (IsFileLocked(engine.playPath))
                         {
+                            if (++tries > 100 || !File.Exists(engine.playPath)) throw new IOException("file locked");
                             Thread.Sleep(100);
                         }
                         Program.removeFileReadOnlyFlag(engine.playPath);

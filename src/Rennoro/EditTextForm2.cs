@@ -1269,11 +1269,12 @@ namespace Rennoro
                     System.Threading.Thread.Sleep(200);
 
                     Program.activityIndicator.Show();
+                    bool saved;
                     if (saveBox.getTipo() == 0)
                     {
                         if (engine.isMp3)
                         {
-                            saveMp3Std();
+                            saved = saveMp3Std();
                             engine.actualPath = si.path;
                             Program.CurrentSongInfo = si;
                             headerForm.SetInfos(Program.CurrentSongInfo);
@@ -1281,13 +1282,13 @@ namespace Rennoro
                             karaoke.selectItemByIndex(-1);
                         }
                         else
-                            saveMidiStd();
+                            saved = saveMidiStd();
                     }
                     else
                     {
                         if (engine.isMp3)
                         {
-                            saveMp3Miderio();
+                            saved = saveMp3Miderio();
                             engine.actualPath = si.path;
                             Program.CurrentSongInfo = si;
                             headerForm.SetInfos(Program.CurrentSongInfo);
@@ -1295,11 +1296,14 @@ namespace Rennoro
                             karaoke.selectItemByIndex(-1);
                         }
                         else
-                            saveMidiMiderio();
+                            saved = saveMidiMiderio();
                     }
                     Program.activityIndicator.Hide();
                     mainBarForm.ButtonSetState(PanelTouch.virtualKey.KADD2ONTHEFLY, GUIButton.States.DEFAULT);
-                    chiediSalvataggio = false;
+                    // A failed save keeps the changes marked unsaved, so leaving asks again.
+                    chiediSalvataggio = !saved;
+                    if (!saved)
+                        messageBox.ShowModal("Error", "Unable to save file!\nPlease check the free memory\n on disk and try again", MessageBoxForm.Mode.OK, MessageBoxForm.Icon.ERROR);
                     engine.ReloadAtStop = true;
                     if (engine.isPause)
                     {
@@ -1998,10 +2002,14 @@ namespace Rennoro
                 fs.Close();
 
                 engine.DoStop();
-                // Waits until the player has released the file. This loops forever if it stays
-                // locked.
+                // Waits until the player has released the file, up to 10 s; a file still held
+                // then, or missing, fails the save.
+                int tries = 0;
                 while (engine.isPlaying || IsFileLocked(engine.playPath))
+                {
+                    if (++tries > 100 || !File.Exists(engine.playPath)) return false;
                     System.Threading.Thread.Sleep(100);
+                }
                 File.Delete(engine.playPath);
                 File.Move(engine.playPath + ".temp", engine.playPath);
 
@@ -2146,8 +2154,12 @@ namespace Rennoro
                 }
                 fs.Close();
                 engine.DoStop();
+                int tries = 0;
                 while (engine.isPlaying || IsFileLocked(engine.playPath))
+                {
+                    if (++tries > 100 || !File.Exists(engine.playPath)) return false;
                     System.Threading.Thread.Sleep(100);
+                }
                 File.Delete(engine.playPath);
                 File.Move(engine.playPath + ".temp", engine.playPath);
 
