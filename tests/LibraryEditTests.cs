@@ -80,6 +80,47 @@ public class LibraryEditTests
 		}
 	}
 
+	// Folder rename (FolderInfo): the db moves the folder's songs to the new name, where the
+	// song list read from it again finds them.
+	[Fact]
+	public void RenamedFolderKeepsItsSongsInTheDb()
+	{
+		string root = dev.Folder("rename"), sub = Path.Combine(root, "Pop"), renamed = Path.Combine(root, "Rock");
+		Directory.CreateDirectory(sub);
+		File.WriteAllBytes(Path.Combine(sub, "C.KAR"), Device.Kar("Cyan", "Singer"));
+		Database db = Library(root);
+		try {
+			Directory.Move(sub, renamed);
+			db.updateDirInfos(new SongInfos { path = sub, titolo = "Pop", type = EntryType.Directory }, renamed);
+			ExtractInterface.ReleaseMemoryInfo();
+			db.Start(false);
+			Assert.Equal(1, ExtractInterface.FindPathInFastSongDb(renamed, new byte[4010]));
+		} finally {
+			db.Close();
+		}
+	}
+
+	// A folder of a thousand songs and more is listed in pages: the next page repeats no song.
+	[Fact]
+	public void LargeFolderPagesListEachSongOnce()
+	{
+		string root = dev.Folder("large");
+		byte[] kar = Device.Kar("Song", "Singer");
+		for (int i = 0; i < 1001; i++)
+			File.WriteAllBytes(Path.Combine(root, i.ToString("D4") + ".KAR"), kar);
+		string[] paths = Directory.GetFiles(root);
+		Array.Sort(paths, StringComparer.OrdinalIgnoreCase);
+		Database db = Library(root);
+		try {
+			bool notInDb;
+			db.getOrderedVet(paths, out notInDb, true, false);
+			SongInfos[] listed = db.getOrderedVet(paths, out notInDb, false, false);
+			Assert.Equal(paths.Length, listed.Length);
+		} finally {
+			db.Close();
+		}
+	}
+
 	// USB stick db: a rebuild of the stick writes Rennoro3db2.DB; unplugging demerges
 	// its songs and plugging it in again merges them back from that file, artists included.
 	[Fact]

@@ -111,4 +111,12 @@ public class SongLibraryTests
 		byte[] file = File.ReadAllBytes(path);
 		Assert.Equal(audio, new System.ArraySegment<byte>(file, file.Length - audio.Length, audio.Length));
 	}
+
+	// The MIDI editor's instrument list: a track's program and bank select the plain voice, not a
+	// row that exists only with an insert effect.
+	[Fact]
+	public void InstrumentListFindsThePlainVoiceOfAProgramAndBank()
+	{
+		Assert.Equal("Electric Bass", MidiEditor.GsNames[MidiEditor.InstrIndex(33, 0)].Name);
+	}
 }
