@@ -229,15 +229,10 @@ public class LibraryMoveTests
 	static string WaitFor(Func<string, bool> shown) { return ScreenFile.WaitFor(shown, 20); }
 	static void Tap(string screen, string item) { ScreenFile.Touch(ScreenFile.Centre(screen, item)); }
 
-	[Fact]
-	public void SongMovedToUsbLeavesTheHdForTheStickAndItsDb()
+	// FILES, the songs folder, COPY, Demo selected with ENTER, CUT, the stick chosen (once it shows
+	// stickShows), PASTE and YES.
+	static void MoveDemoToUsb(string stickShows)
 	{
-		// The HD db rebuilt first, so that it holds Demo: Setup, DATABASE, HARD DISK, YES, EXIT.
-		Tap(WaitFor(t => t.Contains("\"Add to Quick\"")), "\"SETUP\"");
-		Tap(WaitFor(t => t.Contains("\"DATABASE\"")), "\"DATABASE\"");
-		Tap(WaitFor(t => t.Contains("\"REBUILD DATABASE\"")), "\"HARD DISK\"");
-		Tap(WaitFor(t => t.Contains("\"Rebuild Database HD\"")), "\"YES\"");
-		Tap(WaitFor(t => !t.Contains("\"Rebuild Database HD\"") && !t.Contains("\"Rebuilding database\"")), "\"EXIT\"");
 		Tap(WaitFor(t => t.Contains("\"Add to Quick\"")), "\"FILES\"");
 		string s = WaitFor(t => t.Contains("/sdmemory/songs:") || t.Contains("\"songs\""));
 		if (!s.Contains("/sdmemory/songs:"))
@@ -248,8 +243,42 @@ public class LibraryMoveTests
 		Tap(WaitFor(t => t.Contains("Current selection: 1 files")), "\"CUT\"");
 		Tap(WaitFor(t => t.Contains("\"2. PASTE\"") && !t.Contains("waiting_")), "img=library_media_usb_");
 		// The header's hint names the PASTE button too.
-		Tap(WaitFor(t => t.Contains("\"<No files>\"")), "col=00FFFFFF \"PASTE\"");
+		Tap(WaitFor(t => t.Contains(stickShows) && t.Contains("frame=1 img=library_media_usb_")), "col=00FFFFFF \"PASTE\"");
 		Tap(WaitFor(t => t.Contains("\"Are you sure?\"")), "\"YES\"");
+	}
+
+	// A move whose overwrite the user declines leaves the song on the HD and the stick's file as
+	// it was.
+	[Fact]
+	public void SongWhoseOverwriteIsDeclinedStaysOnTheHd()
+	{
+		string onStick = Path.Combine(UsbRun.Usb, "Demo.KAR");
+		File.WriteAllText(onStick, "OLD");
+		try {
+			MoveDemoToUsb("\"Demo.KAR\"");
+			Tap(WaitFor(t => t.Contains("already exist")), "\"NO\"");
+			WaitFor(t => t.Contains("\"Add to Quick\"") && !t.Contains("already exist"));
+			Assert.True(File.Exists(UsbRun.Demo));
+			Assert.Equal("OLD", File.ReadAllText(onStick));
+		} finally {
+			File.Delete(onStick);
+			if (!File.Exists(UsbRun.Demo))
+				File.WriteAllBytes(UsbRun.Demo, File.ReadAllBytes(Path.Combine(ScreenFile.Root, "songs/Demo.KAR")));
+			Tap(WaitFor(t => t.Contains("\"Add to Quick\"")), "img=library_media_hd_");
+			WaitFor(t => t.Contains("\"songs\""));
+		}
+	}
+
+	[Fact]
+	public void SongMovedToUsbLeavesTheHdForTheStickAndItsDb()
+	{
+		// The HD db rebuilt first, so that it holds Demo: Setup, DATABASE, HARD DISK, YES, EXIT.
+		Tap(WaitFor(t => t.Contains("\"Add to Quick\"")), "\"SETUP\"");
+		Tap(WaitFor(t => t.Contains("\"DATABASE\"")), "\"DATABASE\"");
+		Tap(WaitFor(t => t.Contains("\"REBUILD DATABASE\"")), "\"HARD DISK\"");
+		Tap(WaitFor(t => t.Contains("\"Rebuild Database HD\"")), "\"YES\"");
+		Tap(WaitFor(t => !t.Contains("\"Rebuild Database HD\"") && !t.Contains("\"Rebuilding database\"")), "\"EXIT\"");
+		MoveDemoToUsb("\"<No files>\"");
 		string moved = Path.Combine(UsbRun.Usb, "Demo.KAR");
 		try {
 			WaitFor(t => t.Contains("\"Add to Quick\"") && File.Exists(moved) && !File.Exists(UsbRun.Demo));
