@@ -151,6 +151,33 @@ public class LibraryEditTests
 		}
 	}
 
+	// Songs copied to a stick that has its db: each new artist gets its row in the stick's list.
+	[Fact]
+	public void SongsCopiedToTheStickAddEachNewArtist()
+	{
+		Action undo;
+		string usb = Usb(out undo), stick = @"\Hard Disk\" + usb, root = dev.Folder("tostick");
+		File.WriteAllBytes(Path.Combine(stick, "A.KAR"), Device.Kar("Blue Moon", "Usb Singer"));
+		ArrayList songs = new ArrayList();
+		foreach (string artist in new[] { "One", "Two" }) {
+			string path = Path.Combine(root, artist + ".KAR");
+			File.WriteAllBytes(path, Device.Kar("Song", artist));
+			songs.Add(new SongInfos { path = path, type = EntryType.File });
+		}
+		Database db = Library(dev.Folder("nosongs"));
+		try {
+			db.RebuildFastDb("USB", @"\hard disk");
+			foreach (SongInfos si in songs)
+				File.Copy(si.path, Path.Combine(stick, Path.GetFileName(si.path)));
+			db.CopyItemCrossDb(songs, Path.Combine(@"\hard disk", usb));
+			Assert.Equal(3, db.getNArtists());
+			Assert.All(db.fastartistDB, a => Assert.Equal(EntryType.Artist, a.type));
+		} finally {
+			db.Close();
+			undo();
+		}
+	}
+
 	// Song list export (SetupMemory): CSV with quoted fields, doubled quotes, and TXT.
 	[Fact]
 	public void SongListIsExportedAsCsvAndText()
