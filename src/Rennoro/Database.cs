@@ -694,15 +694,15 @@ namespace Rennoro
 			int narthitsts = 0;
 			int ngenreitsts = 0;
 			SongInfos si = new SongInfos();
+			int nextsong = ExtractInterface.GetExtSongs();
 
 			// The working copies have a spare slot for each external song. Each new name found in
 			// the loop is appended into that space.
-			SongInfos[] fastartist = new SongInfos[fastartistDB.Length+ExtractInterface.GetExtSongs()];
-			SongInfos[] fastgenres = new SongInfos[fastgenresDB.Length+ExtractInterface.GetExtSongs()];
+			SongInfos[] fastartist = new SongInfos[fastartistDB.Length+nextsong];
+			SongInfos[] fastgenres = new SongInfos[fastgenresDB.Length+nextsong];
 			fastartistDB.CopyTo(fastartist,0);
 			fastgenresDB.CopyTo(fastgenres,0);
 
-			int nextsong = ExtractInterface.GetExtSongs();
 			// External songs sit at the end of the fast list. With 1200 songs of which 200 are
 			// external, they are read from index 1000 to 1199.
 			int extStart = ExtractInterface.GetNumSongs() - ExtractInterface.GetExtSongs();
